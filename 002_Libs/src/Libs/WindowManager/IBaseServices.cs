@@ -1,0 +1,7 @@
+namespace Libs.Core.WindowManager
+{
+    public interface IBaseServices : ICoreServices
+    {
+        ITextureManager UITexMgr { get; }
+    }
+}

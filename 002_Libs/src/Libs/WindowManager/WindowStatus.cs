@@ -1,0 +1,12 @@
+namespace Libs.Core.WindowManager
+{
+    internal enum WindowStatus
+    {
+        Running,
+        Suspended,
+        Closing,
+        Closed,
+        CrashClosed,
+        Disposed
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+
+namespace Libs.Render.Deferred
+{
+    public class InstancedObjectCreator
+    {
+        public static InstancedModel Create(GraphicsDevice device, Model model, int maxInstances)
+        {
+            InstancedModel instancedModel = new InstancedModel();
+
+            // Extract mesh data
+            VertexPositionNormal[] vertices = ExtractMesh(model);
+            int primitiveCount = model.Meshes[0].MeshParts[0].PrimitiveCount;
+            ushort[] indices = ExtractIndices(model.Meshes[0]);
+
+            // Create the index buffer
+            int iMaxIndices = indices.Length;
+            int ibfsize = iMaxIndices * sizeof(ushort) * maxInstances;
+            instancedModel.IndexBuffer = new IndexBuffer(device, ibfsize, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
+
+            for (int i = 0; i < maxInstances; ++i)
+            {
+                instancedModel.IndexBuffer.SetData(i * indices.Length * sizeof(ushort), indices, 0, indices.Length);
+
+                // correct the indices for the next data set
+                for (int j = 0; j < indices.Length; ++j)
+                {
+                    indices[j] += (ushort)vertices.Length;
+                }
+            }
+
+            // create the vertex buffer
+            int vbfsize = vertices.Length * VertexPositionNormalInstance.SizeInBytes * maxInstances;
+            instancedModel.VertexBuffer = new VertexBuffer(device, vbfsize, BufferUsage.WriteOnly);
+
+            VertexPositionNormalInstance[] vertexInstances = new VertexPositionNormalInstance[vertices.Length];
+
+            for (int i = 0; i < vertices.Length; ++i)
+            {
+                vertexInstances[i].Position = vertices[i].Position;
+                vertexInstances[i].Normal = vertices[i].Normal;
+            }
+
+            for (int j = 0; j < maxInstances; ++j)
+            {
+                for (int i = 0; i < vertices.Length; ++i)
+                {
+                    vertexInstances[i].InstanceId = j;
+                }
+
+                instancedModel.VertexBuffer.SetData<VertexPositionNormalInstance>(
+                    j * vertices.Length * VertexPositionNormalInstance.SizeInBytes,
+                    vertexInstances, 0, vertexInstances.Length,
+                    VertexPositionNormalInstance.SizeInBytes);
+            }
+
+            instancedModel.BatchModelVertices = vertices.Length * maxInstances;
+            instancedModel.BatchModelIndices = iMaxIndices * maxInstances;
+            instancedModel.ModelIndices = iMaxIndices;
+
+            instancedModel.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalInstance.VertexElements);
+
+            return instancedModel;
+        }
+
+        private static VertexPositionNormal[] ExtractMesh(Model model)
+        {
+            int meshIndex = 0;
+
+            VertexPositionNormal[] vertices = null;
+            if (meshIndex >= 0)
+            {
+                ModelMesh mesh = model.Meshes[meshIndex];
+
+                if (mesh.MeshParts.Count == 1)
+                {
+                    ModelMeshPart part = mesh.MeshParts[0];
+                    int vertexCount = part.NumVertices;
+
+                    // get the bone transforms
+                    Matrix[] transforms = new Matrix[model.Bones.Count];
+                    model.CopyAbsoluteBoneTransformsTo(transforms);
+
+                    vertices = new VertexPositionNormal[vertexCount];
+                    mesh.VertexBuffer.GetData(0, vertices, 0, part.NumVertices, part.VertexStride);
+
+                    #pragma warning disable
+                    Matrix xform = transforms[mesh.ParentBone.Index];
+                }
+            }
+            return vertices;
+        }
+
+        private static ushort[] ExtractIndices(ModelMesh mesh)
+        {
+            ushort[] indices = null;
+            if (mesh.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
+            {
+                int ibfSize = mesh.IndexBuffer.SizeInBytes / 2;
+
+                ushort[] dataFullSize = new ushort[ibfSize];
+
+                mesh.IndexBuffer.GetData<ushort>(dataFullSize);
+
+                indices = new ushort[ibfSize];
+
+                for (int i = 0; i < dataFullSize.Length; ++i)
+                {
+                    indices[i] = dataFullSize[i];
+                }
+            }
+            return indices;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Libs.Render.Deferred
+{
+    class RestoreZbuffer
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace Libs.Services.Net.Concepts.Server.ASync
+{
+	public interface IAsyncCommandSender
+	{
+		void OnCommandCompleted(IAsyncCommand cmd);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Libs.Services.Framework
+{
+	public enum ServiceId
+	{
+		AsyncIO,
+		Highscore,
+	}
+}

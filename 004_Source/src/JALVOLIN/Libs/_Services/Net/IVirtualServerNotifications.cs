@@ -1,0 +1,7 @@
+namespace Libs.Services.Net
+{
+	public interface IVirtualServerNotifications
+	{
+		void OnVersion1ClientDisconnect(string strGamerId);
+	}
+}

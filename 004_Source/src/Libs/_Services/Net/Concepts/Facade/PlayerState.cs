@@ -1,0 +1,8 @@
+namespace Libs.Services.Net.Concepts.Facade
+{
+	public enum PlayerState
+	{
+		Playing,
+		GameOver,
+	}
+}

@@ -1,0 +1,8 @@
+namespace Libs.Services.Net.Concepts.Shared
+{
+    public enum GenericLobbyProxyMethodId
+    {
+        SelectSeat,
+        KickPlayer
+    }
+}

@@ -1,0 +1,7 @@
+namespace Libs.Services.Net.Shadow
+{
+    public interface IShadowProxyRegistry
+    {
+        IShadowProxyServerObject GetProxyClassObject(int classId);
+    }
+}

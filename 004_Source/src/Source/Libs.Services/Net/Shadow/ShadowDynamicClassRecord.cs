@@ -1,0 +1,7 @@
+namespace Libs.Services.Net.Shadow
+{
+    public struct ShadowDynamicClassRecord
+    {
+        public int ContentClassId;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Libs.Services.Net.Util.P2P
+{
+    public interface IServerFactory
+    {
+        IServer Alloc();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Libs.Services.Storage.DB
+{
+	public interface IDBTableFactory
+	{
+        DBTableBase Alloc();
+	}
+}

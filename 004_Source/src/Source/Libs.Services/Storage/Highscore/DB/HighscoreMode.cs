@@ -1,0 +1,8 @@
+namespace Libs.Services.Storage.Highscore.DB
+{
+    public enum HighscoreMode
+    {
+        Highest,
+        Lowest
+    }
+}

@@ -1,0 +1,8 @@
+namespace Libs.Services.Storage.Profile.DB
+{
+    public interface IAwardsInfo
+    {
+        bool IsUnlocked(int awardId);
+        string GetStatusDesc(int awardId);
+    }
+}

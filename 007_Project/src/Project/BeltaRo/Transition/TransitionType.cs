@@ -1,0 +1,11 @@
+using BeltaRo.Transition;
+
+namespace BeltaRo.Transition
+{
+    public enum TransitionType
+    {
+        Linear,
+        Smooth,
+        Square,
+    }
+}

@@ -1,0 +1,10 @@
+namespace BeltaRo.UI.Widgets
+{
+    public enum SelectionEffect
+    {
+        Zoom,
+        TextColor,
+        ColoredBar,
+        Popup,
+    }
+}
