@@ -100,13 +100,13 @@ namespace BeltaRo.Render
         {
             int[] res=null;
 
-            if( mesh.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits )
+            if( mesh.MeshParts[ 0 ].IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits )
             {
-                int count = mesh.IndexBuffer.SizeInBytes / 2;
+                int count = mesh.MeshParts[ 0 ].IndexBuffer.IndexCount;
                 // The modek has 16 bits per index
                 ushort[] rawIndices = new ushort[ count ];
                 // Get the raw index data from the model
-                mesh.IndexBuffer.GetData( rawIndices );
+                mesh.MeshParts[ 0 ].IndexBuffer.GetData( rawIndices );
 
                 res = new int[ count ];
                 // Convert the 16 bit raw data to ints
@@ -126,7 +126,7 @@ namespace BeltaRo.Render
             VertexPositionNormalTexture[] res = new VertexPositionNormalTexture[ vc ];
 
             // Get the vertex format that was used to create this model
-            var modelVertexElements = meshPart.VertexDeclaration.GetVertexElements();
+            var modelVertexElements = meshPart.VertexBuffer.VertexDeclaration.GetVertexElements();
 
             var ourElements = VertexPositionNormalTexture.VertexElements;
 
@@ -134,9 +134,9 @@ namespace BeltaRo.Render
             if( IsVertexElementsEqual( modelVertexElements, ourElements ) )
             {
                 // Read the mesh part raw data
-                mesh.VertexBuffer.GetData<VertexPositionNormalTexture>( 0, res, 0,
+                meshPart.VertexBuffer.GetData<VertexPositionNormalTexture>( 0, res, 0,
                                            meshPart.NumVertices, 
-                                           meshPart.VertexStride );
+                                           meshPart.VertexBuffer.VertexDeclaration.VertexStride );
 
             }
 
@@ -153,10 +153,8 @@ namespace BeltaRo.Render
             for( int i = 0; i < vertexElements1.Length; i++ )
             {
                 if( ( vertexElements1[ i ].Offset != vertexElements2[ i ].Offset ) ||
-                    ( vertexElements1[ i ].Stream != vertexElements2[ i ].Stream ) ||
                     ( vertexElements1[ i ].UsageIndex != vertexElements2[ i ].UsageIndex ) ||
                     ( vertexElements1[ i ].VertexElementFormat != vertexElements2[ i ].VertexElementFormat ) ||
-                    ( vertexElements1[ i ].VertexElementMethod != vertexElements2[ i ].VertexElementMethod ) ||
                     ( vertexElements1[ i ].VertexElementUsage != vertexElements2[ i ].VertexElementUsage ) )
                 {
                     return false;

@@ -84,7 +84,7 @@ namespace PictureCollection.Client {
 
 			if(sender is Grid) {
 				Grid menuGrid	= base.Grid;
-				if(menuGrid != null && widgetEvent == WidgetEvent.ButtonSub) {
+				if(menuGrid != null && widgetEvent == WidgetEvent.Select) {
 					IGridItem gridItem	= menuGrid.Selected;
 					if(gridItem != null) {
 						Checkable c	= ((Checkable) gridItem.Content);

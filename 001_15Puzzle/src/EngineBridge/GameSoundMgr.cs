@@ -2,7 +2,6 @@ using Libs.Services.Audio;
 using Libs.Services.Storage.Profile.DB;
 using Libs.UI.Stack;
 using PictureCollection.Client.Profile.DB;
-using BeltaRo.Audio;
 
 namespace PictureCollection.EngineBridge
 {

@@ -59,8 +59,8 @@ namespace Libs.Core
                 GuideEx.SimulateTrialMode = true;
             }
 
-            m_backgroundServiceRegistry.Add(new GenericBackgroundServiceFactory<AsyncIOBackgroundService>(ServiceId.AsyncIOBackgroundService));
-            m_backgroundServiceRegistry.Add(new GenericBackgroundServiceFactory<HighscoreBackgroundService>(ServiceId.HighscoreService, m_config.HighscoreTableRegistry));
+            m_backgroundServiceRegistry.Add(new GenericBackgroundServiceFactory<AsyncIOBackgroundService>(ServiceId.AsyncIO));
+            m_backgroundServiceRegistry.Add(new GenericBackgroundServiceFactory<HighscoreBackgroundService>(ServiceId.Highscore, m_config.HighscoreTableRegistry));
             BackgroundServiceThread.ThreadInit(m_backgroundServiceRegistry, 3);
         }
 
@@ -132,8 +132,8 @@ namespace Libs.Core
                 m_extEngine.IsFixedTimeStep = Config.FastPlayEnabled == false;
             }
 
-            m_ioLoadColor.Value = m_storageMgr.IsPending(StorageState.Load) ? 1.0f : 0.0f;
-            m_ioSaveColor.Value = m_storageMgr.IsPending(StorageState.Save) ? 1.0f : 0.0f;
+            m_ioLoadColor.Value = m_storageMgr.IsPending(StorageState.Loading) ? 1.0f : 0.0f;
+            m_ioSaveColor.Value = m_storageMgr.IsPending(StorageState.Saving) ? 1.0f : 0.0f;
 
             m_ioLoadColor.Update();
             m_ioSaveColor.Update();
@@ -247,7 +247,7 @@ namespace Libs.Core
             GraphicsAdapter adapter = GraphicsAdapter.DefaultAdapter;
 
             if ((Config.DebugForcedResolution != ConfigData.Resolution.Auto && adapter.IsWideScreen == true) ||
-                ((Config.DebugForcedResolution == ConfigData.Resolution.Force720p || Config.DebugForcedResolution == ConfigData.Resolution.Force1080p) &&
+                ((Config.DebugForcedResolution == ConfigData.Resolution.HD720 || Config.DebugForcedResolution == ConfigData.Resolution.HD1080) &&
                 adapter.CurrentDisplayMode.AspectRatio >= 1.3f))
             {
                 rbIsWideScreen = true;
@@ -255,7 +255,7 @@ namespace Libs.Core
                 int width = 1280;
                 int height = 720;
 
-                if (bAllow1080p == true && Config.DebugForcedResolution != ConfigData.Resolution.Force720p)
+                if (bAllow1080p == true && Config.DebugForcedResolution != ConfigData.Resolution.HD720)
                 {
                     DisplayModeCollection displayModes = adapter.SupportedDisplayModes;
                     foreach (DisplayMode dm in displayModes)

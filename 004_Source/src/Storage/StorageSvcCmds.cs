@@ -21,11 +21,14 @@ namespace Libs.Services.Storage
             // Saving
             for (int i = 0; i < 4; i++)
             {
-                m_profileMgr.Save((Microsoft.Xna.Framework.PlayerIndex)i);
+                if (m_profileMgr.IsDirty((Microsoft.Xna.Framework.PlayerIndex)i))
+                {
+                    m_profileMgr.Save((Microsoft.Xna.Framework.PlayerIndex)i);
+                }
             }
 
             // Saving
-            m_status = Highscore.Highscore.BeginSave();
+            m_status = Libs.Services.Highscore.Highscore.BeginSave();
             CmdReady();
         }
         #endregion

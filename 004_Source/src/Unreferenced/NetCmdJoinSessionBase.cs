@@ -35,7 +35,7 @@ namespace Libs.Services.Net.Util.Commands
 				{
 					m_session.Dispose();
 				}
-				catch (Exception e)
+				catch (System.Exception e)
 				{
 					ExceptionLog.Add(LogEntryType.Error, e, "Failed to dispose");
 				}
@@ -48,7 +48,7 @@ namespace Libs.Services.Net.Util.Commands
 				{
 					EndJoin(m_joinResult);
 				}
-				catch (Exception e)
+				catch (System.Exception e)
 				{
 					ExceptionLog.Add(LogEntryType.Error, e, "Failed to end join");
 				}
@@ -84,7 +84,7 @@ namespace Libs.Services.Net.Util.Commands
 						}
 				}
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				ExceptionLog.Add(LogEntryType.Error, e);
 				m_state = State.BeginFail;
@@ -106,7 +106,7 @@ namespace Libs.Services.Net.Util.Commands
 					m_state = State.JoinCompleted;
 				}
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				ExceptionLog.Add(LogEntryType.Error, e, "Join caused an exception");
 				m_state = State.BeginFail;

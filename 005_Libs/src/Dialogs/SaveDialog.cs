@@ -81,7 +81,7 @@ namespace Libs.UI.Stack.Dialogs
 
             if (m_dialogState == State.Waiting)
             {
-                if (m_baseServices.StorageMgr.IsPending(StorageState.KeepOpenError) == false)
+                if (m_baseServices.StorageMgr.IsPending(StorageState.Saving) == false)
                 {
                    viewMgr.Close(this);
                     m_dialogState = State.Closed;

@@ -69,11 +69,11 @@ namespace BeltaRo.Input
         private VirtualGamepadThumbSticks m_thumbSticks;
         private VirtualGamepadTriggers m_triggers;
 
-        private Dictionary<Keys, VirtualButtons> m_keyToButton = new Dictionary<Keys, VirtualButtons>();
-        private Dictionary<Buttons, VirtualButtons> m_button1ToButton = new Dictionary<Buttons, VirtualButtons>();
-        private Dictionary<Buttons, VirtualButtons> m_button2ToButton = new Dictionary<Buttons, VirtualButtons>();
-        private Dictionary<Buttons, VirtualButtons> m_button3ToButton = new Dictionary<Buttons, VirtualButtons>();
-        private Dictionary<Buttons, VirtualButtons> m_button4ToButton = new Dictionary<Buttons, VirtualButtons>();
+        private Dictionary<Keys, List<VirtualButtons>> m_keyToButton = new Dictionary<Keys, List<VirtualButtons>>();
+        private Dictionary<Buttons, List<VirtualButtons>> m_button1ToButton = new Dictionary<Buttons, List<VirtualButtons>>();
+        private Dictionary<Buttons, List<VirtualButtons>> m_button2ToButton = new Dictionary<Buttons, List<VirtualButtons>>();
+        private Dictionary<Buttons, List<VirtualButtons>> m_button3ToButton = new Dictionary<Buttons, List<VirtualButtons>>();
+        private Dictionary<Buttons, List<VirtualButtons>> m_button4ToButton = new Dictionary<Buttons, List<VirtualButtons>>();
 
         private class AnalogInputRecord
         {
@@ -100,7 +100,7 @@ namespace BeltaRo.Input
         }
 
         private List<AnalogInputRecord> m_analogList = new List<AnalogInputRecord>();
-        private float[] m_analogResults = new float[24];
+        private float[] m_analogResults = new float[(int)VirtualButtons.COUNT];
         private float m_digitalPressedValue = 1.0f;
 
         private bool m_bLockedToOnePlayer;
@@ -163,7 +163,7 @@ namespace BeltaRo.Input
             return setTo;
         }
 
-        public Dictionary<Keys, VirtualButtons> SYS_GetKeyToButtonDict()
+        public Dictionary<Keys, List<VirtualButtons>> SYS_GetKeyToButtonDict()
         {
             return m_keyToButton;
         }
@@ -171,7 +171,7 @@ namespace BeltaRo.Input
         public void AddMapping(Keys key, VirtualButtons btn)
         {
             m_mgr.AddKey(key);
-            m_keyToButton[key] = btn;
+            addToDict(m_keyToButton, key, btn);
 
             switch (btn)
             {
@@ -198,19 +198,19 @@ namespace BeltaRo.Input
             {
                 case PlayerIndex.One:
                     m_mgr.AddButton(playerIdx, key);
-                    m_button1ToButton[key] = btn;
+                    addToDict(m_button1ToButton, key, btn);
                     break;
                 case PlayerIndex.Two:
                     m_mgr.AddButton(playerIdx, key);
-                    m_button2ToButton[key] = btn;
+                    addToDict(m_button2ToButton, key, btn);
                     break;
                 case PlayerIndex.Three:
                     m_mgr.AddButton(playerIdx, key);
-                    m_button3ToButton[key] = btn;
+                    addToDict(m_button3ToButton, key, btn);
                     break;
                 case PlayerIndex.Four:
                     m_mgr.AddButton(playerIdx, key);
-                    m_button4ToButton[key] = btn;
+                    addToDict(m_button4ToButton, key, btn);
                     break;
             }
 
@@ -240,6 +240,23 @@ namespace BeltaRo.Input
             {
                 AddMapping(playerIdx, g_virtualToGamepadButtons[i], (VirtualButtons)i);
             }
+
+            // Buttons that also trigger the menu directions and the guide
+            AddMapping(playerIdx, XnaButtons.DPadDown, VirtualButtons.MenuDown);
+            AddMapping(playerIdx, XnaButtons.LeftThumbstickDown, VirtualButtons.MenuDown);
+            AddMapping(playerIdx, XnaButtons.DPadUp, VirtualButtons.MenuUp);
+            AddMapping(playerIdx, XnaButtons.LeftThumbstickUp, VirtualButtons.MenuUp);
+            AddMapping(playerIdx, XnaButtons.DPadLeft, VirtualButtons.MenuLeft);
+            AddMapping(playerIdx, XnaButtons.DPadRight, VirtualButtons.MenuRight);
+            AddMapping(playerIdx, XnaButtons.BigButton, VirtualButtons.Xbox);
+        }
+
+        private static void addToDict<T>(Dictionary<T, List<VirtualButtons>> dict, T key, VirtualButtons btn)
+        {
+            // one key or button may trigger several virtual buttons
+            if (!dict.ContainsKey(key))
+                dict[key] = new List<VirtualButtons>();
+            dict[key].Add(btn);
         }
 
         private void OnEventScanBegin()
@@ -258,21 +275,23 @@ namespace BeltaRo.Input
         private void OnEventKeyStatus(Keys key, bool bPressed)
         {
             if (bPressed)
-                m_state.ScanButtonPressed(PlayerIndex.One, m_keyToButton[key]);
+                foreach (VirtualButtons virtualBtn in m_keyToButton[key])
+                    m_state.ScanButtonPressed(PlayerIndex.One, virtualBtn);
         }
 
         private void OnEventButtonStatus(PlayerIndex playerIdx, Buttons btn, bool bPressed)
         {
-            Dictionary<Buttons, VirtualButtons> dict = getDict(playerIdx);
+            Dictionary<Buttons, List<VirtualButtons>> dict = getDict(playerIdx);
             if (bPressed)
-                m_state.ScanButtonPressed(playerIdx, dict[btn]);
+                foreach (VirtualButtons virtualBtn in dict[btn])
+                    m_state.ScanButtonPressed(playerIdx, virtualBtn);
         }
 
         private void OnConnected(PlayerIndex playerIdx, bool bConnected)
         {
         }
 
-        private Dictionary<Buttons, VirtualButtons> getDict(PlayerIndex playerIdx)
+        private Dictionary<Buttons, List<VirtualButtons>> getDict(PlayerIndex playerIdx)
         {
             switch (playerIdx)
             {

@@ -20,7 +20,7 @@ namespace BeltaRo.UI.Widgets
 
         public BlackBar(WindowBaseServices baseServices) : base(baseServices)
         {
-            m_effect = new BasicEffect(baseServices.Device, null);
+            m_effect = new BasicEffect(baseServices.Device);
             var device = baseServices.Device;
             var viewport = device.Viewport;
             m_screenWidth = viewport.Width;
@@ -28,7 +28,7 @@ namespace BeltaRo.UI.Widgets
             m_effect.Projection = Matrix.CreateOrthographic(m_screenWidth, m_screenHeight, 1f, 100f);
 
             // create the array of vertices
-            m_vertexDecl = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            m_vertexDecl = new VertexDeclaration(VertexPositionColor.VertexElements);
             m_vertices = new VertexPositionColor[4];
             m_vertices2 = new VertexPositionColor[4];
 

@@ -7,7 +7,6 @@ using Libs.Services;
 using Libs.UI.Stack;
 using Libs.UI.Stack.View;
 using Libs.Util;
-using BeltaRo.UI;
 using PictureCollection.Client;
 using PictureCollection.Client.View.Menu;
 

@@ -15,7 +15,7 @@ namespace PictureCollection.EngineBridge {
 			this.DebugSimulateTrialMode = true;
             this.ShowSafeArea = true;
             this.FastPlayEnabled = false;
-            this.DebugForcedResolution = Libs.Util.ConfigData.Resolution.Normal540x960;
+            this.DebugForcedResolution = Libs.Util.ConfigData.Resolution.SD;
             this.ProfileTableRegistry = new ProfileTableRegistry();
         }
 

@@ -9,9 +9,7 @@ using Libs.Services.Storage;
 using Libs.Services.Storage.Profile;
 using Libs.Services.Storage.Profile.DB;
 using PictureCollection.EngineBridge;
-using PictureCollection.Client.EngineBridge;
 using PictureCollection.Client.Profile.DB;
-using PictureCollection.Client.Util;
 using BeltaRo.UI.Widgets;
 using Libs.Services.Audio;
 using Libs.Services.Storage.DB;
@@ -55,7 +53,7 @@ namespace PictureCollection.Client {
             m_itemSoundFx = listbox.Add( Strings.Options_Soundfx_On );
             m_itemMusic = listbox.Add( Strings.Options_Music_On );
             m_itemExit = listbox.Add( Strings.Back );
-            MenuSelectionEffect = SelectionEffect.ScaleOut;
+            MenuSelectionEffect = SelectionEffect.Popup;
             MenuBarTexture = GameServices.TexMgr.MenuBar;
             MenuBarColor = new Vector4( 0, 0, 1, 1 );
             AutoCenterX = true;
@@ -89,7 +87,7 @@ namespace PictureCollection.Client {
                 return false;
 
 
-            if ( widgetEvent == WidgetEvent.FireAction ) {
+            if ( widgetEvent == WidgetEvent.Select ) {
 
                 if ( ListBox.Selected == m_itemPictures ) {
                     ViewMenu2 picsOptions = new OptionsPicMenu( GameServices );
@@ -117,7 +115,7 @@ namespace PictureCollection.Client {
             if ( ListBox.Selected == m_itemPictureDelay ) {
 
                 switch ( widgetEvent ) {
-                case WidgetEvent.MenuLeft:
+                case WidgetEvent.Left:
                     m_delayIdx--;
                     if ( m_delayIdx < 0 )
                         m_delayIdx = g_delay.Length - 1;
@@ -125,8 +123,8 @@ namespace PictureCollection.Client {
                     m_options.PictureDelay = g_delay[m_delayIdx];
 
                     break;
-                case WidgetEvent.MenuRight:
-                case WidgetEvent.FireAction:
+                case WidgetEvent.Right:
+                case WidgetEvent.Select:
                 
                     m_delayIdx++;
                     if ( m_delayIdx >= g_delay.Length )

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Libs.Render.Particles;
 using Libs.Services.Audio;
 using PictureCollection.EngineBridge;
-using PictureCollection.Client.Util;
 
 
 namespace PictureCollection.Client.View {

@@ -1,5 +1,4 @@
 using Libs.Core.WindowManager;
-using Libs.Core.WindowManager.UIRenderer;
 using Libs.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -14,9 +14,7 @@ namespace Libs.Core.WindowManager
         private IWindowEffect m_effect;
         private Rectangle m_winRect;
         private RenderTarget2D m_renderTarget = null;
-        private DepthStencilBuffer m_depthBuffer = null;
         private GraphicsDevice m_device;
-        private DepthStencilBuffer m_oldDepthBuffer = null;
         private WindowCompletionStatus m_completionStatus;
         private bool m_bIntegrityGuardEnabled;
 
@@ -107,23 +105,12 @@ namespace Libs.Core.WindowManager
         {
             EnsureRenderTargetCapacity();
             {
-                if (m_depthBuffer != null)
-                {
-                    m_oldDepthBuffer = m_device.DepthStencilBuffer;
-                    m_device.DepthStencilBuffer = m_depthBuffer;
-                }
-
                 m_device.SetRenderTarget(0, m_renderTarget);
             }
         }
         public void End()
         {
             m_device.SetRenderTarget(0, null);
-
-            if (m_depthBuffer != null)
-            {
-                m_device.DepthStencilBuffer = m_oldDepthBuffer;
-            }
         }
 
         public Rectangle Rect
@@ -212,11 +199,6 @@ namespace Libs.Core.WindowManager
                     m_renderTarget.Dispose();
                     m_renderTarget = null;
                 }
-                if (m_depthBuffer != null)
-                {
-                    m_depthBuffer.Dispose();
-                    m_depthBuffer = null;
-                }
 
                 Status = WindowStatus.Disposed;
 
@@ -261,32 +243,18 @@ namespace Libs.Core.WindowManager
                         int iPowTwoHeight = MathHelperEx.NextPowerOfTwo(m_winRect.Height);
 
                         SurfaceFormat bbufferFmt = m_device.PresentationParameters.BackBufferFormat;
-                        MultiSampleType ms = m_device.PresentationParameters.MultiSampleType;
-                        int msQuality = m_device.PresentationParameters.MultiSampleQuality;
+                        int ms = m_device.PresentationParameters.MultiSampleCount;
+                        DepthFormat depthFmt = m_device.PresentationParameters.DepthStencilFormat;
 
+                        // The depth buffer belongs to the render target (XNA 4.0)
                         m_renderTarget = new RenderTarget2D( m_device,
                                                              iPowTwoWidth,
                                                              iPowTwoHeight,
-                                                             1,
+                                                             false,
                                                              bbufferFmt,
+                                                             depthFmt,
                                                              ms,
-                                                             msQuality,
                                                              RenderTargetUsage.DiscardContents);
-
-                        // Ensure depth buffer capacity
-                        if (iPowTwoWidth > m_device.DepthStencilBuffer.Width ||
-                            iPowTwoHeight > m_device.DepthStencilBuffer.Height)
-                        {
-                            if (m_depthBuffer != null)
-                            {
-                                m_depthBuffer.Dispose();
-                                m_depthBuffer = null;
-                            }
-                            m_depthBuffer = new DepthStencilBuffer( m_device,
-                                                                    iPowTwoWidth,
-                                                                    iPowTwoHeight,
-                                                                    m_device.DepthStencilBuffer.Format);
-                        }
                     }
                 }
                 else

@@ -19,7 +19,7 @@ namespace Libs.Render.Deferred
             // Create the index buffer
             int iMaxIndices = indices.Length;
             int ibfsize = iMaxIndices * sizeof(ushort) * maxInstances;
-            instancedModel.IndexBuffer = new IndexBuffer(device, ibfsize, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
+            instancedModel.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, ibfsize / sizeof(ushort), BufferUsage.WriteOnly);
 
             for (int i = 0; i < maxInstances; ++i)
             {
@@ -34,7 +34,7 @@ namespace Libs.Render.Deferred
 
             // create the vertex buffer
             int vbfsize = vertices.Length * VertexPositionNormalInstance.SizeInBytes * maxInstances;
-            instancedModel.VertexBuffer = new VertexBuffer(device, vbfsize, BufferUsage.WriteOnly);
+            instancedModel.VertexBuffer = new VertexBuffer(device, new VertexDeclaration(VertexPositionNormalInstance.VertexElements), vbfsize / VertexPositionNormalInstance.SizeInBytes, BufferUsage.WriteOnly);
 
             VertexPositionNormalInstance[] vertexInstances = new VertexPositionNormalInstance[vertices.Length];
 
@@ -61,7 +61,7 @@ namespace Libs.Render.Deferred
             instancedModel.BatchModelIndices = iMaxIndices * maxInstances;
             instancedModel.ModelIndices = iMaxIndices;
 
-            instancedModel.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalInstance.VertexElements);
+            instancedModel.VertexDeclaration = new VertexDeclaration(VertexPositionNormalInstance.VertexElements);
 
             return instancedModel;
         }
@@ -85,7 +85,7 @@ namespace Libs.Render.Deferred
                     model.CopyAbsoluteBoneTransformsTo(transforms);
 
                     vertices = new VertexPositionNormal[vertexCount];
-                    mesh.VertexBuffer.GetData(0, vertices, 0, part.NumVertices, part.VertexStride);
+                    part.VertexBuffer.GetData(0, vertices, 0, part.NumVertices, part.VertexBuffer.VertexDeclaration.VertexStride);
 
                     #pragma warning disable
                     Matrix xform = transforms[mesh.ParentBone.Index];
@@ -97,13 +97,13 @@ namespace Libs.Render.Deferred
         private static ushort[] ExtractIndices(ModelMesh mesh)
         {
             ushort[] indices = null;
-            if (mesh.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
+            if (mesh.MeshParts[0].IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
             {
-                int ibfSize = mesh.IndexBuffer.SizeInBytes / 2;
+                int ibfSize = mesh.MeshParts[0].IndexBuffer.IndexCount;
 
                 ushort[] dataFullSize = new ushort[ibfSize];
 
-                mesh.IndexBuffer.GetData<ushort>(dataFullSize);
+                mesh.MeshParts[0].IndexBuffer.GetData<ushort>(dataFullSize);
 
                 indices = new ushort[ibfSize];
 

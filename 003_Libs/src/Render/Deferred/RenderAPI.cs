@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -105,10 +104,10 @@ namespace Libs.Render.Deferred
 
             int backBufferWidth = m_device.PresentationParameters.BackBufferWidth;
             int backBufferHeight = m_device.PresentationParameters.BackBufferHeight;
-            m_colorBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, 1, SurfaceFormat.Color, RenderTargetUsage.DiscardContents);
-            m_normalBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, 1, SurfaceFormat.Color, RenderTargetUsage.DiscardContents);
-            m_depthBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, 1, SurfaceFormat.Single, RenderTargetUsage.DiscardContents);
-            m_extraBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, 1, SurfaceFormat.Color, RenderTargetUsage.DiscardContents);
+            m_colorBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, false, SurfaceFormat.Color, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
+            m_normalBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.DiscardContents);
+            m_depthBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, false, SurfaceFormat.Single, DepthFormat.None, 0, RenderTargetUsage.DiscardContents);
+            m_extraBuffer = new RenderTarget2D(m_device, backBufferWidth, backBufferHeight, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.DiscardContents);
 
             m_effectRenderInstances = m_content.Load<Effect>("Effects\\Render\\Deferred\\RenderGbufferInstance");
             m_effectDirectionalLight = m_content.Load<Effect>("Effects\\Render\\Deferred\\DirectionalLight");
@@ -121,7 +120,7 @@ namespace Libs.Render.Deferred
 
             m_spriteBatch = spritebatch;
             m_clearGBuffer = new ClearGBuffer(m_device, m_content);
-            m_myVertexDeclaration = new VertexDeclaration(m_device, VertexPositionColorTexture.VertexElements);
+            m_myVertexDeclaration = new VertexDeclaration(VertexPositionColorTexture.VertexElements);
 
             m_tempArray = new Vector4[RenderAPI.m_maxInstances];
 

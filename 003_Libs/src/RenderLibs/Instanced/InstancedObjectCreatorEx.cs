@@ -47,9 +47,9 @@ namespace Libs.Render.Instanced
             // store number of indices for all instances that will be stored in index buffer
             var batchModelIndices = numIndices * 2 * maxInstances;
 
-            model.IndexBuffer = new IndexBuffer(device, batchModelIndices,
-                BufferUsage.WriteOnly,
-                IndexElementSize.SixteenBits);
+            model.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits,
+                batchModelIndices / 2,
+                BufferUsage.WriteOnly);
             for (var i = 0; i < maxInstances; i++)
             {
                 model.IndexBuffer.SetData(i * indices.Length * 2, indices,
@@ -62,8 +62,8 @@ namespace Libs.Render.Instanced
             var vertexBufferSize = (vertices.Length) *
                 VertexPositionNormalTextureInstance.SizeInBytes * maxInstances;
 
-            model.VertexBuffer = new VertexBuffer(device, vertexBufferSize,
-                BufferUsage.WriteOnly);
+            model.VertexBuffer = new VertexBuffer(device, new VertexDeclaration(VertexPositionNormalTextureInstance.VertexElements),
+                vertexBufferSize / VertexPositionNormalTextureInstance.SizeInBytes, BufferUsage.WriteOnly);
 
             // store converted elemens in a new vertex array to wirte it to    vb.
             var instancedVertices = new VertexPositionNormalTextureInstance[vertices.Length];
@@ -94,7 +94,7 @@ namespace Libs.Render.Instanced
             model.BatchModelIndices = numIndices * maxInstances;
             model.ModelIndices = numIndices;
 
-            model.VertexDeclaration = new VertexDeclaration(device,
+            model.VertexDeclaration = new VertexDeclaration(
                 VertexPositionNormalTextureInstance.VertexElements);
 
             return model;
@@ -126,9 +126,9 @@ namespace Libs.Render.Instanced
             // store number of indices for all instances that will be stored in index buffer
             var batchModelIndices = numIndices * 2 * maxInstances;
 
-            model.IndexBuffer = new IndexBuffer(device, batchModelIndices,
-                BufferUsage.WriteOnly,
-                IndexElementSize.SixteenBits);
+            model.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits,
+                batchModelIndices / 2,
+                BufferUsage.WriteOnly);
             for (var i = 0; i < maxInstances; i++)
             {
                 model.IndexBuffer.SetData(i * indices.Length * 2, indices,
@@ -141,8 +141,8 @@ namespace Libs.Render.Instanced
             var vertexBufferSize = (vertices.Length) *
                 VertexPositionNormalTextureInstance.SizeInBytes * maxInstances;
 
-            model.VertexBuffer = new VertexBuffer(device, vertexBufferSize,
-                BufferUsage.WriteOnly);
+            model.VertexBuffer = new VertexBuffer(device, new VertexDeclaration(VertexPositionNormalTextureInstance.VertexElements),
+                vertexBufferSize / VertexPositionNormalTextureInstance.SizeInBytes, BufferUsage.WriteOnly);
 
             // store converted elemens in a new vertex array to wirte it to    vb.
             var instancedVertices = new VertexPositionNormalTextureInstance[vertices.Length];
@@ -173,7 +173,7 @@ namespace Libs.Render.Instanced
             model.BatchModelIndices = numIndices * maxInstances;
             model.ModelIndices = numIndices;
 
-            model.VertexDeclaration = new VertexDeclaration(device,
+            model.VertexDeclaration = new VertexDeclaration(
                 VertexPositionNormalTextureInstance.VertexElements);
             return model;
         }

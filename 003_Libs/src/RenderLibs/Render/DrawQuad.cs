@@ -26,7 +26,7 @@ namespace Libs.Render
             m_verticeArray[2].TextureCoordinate = new Vector2(1.0f, 1.0f); // bottom right
             m_verticeArray[3].TextureCoordinate = new Vector2(1.0f, 0.0f); // top right
 
-            m_myVertexDeclaration = new VertexDeclaration(m_device, VertexPositionColorTexture.VertexElements);
+            m_myVertexDeclaration = new VertexDeclaration(VertexPositionColorTexture.VertexElements);
         }
 
         public void Draw(Effect effect)

@@ -1,4 +1,3 @@
-using Libs.Services.Xbox.LIVE;
 using Microsoft.Xna.Framework.Net;
 using BeltaRo.Container;
 

@@ -6,6 +6,7 @@ using Libs.Services.Net.Concepts.Client.Proxy;
 using Libs.Services.Net.Concepts.Server;
 using Libs.Services.Net.Concepts.Facade;
 using Libs.Services.Net.Util;
+using AwardInfoMgrProxy = Libs.Services.Net.Concepts.Client.Proxy.AwardInfoMgrProxy;
 
 namespace Libs.Services.Net.Concepts.Client
 {

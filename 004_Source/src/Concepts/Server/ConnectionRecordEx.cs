@@ -1,6 +1,5 @@
 using System;
 using Libs.Services.Net.Shadow;
-using Libs.Services.Xbox.LIVE;
 using Libs.Services.Net.Concepts.Facade;
 using Libs.Services.Net.Concepts.Shared;
 

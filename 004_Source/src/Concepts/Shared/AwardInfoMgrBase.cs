@@ -10,7 +10,7 @@ using Libs.Services.Net.Concepts.Facade;
 
 namespace Libs.Services.Net.Concepts.Shared
 {
-	public abstract class AwardInfoMgrBase : IAwardInfoMgr, IGameState
+	public abstract class AwardInfoMgrBase : IAwardInfoMgr, IGameState, IShadowable
 	{
 		protected DynamicArrayEx<IAwardInfo> m_awardInfo;
 		private object m_tag;
@@ -41,7 +41,7 @@ namespace Libs.Services.Net.Concepts.Shared
 					m_onAwardUnlocked(this, awardId, connId);
 				}
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				ExceptionLog.Add(LogEntryType.Error, e);
 			}

@@ -1,4 +1,3 @@
-using Libs.Services.Xbox.LIVE;
 using Libs.Services.Net.Shadow;
 
 namespace Libs.Services.Net.Concepts.Shared

@@ -5,7 +5,6 @@ namespace Libs.Services.Highscore
     using System.Collections.Generic;
 
     using Libs.Services.Framework;
-    using BeltaRo.IO;
 
     #endregion
 

@@ -132,7 +132,7 @@ namespace Libs.Services.Storage.Highscore.DB
 					}
 				}
 
-				if (this.m_mode == HighscoreMode.HighIsGood)
+				if (this.m_mode == HighscoreMode.Highest)
 				{
 					this.m_sortedList.Sort(this.SortMethodHigh);
 				}
@@ -211,7 +211,7 @@ namespace Libs.Services.Storage.Highscore.DB
 
 		protected bool IsBetter(int x, int y)
 		{
-			if (this.m_mode == HighscoreMode.HighIsGood)
+			if (this.m_mode == HighscoreMode.Highest)
 			{
 				return x > y;
 			}
@@ -223,7 +223,7 @@ namespace Libs.Services.Storage.Highscore.DB
 
 		protected bool IsBetterOrEqual(int x, int y)
 		{
-			if (this.m_mode == HighscoreMode.HighIsGood)
+			if (this.m_mode == HighscoreMode.Highest)
 			{
 				return x >= y;
 			}
@@ -240,7 +240,7 @@ namespace Libs.Services.Storage.Highscore.DB
 			if (this.m_sortedList.Count >= this.m_capacity)
 			{
 				HighscoreDBEntry last = this.m_sortedList[this.m_sortedList.Count - 1];
-				bool bAsGoodTime = bPreferNew ? (rec.Timestamp < last.Timestamp) : (rec.Timestamp > last.Timestamp);
+				bool bAsGoodTime = bPreferNew ? (rec.Timestamp > last.Timestamp) : (rec.Timestamp < last.Timestamp);
 				bHasRoom = this.IsBetter(rec.Score, last.Score) || ((rec.Score == last.Score) && bAsGoodTime);
 				if (bHasRoom)
 				{

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using BeltaRo.components;
-using Libs.Audio;
 using Libs.Core;
 using Libs.Core.WindowManager;
 using Libs.Services.Audio;

@@ -57,7 +57,7 @@ namespace Libs.UI.Stack.Render
 
         public override void Draw()
         {
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             for (int i = 0; i < m_stringList.Count; i++)
             {

@@ -7,7 +7,16 @@ namespace Libs.Util.DebugEx
         Error=0,
         Warning=1,
         Info=2,
-        Info2=3
+        Info2=3,
+        Crash=4,
+        Exception=5,
+        ErrRecover=6,
+        InterestingException=7,
+        UnhandledWarning=8,
+        STORAGE_ERROR=9,
+        Debug=10,
+        Nothing=11,
+        MIN=12
     }
     
     public class ExceptionLog

@@ -5,7 +5,7 @@ using DebugLog = Libs.Util.DebugEx.ExceptionLog;
 
 namespace Libs.Util.Xna
 {
-    public class PlayerIndexEx
+    public static class PlayerIndexEx
     {
         static readonly PlayerIndex[] g_playerIndices = { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three, PlayerIndex.Four };
 
@@ -36,7 +36,7 @@ namespace Libs.Util.Xna
             return false;
         }
 
-        public static int Convert(PlayerIndex index)
+        public static int Convert(this PlayerIndex index)
         {
             switch (index)
             {
@@ -49,7 +49,7 @@ namespace Libs.Util.Xna
             return 0;
         }
 
-        public static PlayerIndex Convert(int playerId)
+        public static PlayerIndex Convert(this int playerId)
         {
             switch (playerId)
             {

@@ -36,11 +36,11 @@ namespace BeltaRo.Input
         /// <value>Number of received scans.</value>
         private int m_scanStamp;
         /// <value>Contains mapping of last scan when a key was triggered, array contains one position per <see cref="VirtualButtons"/>.</value>
-        private RepeatRecord[] m_scanstamps = new RepeatRecord[24];
+        private RepeatRecord[] m_scanstamps = new RepeatRecord[(int)VirtualButtons.COUNT];
         /// <value>Contains mapping of triggered keys, array contains one position per <see cref="VirtualButtons"/>.</value>
-        private PressRecord[] m_buttonStatus1 = new PressRecord[24];
+        private PressRecord[] m_buttonStatus1 = new PressRecord[(int)VirtualButtons.COUNT];
         /// <value>Contains mapping of triggered keys, array contains one position per <see cref="VirtualButtons"/>.</value>
-        private PressRecord[] m_buttonStatus2 = new PressRecord[24];
+        private PressRecord[] m_buttonStatus2 = new PressRecord[(int)VirtualButtons.COUNT];
         /// <value>Initial repeat delay, see <see cref="KeyRepeatEnabled"/>.</value>
         private int m_keyInitialRepeatDelay = DEFAULT_INITIAL_REPEAT_DELAY;
         /// <value>Repeat delay, see <see cref="KeyRepeatEnabled"/>.</value>

@@ -105,12 +105,11 @@ namespace BeltaRo.components
             base.Initialize();
 
             m_device = base.GraphicsDevice;
-            m_effect = new BasicEffect(m_device, null);
+            m_effect = new BasicEffect(m_device);
 
             // Create our vertex declaration. Our vertices are simple, they just have a position
             // & color.
             m_vertexDecl = new VertexDeclaration(
-                m_device,
                 VertexPositionColor.VertexElements
             );
 

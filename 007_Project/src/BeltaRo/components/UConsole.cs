@@ -167,7 +167,7 @@ namespace BeltaRo.components
         /// <param name="gameTime">game time descriptor</param>
         public override void Draw(GameTime gameTime)
         {
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             {
                 string str;
                 for (int i = 0; i < m_strs.Length; i++)

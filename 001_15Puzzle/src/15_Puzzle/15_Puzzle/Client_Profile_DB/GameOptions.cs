@@ -197,17 +197,17 @@ namespace PictureCollection.Client.Profile.DB
          private static GameOptionsTable1 ReadVersion1(IReader reader)
          {
              GameOptionsTable1 settings = new GameOptionsTable1();
-             reader.Read(ref settings.m_pictureCount);
+             reader.Read(out settings.m_pictureCount);
 
              if (settings.m_pictureCount <= settings.m_pictures.Length)
              {
                  for (int i = 0; i < settings.m_pictureCount; ++i)
                  {
-                     reader.Read(ref settings.m_pictures[i]);
+                     reader.Read(out settings.m_pictures[i]);
                  }
              }
 
-             reader.Read(ref settings.m_pictureDelay);
+             reader.Read(out settings.m_pictureDelay);
 
              settings.Validate();
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using BeltaRo;
 using BeltaRo.Math2;
-using BeltaRo.UI;
 
 using PictureCollection.EngineBridge;
 using Libs.Core.WindowManager;

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using BeltaRo.UI;
-using BeltaRo.UI.Graphics;
-using BeltaRo.UI.Graphics2;
 using BeltaRo.UI.Widgets;
 
 using Libs.Core.WindowManager;
@@ -21,6 +19,7 @@ using Libs.Util;
 using Libs.Util.Xna;
 
 using PictureCollection.Properties;
+using Config = PictureCollection.EngineBridge.Config;
 
 namespace PictureCollection.Client.View.Menu
 {
@@ -66,7 +65,7 @@ namespace PictureCollection.Client.View.Menu
 
             
 
-            MenuSelectionEffect = SelectionEffect.Line;
+            MenuSelectionEffect = SelectionEffect.ColoredBar;
             MenuBarTexture = GameServices.TexMgr.MenuBar;
             MenuBarColor = new Vector4(0, 0, 1, 1);
             MenuColor = new Vector4(.6f, .6f, .6f, 1);
@@ -121,13 +120,13 @@ namespace PictureCollection.Client.View.Menu
         {
             
 
-            if (widgetEvent == WidgetEvent.Selected)
+            if (widgetEvent == WidgetEvent.Select)
             {
                 if (m_state == State.InMenu)
                 {
 
 
-                    if (m_listBox.Selected == m_itemStartShow)
+                    if (ListBox.Selected == m_itemStartShow)
                     {
                         // start slideshow
                         SetControllingPlayer(viewMgr);
@@ -137,7 +136,7 @@ namespace PictureCollection.Client.View.Menu
 
                         viewMgr.Push(new ImageShow(GameServices));
                     }
-                    else if (m_listBox.Selected == m_itemOptions)
+                    else if (ListBox.Selected == m_itemOptions)
                     {
                         // start options
                         SetControllingPlayer(viewMgr);
@@ -154,7 +153,7 @@ namespace PictureCollection.Client.View.Menu
 
                        
                     }
-                    else if (m_listBox.Selected == m_itemExit)
+                    else if (ListBox.Selected == m_itemExit)
                     {
                         SetControllingPlayer(viewMgr);
                         // show exit dialog
@@ -170,7 +169,7 @@ namespace PictureCollection.Client.View.Menu
 
                         viewMgr.Push(ms);
                     }
-                    else if (m_listBox.Selected == m_itemBuy)
+                    else if (ListBox.Selected == m_itemBuy)
                     {
                         SetControllingPlayer(viewMgr);
                         viewMgr.Push(new DlgBuyGame(m_baseServices, InputConfig.LastControllingPlayer, false));
@@ -181,7 +180,7 @@ namespace PictureCollection.Client.View.Menu
             }
 
             // Special
-            if (widgetEvent == WidgetEvent.Cancel)
+            if (widgetEvent == WidgetEvent.Back)
             {
                 if (m_state == State.InMenu)
                 {
@@ -208,7 +207,7 @@ namespace PictureCollection.Client.View.Menu
 
         public override void OnEvent(ViewEvent viewEvent, bool b)
         {
-            if (viewEvent == ViewEvent.StateChanged)
+            if (viewEvent == ViewEvent.Focus)
             {
                 if (b == true)
                 {

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using BeltaRo.UI;
-using BeltaRo.UI.Graphics;
-using BeltaRo.UI.Graphics2;
 using BeltaRo.UI.Widgets;
 
 using Libs.Core.WindowManager;
@@ -30,7 +28,7 @@ namespace PictureCollection.Client
             m_itemExit = listBox.Add(Strings.Back);
             
 
-            MenuSelectionEffect = SelectionEffect.Line;
+            MenuSelectionEffect = SelectionEffect.ColoredBar;
             MenuBarTexture = GameServices.TexMgr.MenuBar;
             MenuBarColor = new Vector4(0, 0, 1, 1);
 
@@ -40,10 +38,10 @@ namespace PictureCollection.Client
 
         protected override bool OnWidgetEvent(IViewMgr viewMgr, object sender, WidgetEvent widgetEvent)
         {
-            if (widgetEvent == WidgetEvent.Selected)
+            if (widgetEvent == WidgetEvent.Select)
             {
                 // back
-                if (m_listBox.Selected == m_itemExit)
+                if (ListBox.Selected == m_itemExit)
                 {
                     viewMgr.Close(this);
                 }

@@ -24,8 +24,8 @@ namespace PictureCollection.Client.View.Game {
 		private int								m_gridWidth;
 		private int								m_gridSize;
 		
-		private TransitionVector2				m_tileSize	= new TransitionVector2(10, TransitionType.Cosly);
-		private TransitionVector2				m_tilePos 	= new TransitionVector2(5, TransitionType.Solid);
+		private TransitionVector2				m_tileSize	= new TransitionVector2(10, TransitionType.Smooth);
+		private TransitionVector2				m_tilePos 	= new TransitionVector2(5, TransitionType.Linear);
 		private Vector2							m_offset 	= new Vector2();
 
 
@@ -79,7 +79,7 @@ namespace PictureCollection.Client.View.Game {
 		}
 
 		public void Draw() {
-			m_spriteBatch.Begin();
+			m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			m_dstRect = new Rectangle((int)(m_tilePos.Value.X + m_offset.X), (int)(m_tilePos.Value.Y + m_offset.Y), (int)m_tileSize.Value.X - 2, (int)m_tileSize.Value.Y - 2);
 
 			m_spriteBatch.Draw(m_image, m_dstRect, m_srcRect, Color.White);

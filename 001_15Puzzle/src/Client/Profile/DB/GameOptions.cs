@@ -6,10 +6,7 @@ using Libs.Services.Storage.Profile.DB;
 
 // Game components
 using PictureCollection.EngineBridge;
-using PictureCollection.Data.DB.Table;
 using PictureCollection.Client.Profile.DB;
-using PictureCollection.Data.DB.Table.Settings;
-using Libs.Core.WS.Stats;
 
 namespace PictureCollection.Client.Profile.DB
 {

@@ -10,8 +10,6 @@ using Libs.UI.Stack;
 using Libs.Util;
 using BeltaRo.Input;
 using PictureCollection.EngineBridge;
-using PictureCollection.Client.Util;
-using PictureCollection.Client.EngineBridge;
 using Libs.Services.Storage.Profile;
 using PictureCollection.Client.Profile.DB;
 
@@ -99,7 +97,7 @@ namespace PictureCollection.Client.View.Game {
 				strTime = string.Format( "Solved in: {0:00}.{1:00}", m_gameTime.Minutes, m_gameTime.Seconds );
 			}
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             spriteBatch.Draw(m_bgTexture, 
 				new Rectangle(winOffset.X, winOffset.Y, m_bgTexture.Width, m_bgTexture.Height), 
 				Color.White);

@@ -9,8 +9,6 @@ using Libs.Util;
 using BeltaRo.Input;
 using BeltaRo.Transition;
 using PictureCollection.EngineBridge;
-using PictureCollection.Client.EngineBridge;
-using PictureCollection.Client.Util;
 
 
 namespace PictureCollection.Client.View.Game {
@@ -93,12 +91,12 @@ namespace PictureCollection.Client.View.Game {
             case VirtualButtons.Joy1Left:
             case VirtualButtons.Joy2Left:
                 m_selected--;
-				m_baseServices.AudioMgr.Play( m_baseServices.SoundEffects.GetMenuSound( MenuSound.Change ) );
+				m_baseServices.AudioMgr.Play( m_baseServices.SoundEffects.GetMenuSound( MenuSound.Move ) );
                 break;
             case VirtualButtons.MenuRight:
             case VirtualButtons.Joy1Right:
             case VirtualButtons.Joy2Right:
-				m_baseServices.AudioMgr.Play( m_baseServices.SoundEffects.GetMenuSound( MenuSound.Change ) );
+				m_baseServices.AudioMgr.Play( m_baseServices.SoundEffects.GetMenuSound( MenuSound.Move ) );
                 m_selected++;
                 break;
 			case VirtualButtons.MenuDown:

@@ -3,7 +3,6 @@ using Libs.Core.WindowManager;
 using Libs.Services.Audio;
 using Libs.UI.Stack;
 using PictureCollection.EngineBridge;
-using PictureCollection.Client.Util;
 using Libs.Util;
 using PictureCollection.Properties;
 using BeltaRo.Input;

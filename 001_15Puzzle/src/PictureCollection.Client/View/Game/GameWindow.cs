@@ -127,7 +127,7 @@ namespace PictureCollection.Client.View.Game
 				m_bDoClose = false;
 			}
 
-			if (m_tileMgr.TileState == TileMgr.State.Uninitialized) {
+			if (m_tileMgr.TileState == TileMgr.State.Idle) {
 				m_tileMgr.Shuffle();
 			}
 			if (m_state == State.Shuffle && m_tileMgr.TileState == TileMgr.State.Playing) {
@@ -150,7 +150,7 @@ namespace PictureCollection.Client.View.Game
 	
 			base.Draw(winOffset);
 			var sp = BaseServices.SpriteBatch;
-			sp.Begin();
+			sp.Begin(SpriteBlendMode.AlphaBlend);
 			sp.Draw(m_bgTexture,
 				new Rectangle(winOffset.X, winOffset.Y, m_bgTexture.Width, m_bgTexture.Height), Color.White);
 			

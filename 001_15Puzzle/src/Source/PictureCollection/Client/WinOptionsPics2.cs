@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Libs.Services.Input.Devices;
 using Libs.Services.Storage.Profile.DB;
 using Libs.UI;
 using Libs.UI.Widgets;
@@ -9,12 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using BeltaRo.Input;
 using BeltaRo.Transition;
 using Libs.Core.WindowManager;
-using Libs.UI.IO.Verbs;
 using PictureCollection.Client.Profile.DB;
 using Libs.UI.Stack;
-using Libs.UI.IO;
-using Libs.UI.CamelotFramework;
-using PictureCollection.Client.Core;
 using PictureCollection.Client.View.Game;
 using BeltaRo;
 using PictureCollection.EngineBridge;
@@ -187,7 +182,7 @@ namespace PictureCollection.Client
 
                 Image open1 = new Image(GameServices);
                 open1.Content = GameServices.TexMgr.Image(i);
-                open1.ScalePolicy = ((this.BaseServices.IsWideScreen ? (ItemScalePolicy.PreservePixelScaleY | ItemScalePolicy.PreservePixelScaleX) : ItemScalePolicy.ScaleToWindowHeight));
+                open1.ScalePolicy = ((this.BaseServices.IsWideScreen ? ItemScalePolicy.FitKeepAR : ItemScalePolicy.FitHeight));
                 mw.Widget = open1;
                 mw.Checked = m_options.IsPicEnabled(i);
 
@@ -209,8 +204,8 @@ namespace PictureCollection.Client
             m_bgImage.Content = GameServices.TexMgr.Negative;
             m_bgImage.Widget = m_listbox;
             m_bgImage.Rect = new Rectangle((int)m_centerBarPos.X, (int)m_centerBarPos.Y, barWidth, barHeight);
-            m_bgImage.ScalePolicy = ItemScalePolicy.Default | ItemScalePolicy.StrictScale;
-            m_bgImage.FillPolicy = ItemFillPolicy.Active;
+            m_bgImage.ScalePolicy = ItemScalePolicy.Fit;
+            m_bgImage.FillPolicy = ItemFillPolicy.Tile;
             m_bgImage.AllowScroll = true;
 
             winMgr.AddChild(this, m_bgImage);
@@ -391,7 +386,7 @@ namespace PictureCollection.Client
                 TexScale *= s;
                 TexScale *= 0.5f * (s - Vector2.One) + Vector2.One;
 
-                sb.Begin();
+                sb.Begin(SpriteBlendMode.AlphaBlend);
                 sb.Draw(texture, WinCenter, null, Color.White, angle, TexCenter, TexScale, SpriteEffects.None, 0.0f);
                 sb.End();
             }

@@ -324,7 +324,7 @@ namespace Libs.Core.WindowManager
 				if (child.IsRunning) {
 					Visibility vis = new Visibility();
 					WindowEffectRecord effect = child.Effect;
-					effect = ((effect != null && effect.Status == WindowEffectStatus.Pending) ? effect : null);
+					effect = ((effect != null && effect.Status == WindowStatus.Running) ? effect : null);
 
 					Point hookPoint = child.HookPoint;
 					Rectangle rect = child.Rect;
@@ -355,7 +355,7 @@ namespace Libs.Core.WindowManager
 					MathHelperEx.ClipRect(ref newUpdateRect, ref vis.ScreenSpaceWinRect, out vis.ScreenSpaceClipRect);
 
 					if (vis.ScreenSpaceClipRect.Width > 0 && vis.ScreenSpaceClipRect.Height > 0) {
-						if (effect != null || (child.Caps & WindowCaps.TransparentClipRect) != 0) {
+						if (effect != null || (child.Caps & WindowCaps.IS_TRANSPARENT) != 0) {
 							BuildChildPVS(pvsParentIdx, children, childIdx - 1, ref parentWinOffset, ref parentWinRect, ref newUpdateRect);
 						} else {
 							Rectangle topRect, bottomRect, leftRect, rightRect;
@@ -421,7 +421,7 @@ namespace Libs.Core.WindowManager
 		{
 			if (window.IsRunning) {
 				WindowEffectRecord effect = window.Effect;
-				if (effect != null && effect.Status == WindowEffectStatus.Pending) {
+				if (effect != null && effect.Status == WindowStatus.Running) {
 					effect.Update(((IWindow)window).Rect);
 				}
 
@@ -582,7 +582,7 @@ namespace Libs.Core.WindowManager
 		{
 			bool hasCrashed = false;
 			if (parent.Status != WindowStatus.Disposed) {
-				if (parent.CompletionStatus != TaskCompletionStatus.Normal) {
+				if (parent.CompletionStatus != WindowCompletionStatus.OK) {
 					hasCrashed = true;
 				}
 
@@ -591,7 +591,7 @@ namespace Libs.Core.WindowManager
 				}
 				parent.Dispose();
 
-				if (parent.CompletionStatus != TaskCompletionStatus.Normal) {
+				if (parent.CompletionStatus != WindowCompletionStatus.OK) {
 					hasCrashed = true;
 				}
 

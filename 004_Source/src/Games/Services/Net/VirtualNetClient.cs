@@ -6,6 +6,7 @@ using Libs.Services.Net.Shadow;
 using Libs.Services.Net.Shadow.Client;
 using Libs.Util.DebugEx;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
 using BeltaRo.Container;
 
@@ -166,7 +167,7 @@ namespace Libs.Services.Net
                     bResult = true;
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 ExceptionLog.Add(LogEntryType.Debug, e);
             }

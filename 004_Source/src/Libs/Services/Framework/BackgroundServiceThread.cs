@@ -51,8 +51,10 @@ namespace Libs.Services.Framework
 
         public void Main()
         {
+#if XBOX
             Thread currentThread = Thread.CurrentThread;
             currentThread.SetProcessorAffinity(new int[] { m_threadAffinity });
+#endif
             while (true)
             {
                 if (StateCloseScheduled)
@@ -117,6 +119,7 @@ namespace Libs.Services.Framework
                 {
                     g_workerThread.StateCloseScheduled = true;
                     g_workerThread.Wake();
+                    g_workerThread = null;
                 }
             }
         }

@@ -330,13 +330,13 @@ namespace Libs.Services.Net.Shadow.Shared
 		
 		public void Write(ulong value) { m_classDef.Add((byte)NetSerializedDataTypes.UInt64); }
 
-		public void Write(sbyte value) { m_classDef.Add((byte)NetSerializedDataTypes.Int8); }
+		public void Write(sbyte value) { m_classDef.Add((byte)NetSerializedDataTypes.SInt8); }
 		
-		public void Write(short value) { m_classDef.Add((byte)NetSerializedDataTypes.Int16); }
+		public void Write(short value) { m_classDef.Add((byte)NetSerializedDataTypes.SInt16); }
 		
-		public void Write(int value) { m_classDef.Add((byte)NetSerializedDataTypes.Int32); }
+		public void Write(int value) { m_classDef.Add((byte)NetSerializedDataTypes.SInt32); }
 		
-		public void Write(long value) { m_classDef.Add((byte)NetSerializedDataTypes.Int64); }
+		public void Write(long value) { m_classDef.Add((byte)NetSerializedDataTypes.SInt64); }
 
 		public void Write(float value) { m_classDef.Add((byte)NetSerializedDataTypes.Float); }
 		

@@ -14,7 +14,7 @@ namespace Libs.Services.Net
         {
             get
             {
-                return (Config.DebugEnabled && this.m_debugSimulateLatency);
+                return (Libs.Util.Config.DebugEnabled && this.m_debugSimulateLatency);
             }
             set
             {
@@ -38,7 +38,7 @@ namespace Libs.Services.Net
         {
             get
             {
-                return (Config.DebugEnabled && this.m_debugSimulatePacketLoss);
+                return (Libs.Util.Config.DebugEnabled && this.m_debugSimulatePacketLoss);
             }
             set
             {

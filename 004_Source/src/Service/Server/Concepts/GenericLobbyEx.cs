@@ -185,7 +185,7 @@ namespace Libs.Services.Net.Concepts.Server
             if (this.m_bForceAllToNotReady)
             {
                 this.m_bForceAllToNotReady = false;
-                if (server.SessionState == VirtualSessionState.Uninitialized)
+                if (server.SessionState == VirtualSessionState.Lobby)
                 {
                     server.ResetReady();
                 }

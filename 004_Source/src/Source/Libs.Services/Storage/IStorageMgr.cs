@@ -11,7 +11,8 @@ namespace Libs.Services.Storage
     {
         Idle,
         Loading,
-        Saving
+        Saving,
+        None        // IsPending: any command, load or save
     }
 
     public interface IStorageMgr : IPlayerProfileMgr

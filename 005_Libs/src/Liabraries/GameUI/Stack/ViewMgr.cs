@@ -288,9 +288,9 @@ namespace Libs.UI.Stack
                             UpdateEffectOnFadeOut(m_hActiveView, rec);
                             m_previousViewRenderMode = rec.CurrentRenderMode;
                             effect.SetType(
-                                bEntering:          false, 
-                                frameCount:         m_baseServices.Config.MenuTransitionSteps, 
-                                bCompleteAlphaMode: (rec.CurrentRenderMode == ViewRenderMode.Solid)
+                                bFadeIn:            false, 
+                                time:               m_baseServices.Config.MenuTransitionSteps, 
+                                bFullscreenFade:    (rec.CurrentRenderMode == ViewRenderMode.Solid)
                             );
                             m_state = State.FadeOut;
                         } break;
@@ -641,9 +641,9 @@ namespace Libs.UI.Stack
             }
 
             effect.SetType(
-                            bEntering       :   true,
-                            frameCount      :   m_baseServices.Config.MenuTransitionSteps,
-                            bCompleteAlphaMode: (rec.CurrentRenderMode == ViewRenderMode.Solid) 
+                            bFadeIn         :   true,
+                            time            :   m_baseServices.Config.MenuTransitionSteps,
+                            bFullscreenFade :   (rec.CurrentRenderMode == ViewRenderMode.Solid) 
                           );
             m_state = State.FadeIn;
         }
@@ -1154,6 +1154,10 @@ namespace Libs.UI.Stack
             m_gamepad.AddMapping(Keys.Right, VirtualButtons.PadRight);
             m_gamepad.AddMapping(Keys.Up,    VirtualButtons.PadUp);
             m_gamepad.AddMapping(Keys.Down,  VirtualButtons.PadDown);
+            m_gamepad.AddMapping(Keys.Left,  VirtualButtons.MenuLeft);
+            m_gamepad.AddMapping(Keys.Right, VirtualButtons.MenuRight);
+            m_gamepad.AddMapping(Keys.Up,    VirtualButtons.MenuUp);
+            m_gamepad.AddMapping(Keys.Down,  VirtualButtons.MenuDown);
 
             m_gamepad.AddMapping(Keys.J, VirtualButtons.RStickLeft);
             m_gamepad.AddMapping(Keys.L, VirtualButtons.RStickRight);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Libs.UI.Stack.Controls.Format;
 
 namespace Libs.UI.Stack.Dialogs
 {

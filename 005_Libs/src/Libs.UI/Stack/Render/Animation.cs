@@ -180,7 +180,7 @@ namespace Libs.UI.Stack.Render
 
                 Rectangle drawFromRect = (m_playOrder == null) ? m_frameRectArray[m_currentFrame] : m_frameRectArray[m_playOrder[m_currentFrame]];
                 //Draw the current frame
-                m_spriteBatch.Begin();
+                m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 m_spriteBatch.Draw(m_inputImage, drawRect, drawFromRect, Color.White);
                 m_spriteBatch.End();
             }
@@ -207,7 +207,7 @@ namespace Libs.UI.Stack.Render
 
                 Rectangle drawFromRect = (m_playOrder == null) ? m_frameRectArray[m_currentFrame] : m_frameRectArray[m_playOrder[m_currentFrame]];
                 //Draw the current frame
-                m_spriteBatch.Begin();
+                m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 m_spriteBatch.Draw(m_inputImage, drawRect, drawFromRect, new Color(1.0f, 1.0f, 1.0f, alpha), 0.0f, new Vector2(), spriteEffect, 0.0f);
                 m_spriteBatch.End();
             }

@@ -66,7 +66,7 @@ namespace Libs.UI.Widgets
 
 				Point pt = Point.Zero;
 				Rectangle rect = new Rectangle();
-				FillScreenRect(ref pt, ref rect);
+				FillScreenRect(ref pt, out rect);
 
 				Vector2 scale = WindowScale;
 
@@ -104,7 +104,7 @@ namespace Libs.UI.Widgets
 
 			if(m_content != null)
 			{
-				base.FillScreenRect(ref winOffset, ref rect);
+				base.FillScreenRect(ref winOffset, out rect);
 
 				int w = m_content.Width;
 				int h = m_content.Height;

@@ -5,6 +5,7 @@ namespace Libs.Util.Threading.ActiveObjects
 	public enum AOPriority
 	{
 		Low,
+		Normal,
 		High
 	}
 

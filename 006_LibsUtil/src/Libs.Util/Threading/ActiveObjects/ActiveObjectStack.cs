@@ -16,7 +16,7 @@ namespace Libs.Util.Threading.ActiveObjects
     /// concurrency issues.
     /// </para>
     /// </summary> 
-    public interface IActiveObjectStack : IActiveObject, IDisposable
+    public partial interface IActiveObjectStack : IActiveObject, IDisposable
     {
         /// <summary>
         /// Returns true if this stack does not contain any Active Objects.

@@ -15,6 +15,7 @@ namespace BeltaRo.UI.Widgets
         #region Members
         const int ARROW_WIDTH = 32;
         const int ARROW_HEIGHT = 32;
+        const int FRAME_WIDTH = 4;
 
         private int m_cellSpaceX;
         private int m_cellSpaceY;
@@ -32,6 +33,7 @@ namespace BeltaRo.UI.Widgets
         private TransitionValue m_arrowAlphaUp;
         private TransitionValue m_arrowAlphaDown;
         private Texture2D m_texArrow;
+        private Texture2D m_texFrame;
         private float m_arrowUpAngle;
         private SelectionEffect m_selectionEffect;
         private Boolean m_bWrapAround;
@@ -314,6 +316,28 @@ namespace BeltaRo.UI.Widgets
             for( int i = 0; i < m_items.Count; i++ )
             {
                 m_items[ i ].Content.Draw();
+            }
+
+            if( m_selectionEffect == SelectionEffect.Frame && m_items.Count > 0 )
+            {
+                if( m_texFrame == null )
+                {
+                    m_texFrame = new Texture2D( dev, 1, 1 );
+                    m_texFrame.SetData( new Color[] { Microsoft.Xna.Framework.Color.White } );
+                }
+
+                SpriteBatch sb = BaseServices.SpriteBatch;
+                Rectangle rc = m_items[ SelectedIdx ].Content.ScreenSpaceRect;
+                Color colFrame = new Color( 1.0f, 1.0f, 1.0f, BaseAlpha );
+
+                sb.Begin( SpriteBlendMode.AlphaBlend );
+
+                sb.Draw( m_texFrame, new Rectangle( rc.X, rc.Y, rc.Width, FRAME_WIDTH ), colFrame );
+                sb.Draw( m_texFrame, new Rectangle( rc.X, rc.Bottom - FRAME_WIDTH, rc.Width, FRAME_WIDTH ), colFrame );
+                sb.Draw( m_texFrame, new Rectangle( rc.X, rc.Y, FRAME_WIDTH, rc.Height ), colFrame );
+                sb.Draw( m_texFrame, new Rectangle( rc.Right - FRAME_WIDTH, rc.Y, FRAME_WIDTH, rc.Height ), colFrame );
+
+                sb.End();
             }
 
             if( m_texArrow != null )

@@ -43,10 +43,10 @@ namespace BeltaRo.Input
             {
                 if (gamepad != null)
                 {
-                    Dictionary<Keys, VirtualButtons> d = gamepad.SYS_GetKeyToButtonDict();
-                    foreach (KeyValuePair<Keys, VirtualButtons> pair in d)
+                    Dictionary<Keys, List<VirtualButtons>> d = gamepad.SYS_GetKeyToButtonDict();
+                    foreach (KeyValuePair<Keys, List<VirtualButtons>> pair in d)
                     {                        
-                        m_gamepad.AddMapping(pair.Key, pair.Value);
+                        foreach (VirtualButtons btn in pair.Value) m_gamepad.AddMapping(pair.Key, btn);
                     }
                 }                
             }

@@ -7,5 +7,7 @@ namespace BeltaRo.Transition
         Linear,
         Smooth,
         Square,
+        easeIn,
+        easeOut,
     }
 }

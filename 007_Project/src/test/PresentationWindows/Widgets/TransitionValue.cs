@@ -192,6 +192,10 @@ namespace BeltaRo.Transition
         private static Dictionary<int, float[]> m_lookupCosBasedTables = new Dictionary<int, float[]>();
         /// <value>Various number of lookup tables (mapped by <c>length</c> of table). This map caches tailor cos based tables.</value>
         private static Dictionary<int, float[]> m_lookupSquareBasedTables = new Dictionary<int, float[]>();
+        /// <value>Various number of lookup tables (mapped by <c>length</c> of table). This map caches ease in tables.</value>
+        private static Dictionary<int, float[]> m_lookupEaseInTables = new Dictionary<int, float[]>();
+        /// <value>Various number of lookup tables (mapped by <c>length</c> of table). This map caches ease out tables.</value>
+        private static Dictionary<int, float[]> m_lookupEaseOutTables = new Dictionary<int, float[]>();
         #endregion
 
         #region Functions
@@ -203,6 +207,10 @@ namespace BeltaRo.Transition
                     return GetLinearLookupTable(length);
                 case TransitionType.Square:
                     return GetTailorSquareBasedLookupTable(length);
+                case TransitionType.easeIn:
+                    return GetEaseInLookupTable(length);
+                case TransitionType.easeOut:
+                    return GetEaseOutLookupTable(length);
                 case TransitionType.Smooth:
                 default:
                     return GetCosBasedLookupTable(length);
@@ -241,6 +249,60 @@ namespace BeltaRo.Transition
             return val;
         }
 
+
+        /// <summary>
+        /// Constructs transition that starts slow and accelerates (quadratic track).
+        /// </summary>
+        /// <param name="length">Length of table.</param>
+        /// <returns>Constructed transition table.</returns>
+        public static float[] GetEaseInLookupTable(int length)
+        {
+            // First check if we have already constructed the table and its variants...
+            if (m_lookupEaseInTables.ContainsKey(length))
+            {
+                return m_lookupEaseInTables[length];
+            }
+
+            // We haven't; construct it
+            float[] val = new float[length];
+            for (int a = 0; a < length; ++a)
+            {
+                float normalized = a / (float)length;
+                val[a] = normalized * normalized;
+            }
+
+            // ... cache it
+            m_lookupEaseInTables[length] = val;
+
+            return val;
+        }
+
+        /// <summary>
+        /// Constructs transition that starts fast and decelerates (quadratic track).
+        /// </summary>
+        /// <param name="length">Length of table.</param>
+        /// <returns>Constructed transition table.</returns>
+        public static float[] GetEaseOutLookupTable(int length)
+        {
+            // First check if we have already constructed the table and its variants...
+            if (m_lookupEaseOutTables.ContainsKey(length))
+            {
+                return m_lookupEaseOutTables[length];
+            }
+
+            // We haven't; construct it
+            float[] val = new float[length];
+            for (int a = 0; a < length; ++a)
+            {
+                float normalized = 1.0f - a / (float)length;
+                val[a] = 1.0f - normalized * normalized;
+            }
+
+            // ... cache it
+            m_lookupEaseOutTables[length] = val;
+
+            return val;
+        }
 
         /// <summary>
         /// Constructs transition based on cos track.

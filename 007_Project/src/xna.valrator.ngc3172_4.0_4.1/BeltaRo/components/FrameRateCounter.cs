@@ -49,7 +49,7 @@ namespace BeltaRo.components
 
         public override void Draw(GameTime gameTime)
         {
-            float elapsed = (float)gameTime.ElapsedRealTime.TotalSeconds; ;
+            float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds; ;
 
             ++m_framecount;
             m_timeSinceLastUpdate += elapsed;
@@ -68,7 +68,7 @@ namespace BeltaRo.components
                 m_lastFPS = fpsInt;
             }
 
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             m_spriteBatch.DrawString(m_spriteFont, m_strFPS, m_coord1, Color.Black);
             m_spriteBatch.DrawString(m_spriteFont, m_strFPS, m_coord2, Color.White);
             m_spriteBatch.End();

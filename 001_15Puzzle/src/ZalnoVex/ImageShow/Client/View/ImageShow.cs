@@ -6,6 +6,7 @@ using Libs.Util;
 
 using PictureCollection.EngineBridge;
 using Libs.Util.Xna;
+using Config = Libs.Util.Config;
 using BeltaRo.Input;
 
 namespace PictureCollection.Client.View.Game

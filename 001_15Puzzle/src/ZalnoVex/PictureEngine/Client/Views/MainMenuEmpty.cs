@@ -46,7 +46,7 @@ namespace PictureCollection.Client.View.Menu
         // Render mode
         public override ViewRenderMode RenderMode
         {
-            get { return ViewRenderMode.Suspended; }
+            get { return ViewRenderMode.TransparentSingleton; }
         }
 
         // active flag
@@ -59,7 +59,7 @@ namespace PictureCollection.Client.View.Menu
         // OnEvent
         public override void OnEvent(ViewEvent viewEvent, bool b)
         {
-            if (viewEvent == ViewEvent.WindowBecomesInactiveOrActive)
+            if (viewEvent == ViewEvent.Focus)
             {
                 if (b)
                 {

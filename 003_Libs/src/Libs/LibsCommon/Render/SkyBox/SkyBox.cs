@@ -132,7 +132,7 @@ namespace Libs.Render.SkyBox
 			m_verticeArrayBack[4].TextureCoordinate = new Vector2(0, 0);
 			m_verticeArrayBack[5].TextureCoordinate = new Vector2(1, 0);
 
-			m_myVertexDeclaration = new VertexDeclaration(m_device, VertexPositionTexture.VertexElements);
+			m_myVertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
 		}
 
 		public void drawSkybox(Matrix projectionMatrix, Matrix viewMatrix, Matrix worldMatrix)

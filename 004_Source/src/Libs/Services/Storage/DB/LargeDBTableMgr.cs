@@ -9,7 +9,7 @@ using Container = BeltaRo.Container;
 
 namespace Libs.Services.Storage.DB
 {
-    using Util.DebugEx;
+    using Libs.Util.DebugEx;
 
     /// <summary>
     /// Class: LargeDBTableMgr
@@ -209,7 +209,7 @@ namespace Libs.Services.Storage.DB
 
                 writer.Write(HEADER_MAGIC);
                 writer.Write(HEADER_VERSION);
-                writer.Write(m_tableList.Count);
+                writer.Write(1);
 
                 int cbData, cbUncompressed;
                 int tableIdx;
@@ -323,9 +323,9 @@ namespace Libs.Services.Storage.DB
             }
 
             // Default the data
-            if (setToDefault)
+            if (setToDefault && this.Get(tableId) != null)
             {
-                this.SetToDefault();
+                this.Get(tableId).SetToDefault();
             }
         }
 

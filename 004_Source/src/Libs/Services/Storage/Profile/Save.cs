@@ -71,7 +71,10 @@ namespace Libs.Services.Storage.Profile
                 }
 
                 m_bIsCompleted = m_saveStatus.IsCompleted;
-                m_saveStatus = null;
+                if (m_bIsCompleted)
+                {
+                    m_saveStatus = null;
+                }
                 return m_bIsCompleted;
             }
         }

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Net;
 using Libs.Services.Net.Shadow;
 using Libs.Services.Net.Shadow.Server;
 using Libs.Services.Net.Shadow.Shared;
+using BeltaRo.Container;
 
 
 namespace Libs.Services.Net

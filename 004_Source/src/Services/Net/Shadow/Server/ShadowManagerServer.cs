@@ -468,7 +468,7 @@ namespace Libs.Services.Net.Shadow.Server
                     {
                         // Client is old version.  Let the user know suitable reason for disconnect.
                         NetDisconnectReason reason = (clientModelVersion < m_modelVersion) ? 
-                            NetDisconnectReason.ClientVersionTooOld : NetDisconnectReason.ServerVersionTooOld;
+                            NetDisconnectReason.OldClientVersion : NetDisconnectReason.OldServerVersion;
                         m_cmdWriter.SendDisconnectEx(reason);
                     }
 

@@ -56,7 +56,7 @@ namespace Libs.Services.Net.Util.Commands
 				{
 					m_session.Dispose();
 				}
-				catch (Exception e)
+				catch (System.Exception e)
 				{
 					ExceptionLog.Add(LogEntryType.Nothing, e);
 				}
@@ -69,7 +69,7 @@ namespace Libs.Services.Net.Util.Commands
 				{
 					NetworkSession.EndCreate(m_createResult);
 				}
-				catch (Exception e)
+				catch (System.Exception e)
 				{
 					ExceptionLog.Add(LogEntryType.Nothing, e);
 				}
@@ -113,7 +113,7 @@ namespace Libs.Services.Net.Util.Commands
 					ExceptionLog.Add(LogEntryType.UnhandledWarning, e, "Profile issue, showing signin.");
 					this.m_state = State.WaitForProfile;
 				}
-				catch (Exception ex)
+				catch (System.Exception ex)
 				{
 					ExceptionLog.Add(LogEntryType.Nothing, ex);
 					this.m_state = State.BeginFail;
@@ -178,7 +178,7 @@ namespace Libs.Services.Net.Util.Commands
 				ExceptionLog.Add(LogEntryType.UnhandledWarning, ex, "Profile issue, showing signin");
 				this.m_state = State.WaitForProfile;
 			}
-			catch (Exception ex)
+			catch (System.Exception ex)
 			{
 				ExceptionLog.Add(LogEntryType.Nothing, ex);
 				this.m_state = State.BeginFail;
@@ -189,7 +189,7 @@ namespace Libs.Services.Net.Util.Commands
 		{
 			if (this.m_state == State.WaitForProfileInProgress)
 			{
-				if (result.Status == AOCompletionStatus.Succeded)
+				if (result.Status == AOCompletionStatus.OK)
 				{
 					this.m_state = State.CreateBegin;
 				}

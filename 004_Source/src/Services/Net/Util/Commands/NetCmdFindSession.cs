@@ -135,7 +135,7 @@ namespace Libs.Services.Net.Util.Commands
                 {
                     m_sessions.Dispose();
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.ErrRecover, e);
                 }
@@ -149,7 +149,7 @@ namespace Libs.Services.Net.Util.Commands
                 {
                     NetworkSession.EndFind(m_findResult);
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.ErrRecover, e);
                 }
@@ -192,7 +192,7 @@ namespace Libs.Services.Net.Util.Commands
                 // Show the profile sign-in dialog and try again
                 m_state = State.WaitForProfileIn;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 ExceptionLog.Add(LogEntryType.ErrRecover, e);
                 m_state = State.BeginFail;
@@ -263,7 +263,7 @@ namespace Libs.Services.Net.Util.Commands
                 // Show the profile sign-in dialog and try again
                 m_state = State.WaitForProfileIn;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 ExceptionLog.Add(LogEntryType.ErrRecover, e);
                 m_state = State.BeginFail;
@@ -282,7 +282,7 @@ namespace Libs.Services.Net.Util.Commands
         {
             if (m_state == State.WaitForProfileInProgress)
             {
-                if (result.Status == AOCompletionStatus.Success)
+                if (result.Status == AOCompletionStatus.OK)
                     m_state = State.FindBegin;
                 else
                     m_state = State.BeginFail;

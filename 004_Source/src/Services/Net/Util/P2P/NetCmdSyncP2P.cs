@@ -142,7 +142,7 @@ namespace Libs.Services.Net.Util.P2P
 		{
 			if (m_state == State.JoinServerWait)
 			{
-				if (result.Status == AOCompletionStatus.Succeded && result.Result != null)
+				if (result.Status == AOCompletionStatus.OK && result.Result != null)
 				{
 					m_state = State.ConnectServerInit;
 
@@ -164,7 +164,7 @@ namespace Libs.Services.Net.Util.P2P
 		{
 			if (m_state == State.SyncWithServerWait)
 			{
-				if (result.Status == AOCompletionStatus.Succeded)
+				if (result.Status == AOCompletionStatus.OK)
 				{
 					m_state = State.CompletedBegin;
 				}

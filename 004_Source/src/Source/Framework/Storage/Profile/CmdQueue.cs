@@ -105,6 +105,7 @@ namespace Libs.Services.Storage.Profile
                 else
                 {
                     m_player.SetToDefault(profileName);
+                    m_player.Serialize(true);   // nothing to save until the defaults change
                 }
             }
         }

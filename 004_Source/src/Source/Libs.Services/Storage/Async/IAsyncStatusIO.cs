@@ -11,4 +11,8 @@ namespace Libs.Services.Storage.Async
 	{
 		byte[] Content { get; }
 	}
+
+	public interface IAsyncStatusSave : IAsyncStatusIO
+	{
+	}
 }

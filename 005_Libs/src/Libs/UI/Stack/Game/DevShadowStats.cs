@@ -4,14 +4,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using BeltaRo.Render;
-using Libs.Util.PlatVars;
 
 using Libs.Render;
-using Libs.Util.PerfTrack;
 
 using Libs.Services.Audio;
-using Libs.Core.Graphics;
-using Libs.Services.Video;
 using Libs.Services.Net;
 
 namespace Libs.UI.Stack.Game

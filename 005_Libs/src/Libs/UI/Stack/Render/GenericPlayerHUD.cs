@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Libs.UI.Layout.Docking;
 using Libs.Services;
 using Libs.UI.Stack.Transition;
 using Microsoft.Xna.Framework;
@@ -1001,11 +1000,11 @@ namespace Libs.UI.Stack.Render
 
          // enqueue stroke line
          dev.RenderState.DepthBufferEnable = false;
-         BasicEffect fractionEffect = new BasicEffect(dev, null);
+         BasicEffect fractionEffect = new BasicEffect(dev);
          fractionEffect.Projection = Matrix.CreateOrthographic(view.Width, view.Height, 1, 100);
          fractionEffect.World = Matrix.Identity;
          fractionEffect.View = Matrix.Identity;
-         dev.VertexDeclaration = new VertexDeclaration(dev, VertexPositionColor.VertexElements);
+         dev.VertexDeclaration = new VertexDeclaration(VertexPositionColor.VertexElements);
          fractionEffect.TextureEnabled = false;
          fractionEffect.DiffuseColor = new Vector3(1f, 1f, 1f);
          fractionEffect.Begin();
@@ -1044,11 +1043,11 @@ namespace Libs.UI.Stack.Render
     
          // enqueue stroke line
          dev.RenderState.DepthBufferEnable = false;
-         BasicEffect fractionEffect = new BasicEffect(dev, null);
+         BasicEffect fractionEffect = new BasicEffect(dev);
          fractionEffect.Projection = Matrix.CreateOrthographic(view.Width, view.Height, 1, 100);
          fractionEffect.World = Matrix.Identity;
          fractionEffect.View = Matrix.Identity;
-         dev.VertexDeclaration = new VertexDeclaration(dev, VertexPositionColor.VertexElements);
+         dev.VertexDeclaration = new VertexDeclaration(VertexPositionColor.VertexElements);
          fractionEffect.TextureEnabled = false;
          fractionEffect.DiffuseColor = new Vector3(1f, 1f, 1f);
          fractionEffect.Begin();

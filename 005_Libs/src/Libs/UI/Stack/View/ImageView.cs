@@ -67,7 +67,7 @@ namespace Libs.UI.Stack.View {
         public override void Draw() {
             m_device.Clear( Color.Black );
             if ( m_texture != null ) {
-                m_spriteBatch.Begin();
+                m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 m_spriteBatch.Draw( m_texture, m_ImageRect, Color.White );
                 m_spriteBatch.End();
             }

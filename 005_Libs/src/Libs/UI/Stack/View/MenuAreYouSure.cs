@@ -60,7 +60,7 @@ namespace Libs.UI.Stack.View
             m_menuItemNo = ListBox.Add(Libs.UI.Properties.Strings.TEXT_NO);
 
             m_stringRenderer = new StringRenderer(baseServices);
-            m_effect = new BasicEffect(baseServices.Device, null);
+            m_effect = new BasicEffect(baseServices.Device);
             m_drawQuad = new DrawQuad(baseServices.Device);
 
             AutoCenterX = true;
@@ -83,7 +83,7 @@ namespace Libs.UI.Stack.View
 
         protected override bool OnWidgetEvent(IViewMgr viewMgr, object sender, WidgetEvent widgetEvent)
         {
-            if (widgetEvent == WidgetEvent.SelectButtonDown)
+            if (widgetEvent == WidgetEvent.Select)
             {
                 IListBoxItem selected = ListBox.Selected;
 
@@ -162,7 +162,7 @@ namespace Libs.UI.Stack.View
             Vector4 textColor = MenuColor;
             textColor.W = m_textAlpha.Value;
 
-            Microsoft.Xna.Framework.Graphics.Color finalColor = new Microsoft.Xna.Framework.Graphics.Color(textColor);
+            Microsoft.Xna.Framework.Color finalColor = new Microsoft.Xna.Framework.Color(textColor);
             
             Vector2 size = m_stringRenderer.Font.MeasureString(m_headline);
 

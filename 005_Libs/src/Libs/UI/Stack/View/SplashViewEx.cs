@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Libs.UI.Stack.Render;
@@ -83,7 +82,7 @@ namespace Libs.UI.Stack.View
         /// </summary>
         public override void Draw()
         {
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             m_spriteBatch.Draw(m_bgImage, m_bgImageRect, Color.White);
             m_spriteBatch.End();
 

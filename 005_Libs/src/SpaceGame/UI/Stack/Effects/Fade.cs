@@ -31,7 +31,7 @@ namespace Libs.UI.Stack.Effects
         public Fade(GraphicsDevice device)
         {
             m_device = device;
-            m_effect = new BasicEffect(device, null);
+            m_effect = new BasicEffect(device);
             m_quad = new DrawQuad(device);
         }
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using BeltaRo.Input;
 using Microsoft.Xna.Framework.Content;
 using Libs.Render;
-using Libs.UI.Stack.Impl;
 
 namespace Libs.UI.Stack.View
 {
@@ -77,7 +76,7 @@ namespace Libs.UI.Stack.View
 
         public override void Draw()
         {
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             m_spriteBatch.Draw(m_bgImage, m_bgImageRect, Color.White);
             m_spriteBatch.End();
             base.Draw();

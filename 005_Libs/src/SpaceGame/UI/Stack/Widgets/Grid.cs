@@ -44,7 +44,7 @@ namespace Libs.UI.Stack.Render.Tile
             {
                 Rectangle srcRect = GetSrcRect(texIndex);
 
-                m_spriteBatch.Begin();
+                m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 m_spriteBatch.Draw(m_texture, dstRect, srcRect, Color.White);
                 m_spriteBatch.End();
             }

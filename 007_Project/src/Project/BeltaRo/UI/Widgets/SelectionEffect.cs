@@ -6,5 +6,7 @@ namespace BeltaRo.UI.Widgets
         TextColor,
         ColoredBar,
         Popup,
+        Frame,
+        None,
     }
 }

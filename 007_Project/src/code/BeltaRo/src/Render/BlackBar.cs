@@ -59,7 +59,7 @@ namespace BeltaRo.Render
     public BlackBar(GraphicsDevice device)
     {
       m_device = device;
-      m_effect = new BasicEffect(device, null);
+      m_effect = new BasicEffect(device);
 
       Viewport screen = m_device.Viewport;
       m_screenWidth = screen.Width;
@@ -67,7 +67,7 @@ namespace BeltaRo.Render
       
       m_effect.Projection = Matrix.CreateOrthographic(m_screenWidth, m_screenHeight, 1, 100);
 
-      m_vertexDecl = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+      m_vertexDecl = new VertexDeclaration(VertexPositionColor.VertexElements);
 
       m_vertices = new VertexPositionColor[4];
       m_vertices2 = new VertexPositionColor[4];
@@ -83,7 +83,7 @@ namespace BeltaRo.Render
       // Get the actual graphics device object and set some parameters
       GraphicsDevice device = m_device;
 
-      device.VertexDeclaration = new VertexDeclaration(device,
+      device.VertexDeclaration = new VertexDeclaration(
         VertexPositionColor.VertexElements);
       device.RenderState.AlphaBlendEnable = true;
       device.RenderState.DepthBufferEnable = false;

@@ -34,7 +34,7 @@ namespace BeltaRo.Render
 
 
       // Draw the shadow
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       Vector2 shadowPos = pos;
       shadowPos.X += 2;
@@ -72,7 +72,7 @@ namespace BeltaRo.Render
 
 
       // Draw the shadow
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       Vector2 shadowPos = pos;
       shadowPos.X += 2;
@@ -105,7 +105,7 @@ namespace BeltaRo.Render
 
 
       // Draw the shadow
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       Vector2 shadowPos = pos;
       shadowPos.X += 2;
@@ -129,7 +129,7 @@ namespace BeltaRo.Render
       spriteBatch.Begin(SpriteBlendMode.AlphaBlend);  
 
       // Draw the shadow
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       pos.X += 2;
       pos.Y += 2;
@@ -164,7 +164,7 @@ namespace BeltaRo.Render
       spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
       // Draw the shadow
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       pos.X += 2;
       pos.Y += 2;
@@ -202,7 +202,7 @@ namespace BeltaRo.Render
       if (str != null)
       {
         // Draw the shadow
-        Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+        Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
         strPos.X += 2;
         strPos.Y += 2;
@@ -235,7 +235,7 @@ namespace BeltaRo.Render
       Rectangle btnRect = new Rectangle(xBtn, btnYLoc, btnSize, btnSize);
       Vector2 strPos = new Vector2(xBtn + btnRect.Width, strYLoc);
 
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       // Draw the menu:
       spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
@@ -287,7 +287,7 @@ namespace BeltaRo.Render
       Vector2 strPos2 = new Vector2(pos, strYLoc);
 
 
-      Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+      Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
       // Draw the menu:
       spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
@@ -344,7 +344,7 @@ namespace BeltaRo.Render
 
       if (str != null)
       {
-        Color shadowColor = new Color(0, 0, 0, color.A);  //Black with original's alpha
+        Color shadowColor = new Color(0, 0, 0, (int)color.A);  //Black with original's alpha
 
         //Shadow:
         strPos.X += 2;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PictureCollection.EngineBridge;
 using Microsoft.Xna.Framework;
 using BeltaRo;
-using Libs.Util.StateObject;
 
 namespace PictureCollection.Client.View.Game
 {

@@ -6,15 +6,14 @@ using Libs.UI.Stack;
 using Libs.Core.WindowManager;
 using Libs.Util;
 using Libs.Util.Xna;
-using Libs.Core.Input;
 using Libs.Core.WindowManager.Effects;
 using Libs.Services.Storage.Profile.DB;
+using Libs.Services.Storage.DB;
 
 using BeltaRo.Input;
 using BeltaRo.Transition;
 
 using PictureCollection.EngineBridge;
-using PictureCollection.Data.Level;
 using PictureCollection.Client.Profile.DB;
 using Microsoft.Xna.Framework.GamerServices;
 
@@ -103,10 +102,10 @@ namespace PictureCollection.Client.View.Game
         TransitionValue m_textureAlpha = new TransitionValue(20, TransitionType.Smooth);
         TransitionValue m_textureOldAlpha = new TransitionValue(25, TransitionType.Smooth);
         TransitionValue m_yPosition = new TransitionValue(20, TransitionType.Smooth);
-        TransitionValue m_textureWhiteAlpha = new TransitionValue(70, TransitionType.Accellerate);
-        TransitionVector2 m_menuPosition = new TransitionVector2(50, TransitionType.Accellerate);
-        TransitionVector2 m_gamePosition = new TransitionVector2(50, TransitionType.Accellerate);
-        TransitionVector2 m_highscorePosition = new TransitionVector2(50, TransitionType.Accellerate);
+        TransitionValue m_textureWhiteAlpha = new TransitionValue(70, TransitionType.easeIn);
+        TransitionVector2 m_menuPosition = new TransitionVector2(50, TransitionType.easeIn);
+        TransitionVector2 m_gamePosition = new TransitionVector2(50, TransitionType.easeIn);
+        TransitionVector2 m_highscorePosition = new TransitionVector2(50, TransitionType.easeIn);
         TransitionValue m_gameWindowAngle = new TransitionValue(15, TransitionType.Smooth);
         TransitionValue m_trialWinXPos = new TransitionValue(420, TransitionType.Smooth);
         TransitionValue m_trialWinYPos = new TransitionValue(350, TransitionType.Smooth);
@@ -115,7 +114,7 @@ namespace PictureCollection.Client.View.Game
         public ImageWin(GameBaseServices baseServices)
             : base(baseServices)
         {
-            ILocalProfile localProfile =
+            IDBTableMgr localProfile =
                 baseServices.StorageMgr.GetPlayerProfile(InputConfig.LastControllingPlayer);
             m_options = localProfile.Get<IGameOptions>();
             m_baseServices = baseServices;
@@ -715,7 +714,7 @@ namespace PictureCollection.Client.View.Game
 
             m_device.Clear(Color.Black);
 
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             if (m_textureOld != null)
             {

@@ -15,10 +15,8 @@ namespace Libs.Render.Particles.Basic
 
 		private GraphicsDevice m_device;
 
-		private Effect m_effectPointSprites;
-
-		private VertexDeclaration m_vertexDecl;
-		private DynamicVertexBuffer m_vertexBuffer;
+		private BasicEffect m_effectQuads;
+		private VertexPositionColorTexture[] m_quads = new VertexPositionColorTexture[MAX_PARTICLES * 6];
 
 		private int m_particleCount;
 
@@ -35,10 +33,9 @@ namespace Libs.Render.Particles.Basic
 			: base(texDefault)
 		{
 			m_device = device;
-			m_effectPointSprites = contentMgr.Load<Effect>("Effects/PointSprites");
-
-			m_vertexDecl = new VertexDeclaration(device, VertexPositionColorSize.VertexElements);
-			m_vertexBuffer = new DynamicVertexBuffer(device, VertexPositionColorSize.SizeInBytes * MAX_PARTICLES, BufferUsage.Points);
+			m_effectQuads = new BasicEffect(device);
+			m_effectQuads.TextureEnabled = true;
+			m_effectQuads.VertexColorEnabled = true;
 
 			m_particleCount = 0;
 
@@ -109,20 +106,7 @@ namespace Libs.Render.Particles.Basic
 				}
 			}
 
-			m_bReady = false;
-			if (m_particleCount > 0)
-			{
-				m_device.Vertices[0].SetSource(null, 0, 0);
-				try
-				{
-					m_vertexBuffer.SetData<VertexPositionColorSize>(m_positions, 0, m_particleCount);
-					m_bReady = true;
-				}
-				catch (Exception e)
-				{
-					Util.DebugEx.ExceptionLog.Add(Util.DebugEx.LogEntryType.Warning, e);
-				}
-			}
+			m_bReady = m_particleCount > 0;
 
 			return m_particleCount > 0;
 		}
@@ -144,25 +128,36 @@ namespace Libs.Render.Particles.Basic
 			device.RenderState.DestinationBlend = DestinationBlend;
 			device.RenderState.SourceBlend = SourceBlend;
 
-			device.RenderState.PointSpriteEnable = true;
 			device.RenderState.BlendFactor = new Color(1f, 1f, 1f, 1f);
 
 			Matrix match = World * View * Projection;
 
-			m_effectPointSprites.Parameters["WorldViewProjection"].SetValue(match);
-			m_effectPointSprites.Parameters["Tex0"].SetValue(Texture);
-			m_effectPointSprites.Parameters["Color"].SetValue(Color);
+			// No point sprites on MonoGame: each particle is a screen aligned textured quad, Size pixels wide
+			float pixelX = 1f / device.Viewport.Width;
+			float pixelY = 1f / device.Viewport.Height;
+			for (int p = 0; p < m_particleCount; p++)
+			{
+				Vector4 clip = Vector4.Transform(m_positions[p].Position, match);
+				Vector3 center = new Vector3(clip.X, clip.Y, clip.Z) / clip.W;
+				float halfX = m_positions[p].Size * pixelX;
+				float halfY = m_positions[p].Size * pixelY;
+				Color color = new Color(m_positions[p].Color);
 
-			device.VertexDeclaration = m_vertexDecl;
-			device.Vertices[0].SetSource(m_vertexBuffer, 0, VertexPositionColorSize.SizeInBytes);
+				int v = p * 6;
+				m_quads[v + 0] = new VertexPositionColorTexture(new Vector3(center.X - halfX, center.Y + halfY, center.Z), color, new Vector2(0, 0));
+				m_quads[v + 1] = new VertexPositionColorTexture(new Vector3(center.X + halfX, center.Y + halfY, center.Z), color, new Vector2(1, 0));
+				m_quads[v + 2] = new VertexPositionColorTexture(new Vector3(center.X + halfX, center.Y - halfY, center.Z), color, new Vector2(1, 1));
+				m_quads[v + 3] = m_quads[v + 0];
+				m_quads[v + 4] = m_quads[v + 2];
+				m_quads[v + 5] = new VertexPositionColorTexture(new Vector3(center.X - halfX, center.Y - halfY, center.Z), color, new Vector2(0, 1));
+			}
 
-			m_effectPointSprites.Begin();
-			m_effectPointSprites.CurrentTechnique.Passes[0].Begin();
+			m_effectQuads.Texture = Texture;
+			m_effectQuads.DiffuseColor = new Vector3(Color.X, Color.Y, Color.Z);
+			m_effectQuads.Alpha = Color.W;
+			m_effectQuads.CurrentTechnique.Passes[0].Apply();
 
-			device.DrawPrimitives(PrimitiveType.PointList, 0, m_particleCount);
-
-			m_effectPointSprites.CurrentTechnique.Passes[0].End();
-			m_effectPointSprites.End();
+			device.DrawUserPrimitives(PrimitiveType.TriangleList, m_quads, 0, m_particleCount * 2);
 		}
 
 		public IParticleEmitter Emitter { get { return m_emitter; } }

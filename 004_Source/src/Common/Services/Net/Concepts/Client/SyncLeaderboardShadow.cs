@@ -1,6 +1,5 @@
 using Libs.Services.Net.Concepts.Shared;
 using Libs.Services.Net.Shadow;
-using Libs.Util.TypeMorph;
 
 namespace Libs.Services.Net.Concepts.Client
 {

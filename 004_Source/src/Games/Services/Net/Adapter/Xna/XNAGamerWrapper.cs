@@ -21,7 +21,7 @@ namespace Libs.Services.Net.Adapter.Xna
                 {
                     m_gamerProfile = m_gamer.GetProfile();
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.Warning, e, "Failed to get local profile");
                 }
@@ -33,7 +33,7 @@ namespace Libs.Services.Net.Adapter.Xna
                 {
                     m_findProfile = m_gamer.BeginGetProfile(OnProfile, null);
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.Warning, e, "Failed to get remote profile");
                 }
@@ -49,7 +49,7 @@ namespace Libs.Services.Net.Adapter.Xna
                 {
                     m_gamerProfile = m_gamer.EndGetProfile(result);
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.Debug, e);
                     m_gamerProfile = null;
@@ -96,7 +96,7 @@ namespace Libs.Services.Net.Adapter.Xna
                         m_gamer.IsReady = value;
                     }
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     ExceptionLog.Add(LogEntryType.Debug, e);
                 }

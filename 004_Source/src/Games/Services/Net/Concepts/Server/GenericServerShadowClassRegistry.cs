@@ -24,10 +24,10 @@ namespace Libs.Services.Net.Concepts.Server
             {
                 new ShadowRegistryEntry(
                      new Concepts.Shared.DynamicIntArrayEx(ShadowConstructorOnly.DUMMY),
-                     (int)GenericSharedClassId.Int32Array2DExTest),
+                     (int)GenericSharedClassId.DynamicIntArray),
                 new ShadowRegistryEntry(
                      new Concepts.Shared.DynamicIntArrayEx2(ShadowConstructorOnly.DUMMY),
-                     (int)GenericSharedClassId.Int32Array2DEx2Test),
+                     (int)GenericSharedClassId.DynamicIntArray2),
                 new ShadowRegistryEntry(
                     new AwardInfoMgr(ShadowConstructorOnly.DUMMY),
                     (int)GenericSharedClassId.AwardInfoMgr),

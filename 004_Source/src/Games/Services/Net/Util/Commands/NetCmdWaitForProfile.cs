@@ -68,7 +68,7 @@ namespace Libs.Services.Net.Util.Commands
                         break;
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 ExceptionLog.Add(LogEntryType.Debug, e);
                 m_state = State.CloseBegin;

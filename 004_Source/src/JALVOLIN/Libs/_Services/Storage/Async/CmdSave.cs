@@ -3,6 +3,7 @@ using System.IO;
 
 using Microsoft.Xna.Framework.Storage;
 
+using Libs.Services.Framework;
 using Libs.Util.DebugEx;
 
 

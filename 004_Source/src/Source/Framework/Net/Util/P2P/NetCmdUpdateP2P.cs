@@ -128,7 +128,7 @@ namespace Libs.Services.Net.Util.P2P
         {
             if (m_state == State.ScanForServersWait)
             {
-                if (result.Status == AOCompletionStatus.Done && result.Result != null)
+                if (result.Status == AOCompletionStatus.OK && result.Result != null)
                 {
                     m_state = State.SelectServerInit;
                     m_availableSessions = result.Result as AvailableNetworkSessionCollection;

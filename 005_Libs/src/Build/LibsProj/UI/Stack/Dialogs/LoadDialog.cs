@@ -67,13 +67,13 @@ namespace Libs.UI.Stack.Dialogs
 
 			if(m_dialogState == State.LoadNow)
 			{
-				m_baseServices.StorageMgr.BeginSaveProfile(InputConfig.ControllingPlayer);
+				m_baseServices.StorageMgr.BeginLoadProfile(InputConfig.ControllingPlayer);
 				m_dialogState = State.Waiting;
 			}
 
 			if(m_dialogState == State.Waiting)
 			{
-				if(!m_baseServices.StorageMgr.IsPending(StorageState.LoadProfile))
+				if(!m_baseServices.StorageMgr.IsPending(StorageState.Loading))
 				{
 					viewMgr.Close(this);
 					m_dialogState = State.Closed;

@@ -185,7 +185,7 @@ namespace Libs.UI.Stack.DialogsEx
 
 		private void OnResult(AOResult result)
 		{
-			if(result.Status == AOCompletionStatus.Success)
+			if(result.Status == AOCompletionStatus.OK)
 			{	// OK
 				m_state = State.CloseBegin;
 				m_finalResult = result.Result as IDisposable;

@@ -116,14 +116,14 @@ namespace Libs.UI.Stack.View
 
         public override void Draw()
         {
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             m_spriteBatch.Draw(m_texture, m_ImagePos, Color.White);
             m_spriteBatch.End();
 
             m_textWrapRect.Draw();
             m_textWrapRectSerial.Draw();
 
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             m_spriteBatch.Draw(m_logoTexture, m_ImagePos, Color.White);
 

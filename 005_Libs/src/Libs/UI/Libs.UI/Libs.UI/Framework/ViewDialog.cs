@@ -71,7 +71,7 @@ namespace Libs.UI.Stack.Dialogs
 			m_font = baseServices.UITexMgr.FontSmall;
 			m_spriteBatch = baseServices.SpriteBatch;
 			
-			m_texHourGlass = baseServices.ContentMgr.Load<Texture2D>("textures/UI/Menu/Hourglass");
+			m_texHourGlass = baseServices.ContentMgr.Load<Texture2D>("Textures/UI/Menu/Hourglass");
 			m_blackMenu = new BlackMenu(baseServices.Device, baseServices.UITexMgr.MenuBackground);
 
 			Viewport viewport = baseServices.Device.Viewport;
@@ -202,7 +202,7 @@ namespace Libs.UI.Stack.Dialogs
 			Color stringColor = new Color(1,1,1,ViewAlpha);
 			
 			// Render the animation
-			m_spriteBatch.Begin();
+			m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			m_spriteBatch.Draw(m_texHourGlass, posHourGlass, null, stringColor, m_hourglassAngle, new Vector2(texWidthHalf, texHeightHalf), 0.4f, SpriteEffects.None, 0.0f);
 			m_spriteBatch.End();
 
@@ -281,7 +281,7 @@ namespace Libs.UI.Stack.Dialogs
 			m_font = baseServices.UITexMgr.FontSmall;
 			m_spriteBatch = baseServices.SpriteBatch;
 			
-			m_texHourGlass = baseServices.ContentMgr.Load<Texture2D>("textures/UI/Menu/Hourglass");
+			m_texHourGlass = baseServices.ContentMgr.Load<Texture2D>("Textures/UI/Menu/Hourglass");
 			m_blackBar = new BlackBar(baseServices.Device);
 			m_blackBar.Height = m_baseServices.Device.Viewport.Height / 7;
 
@@ -379,7 +379,7 @@ namespace Libs.UI.Stack.Dialogs
 			Color stringColor = new Color(1,1,1,ViewAlpha);
 			
 			// Render the animation
-			m_spriteBatch.Begin();
+			m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			m_spriteBatch.Draw(m_texHourGlass, posHourGlass, null, stringColor, m_hourglassAngle, new Vector2(texWidthHalf, texHeightHalf), 0.4f, SpriteEffects.None, 0.0f);
 			m_spriteBatch.End();
 

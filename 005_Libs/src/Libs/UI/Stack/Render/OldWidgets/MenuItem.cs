@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BeltaRo.Transition;
 
-using Libs.Util.PlatVars;
 
 namespace Libs.UI.Stack.OldWidgets
 {

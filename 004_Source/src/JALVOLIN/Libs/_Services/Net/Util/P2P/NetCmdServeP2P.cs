@@ -113,7 +113,7 @@ namespace Libs.Services.Net.Util.P2P
 		{
 			if (m_state == State.CreateServerWait)
 			{
-				if (result.Status == AOCompletionStatus.Succeeded && result.Result != null)
+				if (result.Status == AOCompletionStatus.OK && result.Result != null)
 				{
 					m_state = State.LaunchServer;
 					m_session = result.Result as NetworkSession;

@@ -8,7 +8,7 @@ using Libs.Util.DebugEx;
 
 namespace Libs.Services.Net.Adapter.Xna
 {
-    public class XNAGamer : IVirtualGamer
+    public class XNAGamer : IVirtualGamer, IVirtualConnectionEx
     {
         //-----------------------------
 

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 
 namespace Libs.UI.Widgets
 {
-	public class ListBox : Widget, IScrollable, IScrollInfo
+	public class ListBox : Widget, IScrollInfo
 	{
 		private class WidgetQueue
 		{

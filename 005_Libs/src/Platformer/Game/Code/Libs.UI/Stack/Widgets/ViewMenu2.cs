@@ -167,7 +167,7 @@ namespace Libs.UI.Stack
             m_listBox.ArrowUpAngle = MathHelper.PiOver2 * 3.0f;
 
             Rectangle r = m_listBox.ScreenSpaceRect;
-            DeviceConfig dc = m_baseServices.Config;
+            IMenuConfig dc = m_baseServices.Config;
             Viewport vp = m_baseServices.Device.Viewport;
 
             //
@@ -216,7 +216,7 @@ namespace Libs.UI.Stack
 
             if (r.X == 0 && r.Y == 0 && r.Width == 0 && r.Height == 0)
             {
-                DeviceConfig dc = m_baseServices.Config;
+                IMenuConfig dc = m_baseServices.Config;
                 Viewport vp = m_baseServices.Device.Viewport;
 
                 //
@@ -289,29 +289,29 @@ namespace Libs.UI.Stack
                         break;
                     case VirtualButtons.MenuBack:
                     case VirtualButtons.MenuCancel:
-                        m_listBox.SendEvent(WidgetEvent.OnCancel);
+                        m_listBox.SendEvent(WidgetEvent.Back);
                         break;
                     case VirtualButtons.MenuAccept:
                     case VirtualButtons.MenuStart:
-                        m_listBox.SendEvent(WidgetEvent.OnSelection);
+                        m_listBox.SendEvent(WidgetEvent.Select);
                         break;
                     case VirtualButtons.MenuAlt:
-                        m_listBox.SendEvent(WidgetEvent.OnSelectionAlt);
+                        m_listBox.SendEvent(WidgetEvent.SelectContext);
                         break;
                     case VirtualButtons.DevSelect:
                         if (!Config.IsDevMode)
                             break;
-                        m_listBox.SendEvent(WidgetEvent.OnSelectionDev);
+                        m_listBox.SendEvent(WidgetEvent.SelectDev);
                         break;
                     case VirtualButtons.MenuLeft:
                     case VirtualButtons.MenuLeftBumper:
                     case VirtualButtons.MenuLBumperDPad:
-                        m_listBox.SendEvent(WidgetEvent.OnLeft);
+                        m_listBox.SendEvent(WidgetEvent.Left);
                         break;
                     case VirtualButtons.MenuRight:
                     case VirtualButtons.MenuRightBumper:
                     case VirtualButtons.MenuRBumperDPad:
-                        m_listBox.SendEvent(WidgetEvent.OnRight);
+                        m_listBox.SendEvent(WidgetEvent.Right);
                         break;
                     default:
                         break;
@@ -333,19 +333,19 @@ namespace Libs.UI.Stack
                         break;
                     case VirtualButtons.MenuBack:
                     case VirtualButtons.MenuCancel:
-                        m_grid.SendEvent(WidgetEvent.OnCancel);
+                        m_grid.SendEvent(WidgetEvent.Back);
                         break;
                     case VirtualButtons.MenuAccept:
                     case VirtualButtons.MenuStart:
-                        m_grid.SendEvent(WidgetEvent.OnSelection);
+                        m_grid.SendEvent(WidgetEvent.Select);
                         break;
                     case VirtualButtons.MenuAlt:
-                        m_grid.SendEvent(WidgetEvent.OnSelectionAlt);
+                        m_grid.SendEvent(WidgetEvent.SelectContext);
                         break;
                     case VirtualButtons.DevSelect:
                         if (!Config.IsDevMode)
                             break;
-                        m_grid.SendEvent(WidgetEvent.OnSelectionDev);
+                        m_grid.SendEvent(WidgetEvent.SelectDev);
                         break;
                     case VirtualButtons.MenuLeft:
                     case VirtualButtons.MenuLeftBumper:
@@ -375,7 +375,7 @@ namespace Libs.UI.Stack
                 m_listBox.AutoCenterY = AutoCenterY;
 
                 Rectangle r = m_listBox.ScreenSpaceRect;
-                DeviceConfig dc = m_baseServices.Config;
+                IMenuConfig dc = m_baseServices.Config;
                 Viewport vp = m_baseServices.Device.Viewport;
 
                 //
@@ -427,17 +427,17 @@ namespace Libs.UI.Stack
             {
                 switch (widgetEvent)
                 {
-                    case WidgetEvent.OnSelection:
-                    case WidgetEvent.OnSelectionAlt:
-                    case WidgetEvent.OnSelectionDev:
+                    case WidgetEvent.Select:
+                    case WidgetEvent.SelectContext:
+                    case WidgetEvent.SelectDev:
                         m_audioMgr.Play(m_soundMgr.GetMenuSound(MenuSound.Select));
                         break;
-                    case WidgetEvent.OnCancel:
+                    case WidgetEvent.Back:
                         m_audioMgr.Play(m_soundMgr.GetMenuSound(MenuSound.Out));
                         m_viewMgr.Close(this);
                         break;
-                    case WidgetEvent.OnUp:
-                    case WidgetEvent.OnDown:
+                    case WidgetEvent.Up:
+                    case WidgetEvent.Down:
                         m_audioMgr.Play(m_soundMgr.GetMenuSound(MenuSound.Move));
                         break;
                     default:

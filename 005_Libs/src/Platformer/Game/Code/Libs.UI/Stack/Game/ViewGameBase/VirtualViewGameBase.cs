@@ -4,18 +4,15 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using BeltaRo.Debug;
 using BeltaRo.Input;
 
 using Libs.Services.Net;
-using Libs.Services.Net.Message;
 using Libs.UI.Properties;
 using Libs.UI.Stack.Dialogs;
 using Libs.UI.Stack.View;
 using System.Collections;
-using Microsoft.Xna.Framework.Net;
 using Libs.Services;
-using Libs.Services.Net.RPC;
+using Config = Libs.Util.Config;
 
 namespace Libs.UI.Stack.Game
 {
@@ -329,15 +326,13 @@ namespace Libs.UI.Stack.Game
 				height = device.PresentationParameters.BackBufferHeight;
 				format = device.PresentationParameters.BackBufferFormat;
 
-				MultiSampleType multisample;
-				int quality;
-				multisample = device.PresentationParameters.MultiSampleType;
-				quality = device.PresentationParameters.MultiSampleQuality;
+				int multisample;
+				multisample = device.PresentationParameters.MultiSampleCount;
 
 				for (int i = 0; i < m_games.Count; ++i)
 				{
 					m_renderTarget[i] = new RenderTarget2D(device, width, height, 
-										1, format, multisample, quality, RenderTargetUsage.DiscardContents);
+										false, format, device.PresentationParameters.DepthStencilFormat, multisample, RenderTargetUsage.DiscardContents);
 				}
 			}
 			#endregion

@@ -30,7 +30,7 @@ namespace Libs.UI.Stack.View
 		{
 			m_drawQuad = new DrawQuad(baseServices.Device);
 
-			m_effect = new BasicEffect(baseServices.Device, null);
+			m_effect = new BasicEffect(baseServices.Device);
 			m_texBackground = baseServices.ContentMgr.Load<Texture2D>(strPromoPic);
 
 			m_state = State.Showing;

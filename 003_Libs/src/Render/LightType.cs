@@ -1,0 +1,7 @@
+namespace Libs.Render
+{
+    public enum LightType
+    {
+        Directional
+    }
+}

@@ -1,0 +1,9 @@
+using Libs.Services.Framework;
+
+
+namespace Libs.Services.Highscore
+{
+	public interface IAsyncStatusAdd : IAsyncStatus
+	{
+	}
+}
