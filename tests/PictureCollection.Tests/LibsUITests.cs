@@ -23,17 +23,7 @@ namespace PictureCollection.Tests
     /// </summary>
     public sealed class ViewStackFixture : IDisposable
     {
-        private sealed class DeviceGame : Game
-        {
-            public DeviceGame()
-            {
-                GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
-                graphics.PreferredBackBufferWidth = 320;
-                graphics.PreferredBackBufferHeight = 240;
-            }
-        }
-
-        private readonly DeviceGame m_game = new DeviceGame();
+        private readonly TestDeviceGame m_game = new TestDeviceGame();
 
         public ViewStackFixture()
         {
