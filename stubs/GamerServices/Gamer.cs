@@ -1,5 +1,6 @@
 // Stand-in for the gamer types of Microsoft.Xna.Framework.GamerServices (XNA 3.1): Xbox LIVE
-// profiles are not rebuilt. Nobody is signed in, so SignedInGamers holds no gamer.
+// profiles are not rebuilt. Nobody is signed in, so SignedInGamers holds no gamer; only a test's
+// own call to SignedInGamers.SYS_SignIn puts one there.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -76,7 +77,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         /// <summary>
         /// Test-only: a profile on the given controller for the network stand-in. It is not signed
-        /// in: SignedInGamers stays empty.
+        /// in: SignedInGamers stays empty until the test's SignedInGamers.SYS_SignIn.
         /// </summary>
         internal static SignedInGamer SYS_Create(PlayerIndex playerIndex, string gamertag)
         {
@@ -101,15 +102,44 @@ namespace Microsoft.Xna.Framework.GamerServices
     }
 
     /// <summary>
-    /// The signed-in profiles, by controller: all empty.
+    /// The signed-in profiles, by controller: all empty, unless a test signed one in.
     /// </summary>
     public sealed class SignedInGamerCollection : IEnumerable<SignedInGamer>
     {
         readonly List<SignedInGamer> m_gamers = new List<SignedInGamer>();
 
-        public SignedInGamer this[PlayerIndex index] { get { return null; } }
+        /// <summary>
+        /// The profile signed in on the controller; null when there is none.
+        /// </summary>
+        public SignedInGamer this[PlayerIndex index]
+        {
+            get
+            {
+                foreach (SignedInGamer gamer in m_gamers)
+                {
+                    if (gamer.PlayerIndex == index) return gamer;
+                }
+                return null;
+            }
+        }
         public SignedInGamer this[int index] { get { return m_gamers[index]; } }
         public int Count { get { return m_gamers.Count; } }
+
+        /// <summary>
+        /// Test-only: signs the profile in on its controller (the SignedIn event is not raised).
+        /// </summary>
+        internal void SYS_SignIn(SignedInGamer gamer)
+        {
+            m_gamers.Add(gamer);
+        }
+
+        /// <summary>
+        /// Test-only: signs the profile out again.
+        /// </summary>
+        internal void SYS_SignOut(SignedInGamer gamer)
+        {
+            m_gamers.Remove(gamer);
+        }
 
         public IEnumerator<SignedInGamer> GetEnumerator() { return m_gamers.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return m_gamers.GetEnumerator(); }

@@ -64,8 +64,8 @@ namespace Libs.Services.Net.Util.Commands
 				{
 					case State.Join:
 						{
-							m_joinResult = BeginJoin(JoinCompleted);
 							m_state = State.JoinInProgress;
+							m_joinResult = BeginJoin(JoinCompleted);
 							break;
 						}
 					case State.JoinCompleted:

@@ -78,7 +78,7 @@ namespace Libs.Services.Net
                     m_networkSession.SimulatedLatency = Config.DebugTheSimulatedLatency;
                 }
 
-                if (Config.DebugSimulateLatency)
+                if (Config.DebugSimulatePacketLoss)
                 {
                     m_networkSession.SimulatedPacketLoss = .1f;
                 }

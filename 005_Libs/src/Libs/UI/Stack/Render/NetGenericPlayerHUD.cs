@@ -89,7 +89,7 @@ namespace Libs.UI.Stack.Render
                     IVirtualGamer gamer = (m_player.Conn != null) ? m_notificationMgr.FindGamer(m_player.Conn.ConnId) : null;
                     if (gamer != null)
                     {
-                        bIsReady = ((m_gameState.State == GameState.Ready) || (m_gameState.State == GameState.Running)) && (gamer.IsReady);
+                        bIsReady = ((m_gameState.State == GameState.Lobby) || (m_gameState.State == GameState.Playing)) && (gamer.IsReady);
                         bool bIsTalkingInternal = gamer.IsTalking;
                         bool bIsMuted = gamer.IsMutedByLocalUser;
 
@@ -114,7 +114,7 @@ namespace Libs.UI.Stack.Render
                     ColorMuted = colorHide;
                 }
 
-                bool bHasCommand = (m_gameState.State == GameState.Initializing) && (HasPendingCommand(m_player));
+                bool bHasCommand = (m_gameState.State == GameState.Lobby) && (HasPendingCommand(m_player));
                 if (bHasCommand || bIsReady)
                 {
                     ColorIconFrame = new Vector4(.9f, .9f, 0, 1);
@@ -127,7 +127,7 @@ namespace Libs.UI.Stack.Render
                     ColorIconFrame = new Vector4(.2f, .2f, .2f, 1);
                     ColorIcon = new Vector4(.6f, .6f, .6f, 1);
                 }
-                if ((m_gameState.State == GameState.Ready) && (m_player.IsAIControlled))
+                if ((m_gameState.State == GameState.Lobby) && (m_player.IsAIControlled))
                 {
                     ColorUnknown = colorWhite;
                 }

@@ -108,7 +108,7 @@ namespace Libs.Services.Net.Util.P2P
             Commands.NetCmdFindSession netCmdFindSession;
 
 
-            netSessionConfig = new Commands.NetSessionConfig(1, m_playerIndex, NetworkSessionType.SystemLink, false);
+            netSessionConfig = new Commands.NetSessionConfig(1, m_playerIndex, NetworkSessionType.PlayerMatch, false);
 
             netCmdFindSession = new Commands.NetCmdFindSession(
                 netSessionConfig,

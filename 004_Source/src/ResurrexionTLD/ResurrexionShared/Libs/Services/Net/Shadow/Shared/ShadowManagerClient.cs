@@ -243,7 +243,7 @@ namespace Libs.Services.Net.Shadow.Client
         {
             int priority = packetContent.ReadInt32();
             int classId = packetContent.ReadInt32();
-            m_classMgr.UpdateState(classId, packetContent, priority);
+            m_classMgr.UpdateState(priority, packetContent, classId);
         }
 
         private void DoObjectNew(BeltaRo.Container.FixedSerializedArray packetContent)
