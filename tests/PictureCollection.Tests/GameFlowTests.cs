@@ -56,6 +56,33 @@ namespace PictureCollection.Tests
             m_storageMgr = storageMgr;
         }
 
+        public static string NewSaveDir()
+        {
+            return Path.Combine(Path.GetTempPath(), "pc-game-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>Runs the script on the program over a new save folder with one pad plugged in, and disposes of it after.</summary>
+        public static GameRun Play(Func<SdlInputGame, GameRun, int, IEnumerable> script)
+        {
+            GameRun run = null;
+            try
+            {
+                SdlInputGame.Run(Script);
+            }
+            finally
+            {
+                run?.Dispose();
+            }
+            return run;
+
+            IEnumerable Script(SdlInputGame game)
+            {
+                run = new GameRun(game, NewSaveDir());
+                int pad = game.Plug();
+                yield return script(game, run, pad);
+            }
+        }
+
         private static object Field(object obj, string name)
         {
             return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
@@ -201,30 +228,15 @@ namespace PictureCollection.Tests
 
     public class GameFlowTests
     {
-        private static string NewSaveDir()
-        {
-            return Path.Combine(Path.GetTempPath(), "pc-gameflow-" + Guid.NewGuid().ToString("N"));
-        }
-
         // J10: Back in the slideshow, Yes: MainMenuEmpty closes, the menu background saves all (nothing in the
         // trial), shows the trial promo (A closes it), the stack empties and the game is over.
         [Fact]
         public void ExitGoesThroughSaveAllAndTheTrialPromoToTheEndOfTheGame()
         {
-            GameRun run = null;
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-            }
+            GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
-                run = new GameRun(game, NewSaveDir());
-                int pad = game.Plug();
                 yield return run.StartSlideshow(pad);
                 yield return run.Press(pad, PadButton.Back);
                 yield return run.Frames(40);
@@ -275,20 +287,10 @@ namespace PictureCollection.Tests
         [Fact]
         public void BuyNowInTheSlideshowEndsOnNotAllowedToPurchase()
         {
-            GameRun run = null;
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-            }
+            GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
-                run = new GameRun(game, NewSaveDir());
-                int pad = game.Plug();
                 yield return run.StartSlideshow(pad);
                 yield return run.Press(pad, PadButton.B);
                 yield return run.Until(() => run.Top == "DlgProfileNotAllowedToPurchase" && run.Focused);
@@ -305,21 +307,11 @@ namespace PictureCollection.Tests
         [Fact]
         public void UnpluggedControllerStopsTheGameUntilItIsPluggedAgain()
         {
-            GameRun run = null;
             string topWhileUnplugged = null;
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-            }
+            GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
-                run = new GameRun(game, NewSaveDir());
-                int pad = game.Plug();
                 yield return run.StartSlideshow(pad);
                 game.Unplug(pad);
                 yield return run.Until(() => run.Top == "DlgReconnectController" && run.Focused);
@@ -337,7 +329,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void OptionsSavedAtTheChoosersCloseAreLoadedAtTheNextStart()
         {
-            string saveDir = NewSaveDir();
+            string saveDir = GameRun.NewSaveDir();
             string savFile = Path.Combine(saveDir, "15Puzzle", "default.sav");
             GameRun run = null;
             bool bSavedBeforeClose = true;
@@ -390,21 +382,11 @@ namespace PictureCollection.Tests
         [Fact]
         public void MusicToggleChangesTheControllingPlayersOptions()
         {
-            GameRun run = null;
             List<int> volumes = new List<int>();
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-            }
+            GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInputGame game, GameRun run, int first)
             {
-                run = new GameRun(game, NewSaveDir());
-                int first = game.Plug();
                 int second = game.Plug();
                 yield return run.StartSlideshow(second);
                 IStorageMgr storageMgr = run.Services.StorageMgr;
@@ -446,7 +428,7 @@ namespace PictureCollection.Tests
             IEnumerable Script(SdlInputGame game)
             {
                 // the game's storage with its device (EngineLoader, WinStorage), its services as EngineGameFactory makes them
-                Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", NewSaveDir());
+                Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", GameRun.NewSaveDir());
                 StorageMgr storageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
                 storageMgr.TEMP_SetDevice(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null)));
                 EngineGameFactory factory = new EngineGameFactory();

@@ -140,32 +140,6 @@ namespace PictureCollection.Tests
             return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
         }
 
-        private static string NewSaveDir()
-        {
-            return Path.Combine(Path.GetTempPath(), "pc-game-" + Guid.NewGuid().ToString("N"));
-        }
-
-        // runs the script on the program, and disposes of it after
-        private static void Play(Func<SdlInputGame, GameRun, int, IEnumerable> script)
-        {
-            GameRun run = null;
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-            }
-
-            IEnumerable Script(SdlInputGame game)
-            {
-                run = new GameRun(game, NewSaveDir());
-                int pad = game.Plug();
-                yield return script(game, run, pad);
-            }
-        }
-
         private static MainWin MainWinOf(GameRun run)
         {
             return Field<MainWin>((ImageShow)run.ActiveView, "m_mainWin");
@@ -182,7 +156,7 @@ namespace PictureCollection.Tests
             string[] views = null;
             int stacked = 0;
             bool bBackgroundVisible = false;
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -204,7 +178,7 @@ namespace PictureCollection.Tests
         public void XOnTheTitleShowsTheCreditsUntilStart()
         {
             IView title = null, back = null;
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -226,7 +200,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void SlideshowBrowsesAndAdvancesOverTheDisabledPicturesAndUpDownMoveTheHelpBar()
         {
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -254,7 +228,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void YOpensThePictureChooserWhoseAPicksThePictureShown()
         {
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -278,7 +252,7 @@ namespace PictureCollection.Tests
         {
             MenuWindow menu = null;
             GameWindow puzzle = null;
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -301,7 +275,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void BackLeavesThePuzzleOnlyWhenTheAnswerIsYes()
         {
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -331,7 +305,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void SolvingThePuzzleShowsTheFireworksAndTheSolvedPolaroidWithTheTime()
         {
-            Play(Script);
+            GameRun.Play(Script);
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
@@ -374,7 +348,7 @@ namespace PictureCollection.Tests
             Guide.SYS_SetTrialMode(false);
             try
             {
-                Play(Script);
+                GameRun.Play(Script);
             }
             finally
             {
