@@ -259,7 +259,10 @@ namespace PictureCollection.Tests
 
                 // the dialog begins the save once it has the focus, and stays open while the save is pending
                 for (int i = 0; i < 200 && storageMgr.IsAnythingDirty(); i++)
+                {
                     viewMgr.Update();
+                    Thread.Sleep(5);
+                }
                 Assert.False(storageMgr.IsAnythingDirty());
                 for (int i = 0; i < 10; i++)
                     viewMgr.Update();

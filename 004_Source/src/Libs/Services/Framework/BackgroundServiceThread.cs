@@ -45,8 +45,8 @@ namespace Libs.Services.Framework
 
         void Wake(ServiceId serviceId)
         {
-            m_eventWaitForWork.Set();
             lock (m_wakeListLock) m_wakeList.Add(serviceId);
+            m_eventWaitForWork.Set();
         }
 
         public void Main()
