@@ -40,9 +40,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public IAsyncResult BeginGetProfile(AsyncCallback callback, object state)
         {
-            IAsyncResult result = new GuideAsyncResult(state, GetProfile());
-            if (callback != null) callback(result);
-            return result;
+            return GuideAsyncResult.Complete(state, GetProfile(), callback);
         }
 
         public GamerProfile EndGetProfile(IAsyncResult result)
@@ -104,7 +102,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>
     /// The signed-in profiles, by controller: all empty, unless a test signed one in.
     /// </summary>
-    public sealed class SignedInGamerCollection : IEnumerable<SignedInGamer>
+    public sealed class SignedInGamerCollection
     {
         readonly List<SignedInGamer> m_gamers = new List<SignedInGamer>();
 
@@ -122,8 +120,6 @@ namespace Microsoft.Xna.Framework.GamerServices
                 return null;
             }
         }
-        public SignedInGamer this[int index] { get { return m_gamers[index]; } }
-        public int Count { get { return m_gamers.Count; } }
 
         /// <summary>
         /// Test-only: signs the profile in on its controller (the SignedIn event is not raised).
@@ -140,9 +136,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             m_gamers.Remove(gamer);
         }
-
-        public IEnumerator<SignedInGamer> GetEnumerator() { return m_gamers.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return m_gamers.GetEnumerator(); }
     }
 
     /// <summary>

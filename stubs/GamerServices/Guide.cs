@@ -60,9 +60,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            IAsyncResult result = new GuideAsyncResult(state, new StorageDevice());
-            if (callback != null) callback(result);
-            return result;
+            return GuideAsyncResult.Complete(state, new StorageDevice(), callback);
         }
 
         /// <summary>

@@ -17,6 +17,16 @@ namespace Microsoft.Xna.Framework.GamerServices
             m_result = result;
         }
 
+        /// <summary>
+        /// A result completed at once: the callback is called before it is returned.
+        /// </summary>
+        internal static IAsyncResult Complete(object state, object result, AsyncCallback callback)
+        {
+            IAsyncResult asyncResult = new GuideAsyncResult(state, result);
+            if (callback != null) callback(asyncResult);
+            return asyncResult;
+        }
+
         public object Result { get { return m_result; } }
         public object AsyncState { get { return m_state; } }
         public WaitHandle AsyncWaitHandle { get { return m_waitHandle ?? (m_waitHandle = new ManualResetEvent(true)); } }

@@ -75,7 +75,7 @@ namespace Microsoft.Xna.Framework.Net
 
             g_sessions.Add(session);
 
-            return Complete(session, callback, asyncState);
+            return GuideAsyncResult.Complete(asyncState, session, callback);
         }
 
         public static NetworkSession EndCreate(IAsyncResult result)
@@ -100,7 +100,7 @@ namespace Microsoft.Xna.Framework.Net
                 }
             }
 
-            return Complete(new AvailableNetworkSessionCollection(found), callback, asyncState);
+            return GuideAsyncResult.Complete(asyncState, new AvailableNetworkSessionCollection(found), callback);
         }
 
         public static AvailableNetworkSessionCollection EndFind(IAsyncResult result)
@@ -138,7 +138,7 @@ namespace Microsoft.Xna.Framework.Net
                 result = new InvalidOperationException("The network session can not be joined.");
             }
 
-            return Complete(result, callback, asyncState);
+            return GuideAsyncResult.Complete(asyncState, result, callback);
         }
 
         public static NetworkSession EndJoin(IAsyncResult result)
@@ -152,7 +152,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public static IAsyncResult BeginJoinInvited(int maxLocalGamers, AsyncCallback callback, object asyncState)
         {
-            return Complete(new InvalidOperationException("There is no invitation to accept."), callback, asyncState);
+            return GuideAsyncResult.Complete(asyncState, new InvalidOperationException("There is no invitation to accept."), callback);
         }
 
         public static NetworkSession EndJoinInvited(IAsyncResult result)
@@ -430,13 +430,6 @@ namespace Microsoft.Xna.Framework.Net
             if (gamers.Contains(null)) throw new ArgumentNullException("localGamers");
 
             return gamers;
-        }
-
-        static IAsyncResult Complete(object result, AsyncCallback callback, object asyncState)
-        {
-            IAsyncResult asyncResult = new GuideAsyncResult(asyncState, result);
-            if (callback != null) callback(asyncResult);
-            return asyncResult;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Microsoft.Xna.Framework.Storage
         /// </summary>
         public StorageContainer OpenContainer(string titleName)
         {
-            return new StorageContainer(this, Path.Combine(m_root, titleName));
+            return new StorageContainer(Path.Combine(m_root, titleName));
         }
     }
 
@@ -41,23 +41,21 @@ namespace Microsoft.Xna.Framework.Storage
     /// </summary>
     public sealed class StorageContainer : IDisposable
     {
-        readonly StorageDevice m_device;
         readonly string m_path;
 
-        internal StorageContainer(StorageDevice device, string path)
+        internal StorageContainer(string path)
         {
-            m_device = device;
             m_path = path;
             Directory.CreateDirectory(m_path);
         }
 
         public string Path { get { return m_path; } }
-        public StorageDevice StorageDevice { get { return m_device; } }
-        public bool IsDisposed { get; private set; }
 
+        /// <summary>
+        /// Nothing to release: the files are written and closed by the callers.
+        /// </summary>
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

@@ -11,13 +11,12 @@ namespace Microsoft.Xna.Framework.Graphics
 		static readonly ConditionalWeakTable<GraphicsDevice, RenderState> g_renderStates = new ConditionalWeakTable<GraphicsDevice, RenderState>();
 
 		readonly GraphicsDevice m_device;
-		readonly Dictionary<(Blend, Blend, BlendFunction, Color), BlendState> m_blendStates = new Dictionary<(Blend, Blend, BlendFunction, Color), BlendState>();
+		readonly Dictionary<(Blend, Blend, Color), BlendState> m_blendStates = new Dictionary<(Blend, Blend, Color), BlendState>();
 		readonly Dictionary<(CullMode, bool), RasterizerState> m_rasterizerStates = new Dictionary<(CullMode, bool), RasterizerState>();
 
 		bool m_bAlphaBlendEnable;
 		Blend m_sourceBlend = Blend.One;
 		Blend m_destinationBlend = Blend.Zero;
-		BlendFunction m_blendFunction = BlendFunction.Add;
 		Color m_blendFactor = Color.White;
 		Blend m_alphaSourceBlend = Blend.One;
 		Blend m_alphaDestinationBlend = Blend.Zero;
@@ -123,7 +122,6 @@ namespace Microsoft.Xna.Framework.Graphics
 				m_sourceBlend = Blend.SourceAlpha;
 				m_destinationBlend = Blend.One;
 			}
-			m_blendFunction = BlendFunction.Add;
 			m_cullMode = CullMode.CullCounterClockwiseFace;
 			m_bDepthBufferEnable = false;
 		}
@@ -132,15 +130,15 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 			get
 			{
-				var key = (m_bAlphaBlendEnable ? (m_sourceBlend, m_destinationBlend, m_blendFunction, m_blendFactor)
-											   : (Blend.One, Blend.Zero, BlendFunction.Add, m_blendFactor));
+				var key = (m_bAlphaBlendEnable ? (m_sourceBlend, m_destinationBlend, m_blendFactor)
+											   : (Blend.One, Blend.Zero, m_blendFactor));
 				BlendState state;
 				if (!m_blendStates.TryGetValue(key, out state)) {
 					state = new BlendState();
 					state.ColorSourceBlend = state.AlphaSourceBlend = key.Item1;
 					state.ColorDestinationBlend = state.AlphaDestinationBlend = key.Item2;
-					state.ColorBlendFunction = state.AlphaBlendFunction = key.Item3;
-					state.BlendFactor = key.Item4;
+					state.ColorBlendFunction = state.AlphaBlendFunction = BlendFunction.Add;
+					state.BlendFactor = key.Item3;
 					m_blendStates.Add(key, state);
 				}
 				return state;

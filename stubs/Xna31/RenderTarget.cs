@@ -29,8 +29,8 @@ namespace Microsoft.Xna.Framework.Graphics
 				while (count < targets.Length && targets[count] != null) {
 					++count;
 				}
-				if (count == 0) {
-					device.SetRenderTarget(null);
+				if (count <= 1) {
+					device.SetRenderTarget(targets[0]);
 				} else {
 					RenderTargetBinding[] bindings = new RenderTargetBinding[count];
 					for (int i = 0; i < count; ++i) {

@@ -6,7 +6,7 @@ namespace Microsoft.Xna.Framework.Graphics
 	/// <summary>
 	/// The device's vertex streams (3.1's GraphicsDevice.Vertices).
 	/// </summary>
-	public sealed class VertexStreamCollection
+	public struct VertexStreamCollection
 	{
 		readonly GraphicsDevice m_device;
 
@@ -17,31 +17,25 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public VertexStream this[int index]
 		{
-			get { return new VertexStream(m_device, index); }
+			get { return new VertexStream(m_device); }
 		}
 	}
 
 	/// <summary>
 	/// One vertex stream of the device. The code feeds stream 0 only, MonoGame's single vertex buffer.
 	/// </summary>
-	public sealed class VertexStream
+	public struct VertexStream
 	{
 		readonly GraphicsDevice m_device;
-		readonly int m_index;
 
-		internal VertexStream(GraphicsDevice device, int index)
+		internal VertexStream(GraphicsDevice device)
 		{
 			m_device = device;
-			m_index = index;
 		}
 
 		public void SetSource(VertexBuffer vertexBuffer, int offsetInBytes, int vertexStride)
 		{
-			if (vertexBuffer == null) {
-				m_device.SetVertexBuffer(null);
-			} else {
-				m_device.SetVertexBuffer(vertexBuffer, offsetInBytes / vertexStride);
-			}
+			m_device.SetVertexBuffer(vertexBuffer, offsetInBytes / vertexStride);
 		}
 	}
 

@@ -222,14 +222,14 @@ namespace Libs.Core
 
             if (loadAlpha >= 0.01f)
             {
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 spriteBatch.Draw(m_texLoad, new Vector2(vBasePos.X - m_texSave.Width - m_texLoad.Width, vBasePos.Y - m_texLoad.Height), Color.White);
                 spriteBatch.End();
             }
 
             if (saveAlpha >= 0.01f)
             {
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 spriteBatch.Draw(m_texSave, new Vector2(vBasePos.X - m_texSave.Width, vBasePos.Y - m_texSave.Height), Color.White);
                 spriteBatch.End();
             }

@@ -16,7 +16,6 @@ namespace Libs.Core.WindowManager
         private Point m_position;
         private Point m_dimensions;
         private Vector4 m_windowColor = Vector4.One;
-        private Vector2 m_windowScale = Vector2.One;
 
         /// <summary>
         /// CTOR
@@ -48,7 +47,7 @@ namespace Libs.Core.WindowManager
 
         public Vector2 WindowScale
         {
-            get { return m_windowScale; }
+            get { return Vector2.One; }
         }
 
         /// <summary>

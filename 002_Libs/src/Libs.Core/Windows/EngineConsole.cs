@@ -8,15 +8,8 @@ namespace Libs.Core.Windows
     /// </summary>
     internal class EngineConsole
     {
-        private GraphicsDevice m_device;
-        private SpriteBatch m_spriteBatch;
-        private SpriteFont m_font;
-
         public void Setup(GraphicsDevice device, SpriteBatch spriteBatch, SpriteFont font)
         {
-            m_device = device;
-            m_spriteBatch = spriteBatch;
-            m_font = font;
         }
 
         public void Update()

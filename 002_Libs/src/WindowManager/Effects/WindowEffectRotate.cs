@@ -72,7 +72,7 @@ namespace Libs.Core.WindowManager.Effects
             {
                 SpriteBatch spriteBatch = m_baseServices.SpriteBatch;
 
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
                 spriteBatch.Draw(
                     texWin,

@@ -57,7 +57,7 @@ namespace Libs.Core.WindowManager.Effects
             Vector2 vPos = new Vector2(winOffset.X + (texWin.Width / 2) + m_offset.X, winOffset.Y + (texWin.Height / 2) + m_offset.Y);
             Vector2 vOrigin = new Vector2(m_rectWin.Width / 2, m_rectWin.Height / 2);
 
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             if (m_bRotate == false)
             {

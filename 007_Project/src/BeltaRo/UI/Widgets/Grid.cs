@@ -57,6 +57,8 @@ namespace BeltaRo.UI.Widgets
             CellWidth = 64;
             CellHeight = 64;
             m_selectionEffect = SelectionEffect.Zoom;
+            m_texFrame = new Texture2D( baseServices.Device, 1, 1 );
+            m_texFrame.SetData( new Color[] { Microsoft.Xna.Framework.Color.White } );
         }
 
         #endregion
@@ -320,12 +322,6 @@ namespace BeltaRo.UI.Widgets
 
             if( m_selectionEffect == SelectionEffect.Frame && m_items.Count > 0 )
             {
-                if( m_texFrame == null )
-                {
-                    m_texFrame = new Texture2D( dev, 1, 1 );
-                    m_texFrame.SetData( new Color[] { Microsoft.Xna.Framework.Color.White } );
-                }
-
                 SpriteBatch sb = BaseServices.SpriteBatch;
                 Rectangle rc = m_items[ SelectedIdx ].Content.ScreenSpaceRect;
                 Color colFrame = new Color( 1.0f, 1.0f, 1.0f, BaseAlpha );

@@ -27,7 +27,6 @@ namespace PictureCollection.Client.Core
         {
             m_spriteBatch = new SpriteBatch(GraphicsDevice);
             m_font = Content.Load<SpriteFont>("Fonts/CoreFont");
-            m_font.DefaultCharacter = '?';
         }
 
         protected override void Update(GameTime gameTime)

@@ -43,7 +43,7 @@ namespace Libs.Services.Storage.Profile
 			m_cmdQueue = new CmdQueue[4];
 			for (int i = 0; i < m_cmdQueue.Length; i++)
 			{
-				m_cmdQueue[i] = new CmdQueue(PlayerIndexEx.Convert(i), m_persistencePlayer[i]);
+				m_cmdQueue[i] = new CmdQueue(i.Convert(), m_persistencePlayer[i]);
 			}
 
 			// Hook up sign in / sign out
@@ -98,7 +98,7 @@ namespace Libs.Services.Storage.Profile
 					// Reload the whole thing
 					for (int i = 0; i < 4; i++)
 					{
-						Load(PlayerIndexEx.Convert(i));
+						Load(i.Convert());
 					}
 				}
 			}
@@ -141,7 +141,7 @@ namespace Libs.Services.Storage.Profile
 		//
 		public void Save(PlayerIndex playerIndex)
 		{
-			int idx = PlayerIndexEx.Convert(playerIndex);
+			int idx = playerIndex.Convert();
 
 			DBTableMgr table = m_persistencePlayer[idx];
 
@@ -161,7 +161,7 @@ namespace Libs.Services.Storage.Profile
 		//
 		public void Load(PlayerIndex playerIndex)
 		{
-			int idx = PlayerIndexEx.Convert(playerIndex);
+			int idx = playerIndex.Convert();
 			ICmd cmd = new Load();
 
 			CmdQueue queue = m_cmdQueue[idx];
@@ -198,7 +198,7 @@ namespace Libs.Services.Storage.Profile
 		//
 		public bool IsDirty(PlayerIndex gamerIndex)
 		{
-			return m_persistencePlayer[PlayerIndexEx.Convert(gamerIndex)].IsDirty;
+			return m_persistencePlayer[gamerIndex.Convert()].IsDirty;
 		}
 
 		//
@@ -217,7 +217,7 @@ namespace Libs.Services.Storage.Profile
 
 		public IDBTableMgr GetPersistencePlayer(PlayerIndex gamerIndex)
 		{
-			int idx = PlayerIndexEx.Convert(gamerIndex);
+			int idx = gamerIndex.Convert();
 			return m_persistencePlayer[idx];
 		}
 	}

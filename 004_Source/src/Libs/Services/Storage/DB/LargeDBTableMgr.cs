@@ -323,9 +323,10 @@ namespace Libs.Services.Storage.DB
             }
 
             // Default the data
-            if (setToDefault && this.Get(tableId) != null)
+            DBTableBase table = this.Get(tableId);
+            if (setToDefault && table != null)
             {
-                this.Get(tableId).SetToDefault();
+                table.SetToDefault();
             }
         }
 

@@ -355,7 +355,7 @@ namespace Libs.UI.Stack.Game
 			{
 				// Draw into the view...
 				SpriteBatch sb = m_baseServices.SpriteBatch;
-				sb.Begin();
+				sb.Begin(SpriteBlendMode.AlphaBlend);
 				sb.Draw(m_renderTarget[idx].GetTexture(), dstRect,
 						idx == m_activeView ? Color.White : Color.Gray  );
 				sb.End();
