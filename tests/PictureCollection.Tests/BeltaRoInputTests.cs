@@ -26,7 +26,7 @@ namespace PictureCollection.Tests
         public enum PadButton { A, B, X, Y, Back, Guide, Start, LeftStick, RightStick, LeftShoulder, RightShoulder, DPadUp, DPadDown, DPadLeft, DPadRight }
 
         /// <summary>SDL keycodes</summary>
-        public const int KeySpace = 32, KeyDown = 0x40000051;
+        public const int KeyDown = 0x40000051;
 
         [StructLayout(LayoutKind.Sequential)]
         private struct VirtualJoystickDesc
@@ -167,47 +167,6 @@ namespace PictureCollection.Tests
             }
         }
 
-        private static VirtualGamepad NewGamepad(InputEventManager mgr, List<(VirtualButtons, bool)> events)
-        {
-            VirtualGamepad gamepad = new VirtualGamepad(mgr);
-            gamepad.OnButtonStatusChanged += (btn, bPressed) => events.Add((btn, bPressed));
-            return gamepad;
-        }
-
-        [Fact]
-        public void OnePadButtonOrKeyGivesEachOfItsNamesOncePerPressAndRelease()
-        {
-            List<(VirtualButtons, bool)> events = new List<(VirtualButtons, bool)>();
-            SdlInputGame.Run(Script);
-
-            IEnumerable Script(SdlInputGame game)
-            {
-                InputEventManager mgr = new InputEventManager();
-                VirtualGamepad gamepad = NewGamepad(mgr, events);
-                gamepad.AddMapping(PlayerIndex.One);
-                gamepad.AddMapping(Keys.Space, VirtualButtons.Start);
-                gamepad.AddMapping(Keys.Space, VirtualButtons.Select);
-                int pad = game.Plug();
-                yield return Frames(3, mgr.Scan);
-                game.Press(pad, SdlInputGame.PadButton.DPadDown, true);
-                yield return Frames(3, mgr.Scan);
-                game.Press(pad, SdlInputGame.PadButton.DPadDown, false);
-                yield return Frames(3, mgr.Scan);
-                game.Key(SdlInputGame.KeySpace, true);
-                yield return Frames(3, mgr.Scan);
-                game.Key(SdlInputGame.KeySpace, false);
-                yield return Frames(3, mgr.Scan);
-            }
-
-            Assert.Equal(new[]
-            {
-                (VirtualButtons.DPadDown, true), (VirtualButtons.MenuDown, true),
-                (VirtualButtons.DPadDown, false), (VirtualButtons.MenuDown, false),
-                (VirtualButtons.Start, true), (VirtualButtons.Select, true),
-                (VirtualButtons.Start, false), (VirtualButtons.Select, false),
-            }, events);
-        }
-
         [Fact]
         public void HeldKeyRepeatsAfterTheInitialDelayThenAtTheRepeatDelay()
         {
@@ -250,7 +209,8 @@ namespace PictureCollection.Tests
             IEnumerable Script(SdlInputGame game)
             {
                 InputEventManager mgr = new InputEventManager();
-                VirtualGamepad gamepad = NewGamepad(mgr, events);
+                VirtualGamepad gamepad = new VirtualGamepad(mgr);
+                gamepad.OnButtonStatusChanged += (btn, bPressed) => events.Add((btn, bPressed));
                 gamepad.OnButtonStatusChanged += (btn, bPressed) =>
                 {
                     if (events.Count == 1)

@@ -203,6 +203,16 @@ namespace PictureCollection.Tests
                 yield return step;
         }
 
+        /// <summary>From the title to the slideshow, then A: the level menu on 15, right the given times, down confirms the puzzle.</summary>
+        public IEnumerable StartPuzzle(int pad, int rights)
+        {
+            yield return StartSlideshow(pad);
+            yield return Press(pad, PadButton.A);
+            for (int i = 0; i < rights; i++)
+                yield return Press(pad, PadButton.DPadRight);
+            yield return Press(pad, PadButton.DPadDown);
+        }
+
         public void Dispose()
         {
             if (m_loader != null)
@@ -431,9 +441,7 @@ namespace PictureCollection.Tests
                 Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", GameRun.NewSaveDir());
                 StorageMgr storageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
                 storageMgr.TEMP_SetDevice(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null)));
-                EngineGameFactory factory = new EngineGameFactory();
-                EngineBaseServices coreServices = new EngineBaseServices(game.Services, game.GraphicsDevice, factory.Config.VirtualScreenType, false);
-                GameBaseServices services = (GameBaseServices)((EngineGame)factory.Alloc(coreServices, storageMgr)).BaseServices;
+                GameBaseServices services = GameServicesFixture.NewServices(game, storageMgr);
                 options = storageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
                 ViewMgr viewMgr = new ViewMgr(services);
                 run = new GameRun(game, viewMgr, storageMgr);

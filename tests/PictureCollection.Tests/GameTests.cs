@@ -27,10 +27,16 @@ namespace PictureCollection.Tests
         public GameServicesFixture()
         {
             m_game.RunOneFrame();
-            EngineGameFactory factory = new EngineGameFactory();
-            EngineBaseServices coreServices = new EngineBaseServices(m_game.Services, m_game.GraphicsDevice, factory.Config.VirtualScreenType, false);
             m_storageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-            Services = (GameBaseServices)((EngineGame)factory.Alloc(coreServices, m_storageMgr)).BaseServices;
+            Services = NewServices(m_game, m_storageMgr);
+        }
+
+        /// <summary>The same services on a game's device, over a storage of its own</summary>
+        internal static GameBaseServices NewServices(Microsoft.Xna.Framework.Game game, StorageMgr storageMgr)
+        {
+            EngineGameFactory factory = new EngineGameFactory();
+            EngineBaseServices coreServices = new EngineBaseServices(game.Services, game.GraphicsDevice, factory.Config.VirtualScreenType, false);
+            return (GameBaseServices)((EngineGame)factory.Alloc(coreServices, storageMgr)).BaseServices;
         }
 
         public GameBaseServices Services { get; private set; }
@@ -279,10 +285,8 @@ namespace PictureCollection.Tests
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
-                yield return run.StartSlideshow(pad);
+                yield return run.StartPuzzle(pad, 0);
                 ImageWin imageWin = ImageWinOf(run);
-                yield return run.Press(pad, PadButton.A);
-                yield return run.Press(pad, PadButton.DPadDown);
                 GameWindow puzzle = Field<GameWindow>(imageWin, "m_gameWindow");
                 AreYouSureWindow sure = Field<AreYouSureWindow>(imageWin, "m_areYouSureWindow");
 
@@ -309,12 +313,8 @@ namespace PictureCollection.Tests
 
             IEnumerable Script(SdlInputGame game, GameRun run, int pad)
             {
-                yield return run.StartSlideshow(pad);
+                yield return run.StartPuzzle(pad, 3);
                 ImageWin imageWin = ImageWinOf(run);
-                yield return run.Press(pad, PadButton.A);
-                for (int i = 0; i < 3; i++)
-                    yield return run.Press(pad, PadButton.DPadRight);
-                yield return run.Press(pad, PadButton.DPadDown);
                 GameWindow puzzle = Field<GameWindow>(imageWin, "m_gameWindow");
                 yield return run.Press(pad, PadButton.A);
                 Assert.Equal(GameWindow.State.Playing, puzzle.GameState);

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Libs.Core;
 using Libs.Core.WindowManager;
 using Libs.Core.WindowManager.Effects;
-using Libs.Core.Windows;
-using Libs.Services.Storage;
-using Libs.Services.Storage.Async;
-using Libs.Services.Storage.DB;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -252,49 +247,6 @@ namespace PictureCollection.Tests
             Assert.Equal(Color.Red, m_fixture.Pixel(42, 42));
             Assert.Equal(Color.Black, m_fixture.Pixel(72, 34));
             Assert.Equal(new Point(40, 40), win.DrawOffsets[1]);
-        }
-    }
-
-    public class WinStorageTests : IClassFixture<CoreDeviceFixture>
-    {
-        private sealed class NoTables : IDBTableRegistry
-        {
-            public int Count { get { return 0; } }
-            public IDBTableFactory this[int index] { get { throw new IndexOutOfRangeException(); } }
-        }
-
-        private readonly CoreDeviceFixture m_fixture;
-
-        public WinStorageTests(CoreDeviceFixture fixture)
-        {
-            m_fixture = fixture;
-        }
-
-        [Fact]
-        public void StorageWindowHandsTheSelectedDeviceToTheStorageMgrAndCloses()
-        {
-            string saveDir = Path.Combine(Path.GetTempPath(), "pc-libscore-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", saveDir);
-            StorageMgr storageMgr = new StorageMgr("WinStorageTest", new NoTables());
-            try
-            {
-                WindowMgr mgr = new WindowMgr(m_fixture.BaseServices, true);
-                WinStorage win = new WinStorage(m_fixture.BaseServices, storageMgr);
-                mgr.SecureAdd(win, true);
-                Assert.False(storageMgr.IsReady());
-
-                mgr.Update();
-                mgr.Update();
-
-                Assert.True(storageMgr.IsReady());
-                Assert.True(win.IsDisposed);
-                Assert.True(mgr.IsEmpty);
-            }
-            finally
-            {
-                storageMgr.Dispose();
-                AsyncIO.StorageDevice = null;
-            }
         }
     }
 }

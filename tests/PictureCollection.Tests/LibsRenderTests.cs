@@ -1,4 +1,3 @@
-using System;
 using Libs.Render.Particles;
 using Libs.Render.Particles.Basic;
 using Microsoft.Xna.Framework;
@@ -7,38 +6,11 @@ using Xunit;
 
 namespace PictureCollection.Tests
 {
-    /// <summary>
-    /// A real GraphicsDevice (under Xvfb) for the particle tests
-    /// </summary>
-    public sealed class ParticleDeviceFixture : IDisposable
+    public class ParticleSystemTests : IClassFixture<CoreDeviceFixture>
     {
-        private readonly TestDeviceGame m_game = new TestDeviceGame();
+        private readonly CoreDeviceFixture m_fixture;
 
-        public ParticleDeviceFixture()
-        {
-            m_game.RunOneFrame();
-            Texture = new Texture2D(Device, 4, 4);
-            Color[] white = new Color[16];
-            for (int i = 0; i < white.Length; i++)
-                white[i] = Color.White;
-            Texture.SetData(white);
-        }
-
-        public GraphicsDevice Device { get { return m_game.GraphicsDevice; } }
-        public Texture2D Texture { get; private set; }
-
-        public void Dispose()
-        {
-            Texture.Dispose();
-            m_game.Dispose();
-        }
-    }
-
-    public class ParticleSystemTests : IClassFixture<ParticleDeviceFixture>
-    {
-        private readonly ParticleDeviceFixture m_fixture;
-
-        public ParticleSystemTests(ParticleDeviceFixture fixture)
+        public ParticleSystemTests(CoreDeviceFixture fixture)
         {
             m_fixture = fixture;
         }
@@ -50,7 +22,7 @@ namespace PictureCollection.Tests
             ps.SourceBlend = Blend.SourceAlpha;
             ps.DestinationBlend = Blend.One;
             ps.Force = Vector3.Zero;
-            ps.Texture = m_fixture.Texture;
+            ps.Texture = m_fixture.White;
             emitter.Position = Vector3.Zero;
             emitter.EmitterDecayTime = decayTime;
             emitter.EmitterDecay = decayTime;
@@ -66,7 +38,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void BurstLivesForTheEmittersDecayThenTheSystemIsRecycled()
         {
-            ParticleSystemManager mgr = new ParticleSystemManager(m_fixture.Device, null, m_fixture.Texture);
+            ParticleSystemManager mgr = new ParticleSystemManager(m_fixture.Device, null, m_fixture.White);
             IParticleSystem ps = mgr.Spawn(ParticleSystemType.Basic);
             Configure(ps, 1, 50, 10);
 
@@ -86,7 +58,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void EndlessEmitterKeepsEmittingUpToTheSystemsCapacity()
         {
-            ParticleSystemManager mgr = new ParticleSystemManager(m_fixture.Device, null, m_fixture.Texture);
+            ParticleSystemManager mgr = new ParticleSystemManager(m_fixture.Device, null, m_fixture.White);
             IParticleSystem ps = mgr.Spawn(ParticleSystemType.Basic);
             Configure(ps, -1, 700, 100);
 
@@ -103,7 +75,7 @@ namespace PictureCollection.Tests
         public void ParticleIsDrawnWithTheColourAndSizeOfItsAge()
         {
             GraphicsDevice device = m_fixture.Device;
-            ParticleSystemManager mgr = new ParticleSystemManager(device, null, m_fixture.Texture);
+            ParticleSystemManager mgr = new ParticleSystemManager(device, null, m_fixture.White);
             IParticleSystem ps = mgr.Spawn(ParticleSystemType.Basic);
             Emitter emitter = Configure(ps, 1, 1, 10);
             emitter.StartColor = new Vector4(1, 0, 0, 1);
@@ -118,17 +90,15 @@ namespace PictureCollection.Tests
             device.SetRenderTarget(null);
             device.Clear(Color.Black);
             mgr.Draw();
-            Color[] pixels = new Color[320 * 240];
-            device.GetBackBufferData(pixels);
 
-            Color center = pixels[120 * 320 + 160];
+            Color center = m_fixture.Pixel(160, 120);
             Assert.InRange(center.R, 125, 130);
             Assert.InRange(center.G, 0, 2);
             Assert.InRange(center.B, 125, 130);
-            Assert.Equal(center, pixels[120 * 320 + 160 + 12]);
-            Assert.Equal(center, pixels[(120 - 12) * 320 + 160]);
-            Assert.Equal(Color.Black, pixels[120 * 320 + 160 + 18]);
-            Assert.Equal(Color.Black, pixels[(120 + 18) * 320 + 160]);
+            Assert.Equal(center, m_fixture.Pixel(160 + 12, 120));
+            Assert.Equal(center, m_fixture.Pixel(160, 120 - 12));
+            Assert.Equal(Color.Black, m_fixture.Pixel(160 + 18, 120));
+            Assert.Equal(Color.Black, m_fixture.Pixel(160, 120 + 18));
         }
     }
 }

@@ -1,4 +1,3 @@
-using Libs.Services.Net;
 using Libs.Services.Net.Concepts.Facade;
 using Libs.Services.Net.Concepts.Shared;
 using Libs.Services.Net.Shadow;
@@ -48,9 +47,7 @@ namespace PictureCollection.Tests
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
-                NetTestViewGame host = rig.StartHost();
-                NetTestConnection guest = new NetTestConnection();
-                VirtualNetClient guestNet = rig.JoinGuest(host, guest);
+                var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
                 IGenericLobbyBase lobby = host.Host.Lobby;
                 NetGenericPlayerHUD guestHud = new NetGenericPlayerHUD(rig.Services, host.Net.NotificationMgr, lobby,
                     new NetTestPlayer(1, lobby.GetConnection(guest.ConnId)), rig.Services.UITexMgr.MenuBackground, 1, 0);

@@ -250,9 +250,12 @@ namespace PictureCollection.Tests
             return game;
         }
 
-        // The guest finds and joins the host's session through the dialogs, and connects to its server
-        public VirtualNetClient JoinGuest(NetTestViewGame host, NetTestConnection guest)
+        // The host's game view (StartHost); the guest finds and joins its session through the dialogs, and connects
+        // to its server
+        public (NetTestViewGame, NetTestConnection, VirtualNetClient) StartHostAndJoinGuest()
         {
+            NetTestViewGame host = StartHost();
+            NetTestConnection guest = new NetTestConnection();
             AvailableNetworkSessionCollection found = (AvailableNetworkSessionCollection)RunDialog(r => new DlgNetworkSessionFind(Services, "Find", "Wait",
                 new NetSessionConfig(4, PlayerIndex.Two, NetworkSessionType.SystemLink, false), new NetworkSessionProperties(), r.OnResult));
             NetworkSession session = (NetworkSession)RunDialog(r => new DlgNetworkSessionJoin(Services, "Join", "Wait", found[0], r.OnResult));
@@ -263,7 +266,7 @@ namespace PictureCollection.Tests
             net.SetSession(session);
             net.NewConnection(PlayerIndex.Two, guest);
             Frames(() => guest.Lobby != null, 400, host.Net, net);
-            return net;
+            return (host, guest, net);
         }
 
         public void Dispose()
@@ -344,9 +347,7 @@ namespace PictureCollection.Tests
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
-                NetTestViewGame host = rig.StartHost();
-                NetTestConnection guest = new NetTestConnection();
-                VirtualNetClient guestNet = rig.JoinGuest(host, guest);
+                var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
 
                 Assert.IsType<GenericLobbyShadow<GenericGame>>(guest.Lobby);
                 Assert.Equal(GameState.Lobby, guest.Lobby.State);
@@ -366,9 +367,7 @@ namespace PictureCollection.Tests
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
-                NetTestViewGame host = rig.StartHost();
-                NetTestConnection guest = new NetTestConnection();
-                VirtualNetClient guestNet = rig.JoinGuest(host, guest);
+                var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
 
                 guest.Record.SYS_SetAFK(true);
                 rig.Frames(() => guest.Record.IsAFK, 10, host, guestNet);
@@ -384,9 +383,7 @@ namespace PictureCollection.Tests
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
-                NetTestViewGame host = rig.StartHost();
-                NetTestConnection guest = new NetTestConnection();
-                VirtualNetClient guestNet = rig.JoinGuest(host, guest);
+                var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
                 byte guestConnId = guest.ConnId;
 
                 guestNet.Dispose();
@@ -403,9 +400,7 @@ namespace PictureCollection.Tests
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
-                NetTestViewGame host = rig.StartHost();
-                NetTestConnection guest = new NetTestConnection();
-                VirtualNetClient guestNet = rig.JoinGuest(host, guest);
+                var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
                 NetTestVirtualViewGame guestView = new NetTestVirtualViewGame(rig.Services, PlayerIndex.Two, guestNet);
                 rig.ViewMgr.SecurePush(guestView);
                 rig.Frames(null, 4 * rig.Services.Config.MenuTransitionSteps, host);

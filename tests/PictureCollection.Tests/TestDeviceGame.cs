@@ -1,4 +1,7 @@
 using Microsoft.Xna.Framework;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PictureCollection.Tests
 {

@@ -1,8 +1,6 @@
 using Libs.Util.Xna;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace PictureCollection.Tests
 {
     public class TrialTests

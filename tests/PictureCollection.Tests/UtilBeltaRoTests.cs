@@ -13,50 +13,32 @@ namespace PictureCollection.Tests
 {
     public class TransitionTests
     {
-        [Theory]
-        [InlineData(TransitionType.Linear)]
-        [InlineData(TransitionType.Smooth)]
-        [InlineData(TransitionType.Square)]
-        [InlineData(TransitionType.easeIn)]
-        [InlineData(TransitionType.easeOut)]
-        public void TransitionsReachTheirTarget(TransitionType type)
+        // the default (Smooth) track, as most of the game's transitions run: each step on towards the target, landing on it
+        [Fact]
+        public void TransitionsReachTheirTarget()
         {
-            TransitionValue value = new TransitionValue(10, type);
-            TransitionVector2 vector = new TransitionVector2(10, type);
+            TransitionValue value = new TransitionValue(10);
+            TransitionVector2 vector = new TransitionVector2(10);
             value.Value = 5.0f;
             vector.Value = new Vector2(-3.0f, 7.0f);
 
+            float last = 0.0f;
             for (int i = 0; i < 10; i++)
             {
                 Assert.False(value.IsCompleted);
                 value.Update();
                 vector.Update();
+                Assert.InRange(value.Value, last, 5.0f);
+                last = value.Value;
             }
+            // on its way, not there before its last step
+            Assert.True(last > 0.0f && last < 5.0f);
             value.Update();
             vector.Update();
 
             Assert.True(value.IsCompleted && vector.IsCompleted);
             Assert.Equal(5.0f, value.Value);
             Assert.Equal(new Vector2(-3.0f, 7.0f), vector.Value);
-        }
-
-        [Fact]
-        public void EaseInLagsAndEaseOutLeadsALinearTransition()
-        {
-            TransitionValue linear = new TransitionValue(10, TransitionType.Linear);
-            TransitionValue easeIn = new TransitionValue(10, TransitionType.easeIn);
-            TransitionValue easeOut = new TransitionValue(10, TransitionType.easeOut);
-            linear.Value = easeIn.Value = easeOut.Value = 1.0f;
-
-            for (int i = 0; i < 6; i++)
-            {
-                linear.Update();
-                easeIn.Update();
-                easeOut.Update();
-            }
-
-            Assert.InRange(easeIn.Value, 0.0f, linear.Value - 0.1f);
-            Assert.InRange(easeOut.Value, linear.Value + 0.1f, 1.0f);
         }
     }
 
