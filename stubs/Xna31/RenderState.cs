@@ -24,7 +24,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		bool m_bDepthBufferEnable = true;
 		CullMode m_cullMode = CullMode.CullCounterClockwiseFace;
 		bool m_bScissorTestEnable;
-		bool m_bPointSpriteEnable;
 
 		RenderState(GraphicsDevice device)
 		{
@@ -100,13 +99,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 			get { return m_bScissorTestEnable; }
 			set { m_bScissorTestEnable = value; m_device.RasterizerState = SYS_RasterizerState; }
-		}
-
-		// MonoGame draws no point sprites; the particle system draws its particles as quads instead.
-		public bool PointSpriteEnable
-		{
-			get { return m_bPointSpriteEnable; }
-			set { m_bPointSpriteEnable = value; }
 		}
 
 		/// <summary>

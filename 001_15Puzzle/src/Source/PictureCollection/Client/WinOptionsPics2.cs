@@ -10,6 +10,7 @@ using BeltaRo.Transition;
 using Libs.Core.WindowManager;
 using PictureCollection.Client.Profile.DB;
 using Libs.UI.Stack;
+using PictureCollection.Client.Core;
 using PictureCollection.Client.View.Game;
 using BeltaRo;
 using PictureCollection.EngineBridge;

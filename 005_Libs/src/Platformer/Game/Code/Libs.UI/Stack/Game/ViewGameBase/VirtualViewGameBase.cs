@@ -11,6 +11,7 @@ using Libs.UI.Properties;
 using Libs.UI.Stack.Dialogs;
 using Libs.UI.Stack.View;
 using System.Collections;
+using Microsoft.Xna.Framework.Net;
 using Libs.Services;
 using Config = Libs.Util.Config;
 
