@@ -251,6 +251,12 @@ namespace BeltaRo.Input
             AddMapping(playerIdx, XnaButtons.BigButton, VirtualButtons.Xbox);
         }
 
+        public void AddMouseMapping()
+        {
+            // the right button and each wheel step, handed on as the keys are
+            m_mgr.AddMouse();
+        }
+
         private static void addToDict<T>(Dictionary<T, List<VirtualButtons>> dict, T key, VirtualButtons btn)
         {
             // one key or button may trigger several virtual buttons
@@ -287,6 +293,16 @@ namespace BeltaRo.Input
                     m_state.ScanButtonPressed(playerIdx, virtualBtn);
         }
 
+        private void OnEventMouseStatus(bool bRightPressed, int wheelStep)
+        {
+            if (bRightPressed)
+                m_state.ScanButtonPressed(PlayerIndex.One, VirtualButtons.MouseRightButton);
+            if (wheelStep > 0)
+                m_state.ScanButtonPressed(PlayerIndex.One, VirtualButtons.MouseWheelUp);
+            else if (wheelStep < 0)
+                m_state.ScanButtonPressed(PlayerIndex.One, VirtualButtons.MouseWheelDown);
+        }
+
         private void OnConnected(PlayerIndex playerIdx, bool bConnected)
         {
         }
@@ -318,6 +334,7 @@ namespace BeltaRo.Input
             m_mgr.OnKeyStatus += OnEventKeyStatus;
             m_mgr.OnButtonStatus += OnEventButtonStatus;
             m_mgr.OnConnected += OnConnected;
+            m_mgr.OnMouseStatus += OnEventMouseStatus;
 
             m_buttons = new VirtualGamepadButtons(m_state);
             m_dpad = new VirtualGamepadDPad(m_state);

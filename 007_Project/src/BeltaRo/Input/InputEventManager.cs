@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna;
 using Microsoft.Xna.Framework;
@@ -7,11 +8,13 @@ using Microsoft.Xna.Framework.Media;
 namespace BeltaRo.Input {
 	public class InputEventManager {
 		private const float THUMBTRIGGERVALUE = 0.66f;
+		private const int MOUSEWHEELSTEP = 120;
 
 		public delegate void DInputOnKey( Microsoft.Xna.Framework.Input.Keys key, bool bPressed );
 		public delegate void DInputOnButton( PlayerIndex playerIdx, Buttons btn, bool bPressed );
 		public delegate void DInputOnScan();
 		public delegate void DInputOnConnected( PlayerIndex playerIdx, bool bConnected );
+		public delegate void DInputOnMouse( bool bRightPressed, int wheelStep );
 
 		private class KeyRecord {
 			public Microsoft.Xna.Framework.Input.Keys key;
@@ -40,6 +43,7 @@ namespace BeltaRo.Input {
 		public event DInputOnScan OnScanBegin;
 		public event DInputOnScan OnScanEnd;
 		public event DInputOnConnected OnConnected;
+		public event DInputOnMouse OnMouseStatus;
 
 		private KeyboardState m_keyboardState;
 		private GamePadState[] m_gamepadState = new GamePadState[4];
@@ -51,6 +55,10 @@ namespace BeltaRo.Input {
 		private List<GamepadRecord> m_gamepadState4 = new List<GamepadRecord>();
 
 		private bool[] m_bGamepadConnected = new bool[4];
+
+		private bool m_bMouse;
+		private int m_mouseWheel;
+		private bool m_bMouseWheelStep;
 
 		public InputEventManager() {
 			for( int i = 0; i < m_bGamepadConnected.Length; i++ ) {
@@ -64,6 +72,11 @@ namespace BeltaRo.Input {
 
 		public void AddKey( Keys key ) {
 			m_keyState.Add( new KeyRecord( key, false ) );			
+		}
+
+		public void AddMouse() {
+			m_bMouse = true;
+			m_mouseWheel = Mouse.GetState().ScrollWheelValue;
 		}
 
 		public void AddButton( PlayerIndex idx, Buttons btn ) {
@@ -106,6 +119,9 @@ namespace BeltaRo.Input {
 			}
 
 			ScanKeyboard();
+			if( m_bMouse ) {
+				ScanMouse();
+			}
 			ScanGamepad( m_gamepadState1, PlayerIndex.One );
 			ScanGamepad( m_gamepadState2, PlayerIndex.Two );
 			ScanGamepad( m_gamepadState3, PlayerIndex.Three );
@@ -132,6 +148,22 @@ namespace BeltaRo.Input {
 				if( OnKeyStatus != null ) {
 					OnKeyStatus( rec.key, bDown );
 				}
+			}
+		}
+
+		private void ScanMouse() {
+			MouseState state = Mouse.GetState();
+
+			// one wheel step a scan and none in the next, so that each step is a press and a release
+			int wheelStep = 0;
+			if( !m_bMouseWheelStep ) {
+				wheelStep = Math.Sign( state.ScrollWheelValue - m_mouseWheel );
+				m_mouseWheel += wheelStep * MOUSEWHEELSTEP;
+			}
+			m_bMouseWheelStep = ( wheelStep != 0 );
+
+			if( OnMouseStatus != null ) {
+				OnMouseStatus( state.RightButton == ButtonState.Pressed, wheelStep );
 			}
 		}
 

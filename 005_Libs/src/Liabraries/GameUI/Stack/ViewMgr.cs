@@ -1192,6 +1192,9 @@ namespace Libs.UI.Stack
 
             m_gamepad.AddMapping(Keys.N, VirtualButtons.LT);
             m_gamepad.AddMapping(Keys.M, VirtualButtons.RT);
+
+            // Mouse
+            m_gamepad.AddMouseMapping();
         }
         #endregion
 

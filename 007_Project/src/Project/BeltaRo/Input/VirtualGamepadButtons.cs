@@ -38,7 +38,7 @@ namespace BeltaRo.Input
         PadRight,
         PadUp,
         Select,             // keyboard only
-        MouseRightButton,   // not produced: no mouse is read
+        MouseRightButton,   // mouse (ViewMgr maps it)
         MouseWheelDown,
         MouseWheelUp,
         COUNT,      // not a valid identifier
