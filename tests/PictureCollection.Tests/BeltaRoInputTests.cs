@@ -11,13 +11,15 @@ using Xunit;
 namespace PictureCollection.Tests
 {
     /// <summary>
-    /// A MonoGame game whose frames run a test's script while SDL stands in for the devices: a virtual SDL
-    /// game controller (SDL's virtual joystick) and key events put in SDL's event queue. Each frame is what
-    /// Game.Run's loop does: MonoGame's SDL event pump, which reads both into GamePad.GetState and
-    /// Keyboard.GetState as from a real pad and keyboard, then Tick. (Game.Run itself crashes in a process
-    /// that has had a Game before, as the test process has.) What a script sets is seen by the next frame.
+    /// Runs a MonoGame game's frames with a test's script between them, while SDL stands in for the devices: a
+    /// virtual SDL game controller (SDL's virtual joystick), key and mouse wheel events put in SDL's event queue,
+    /// and the X server's pointer buttons (XTest). A frame is what Game.Run's loop does: MonoGame's SDL event
+    /// pump, which reads them into GamePad.GetState, Keyboard.GetState and Mouse.GetState as from real devices,
+    /// then Tick. (Game.Run itself crashes in a process that has had a Game before, as the test process has.)
+    /// What a script sets is seen by the next frame. When the script ends the window closes (Exit, as on SDL's
+    /// quit event); the run ends when the game has exited.
     /// </summary>
-    internal sealed class SdlInputGame : Game
+    internal sealed class SdlInput
     {
         private const string Sdl = "libSDL2-2.0.so.0";
         private const int MaxFrames = 600;
@@ -36,8 +38,9 @@ namespace PictureCollection.Tests
             public IntPtr name, userdata, Update, SetPlayerIndex, Rumble, RumbleTriggers, SetLED, SendEffect;
         }
 
+        /// <summary>SDL_Event: a key event, or a mouse wheel event (its steps where the key's code is)</summary>
         [StructLayout(LayoutKind.Explicit, Size = 56)]
-        private struct KeyboardEvent
+        private struct SdlEvent
         {
             [FieldOffset(0)] public uint type;
             [FieldOffset(12)] public byte state;
@@ -49,77 +52,82 @@ namespace PictureCollection.Tests
         [DllImport(Sdl)] private static extern void SDL_JoystickClose(IntPtr joystick);
         [DllImport(Sdl)] private static extern int SDL_JoystickDetachVirtual(int index);
         [DllImport(Sdl)] private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
-        [DllImport(Sdl)] private static extern int SDL_PushEvent(ref KeyboardEvent ev);
+        [DllImport(Sdl)] private static extern int SDL_PushEvent(ref SdlEvent ev);
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, ulong delay);
 
         private readonly Stack<IEnumerator> m_script = new Stack<IEnumerator>();
         private readonly List<IntPtr> m_pads = new List<IntPtr>();
         private int m_frames;
-        private int m_framesToExit;
         private bool m_bExited;
         private Exception m_error;
 
-        private SdlInputGame(Func<SdlInputGame, IEnumerable> script)
-        {
-            GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
-            graphics.PreferredBackBufferWidth = 320;
-            graphics.PreferredBackBufferHeight = 240;
-            IsFixedTimeStep = false;
-            m_script.Push(script(this).GetEnumerator());
-        }
-
         /// <summary>
-        /// Runs the script, one step (up to its next <c>yield return</c>) a frame; a step that yields an
-        /// IEnumerable runs it in its place until it ends.
+        /// Runs the script on the game, one step (up to its next <c>yield return</c>) a frame; a step that yields
+        /// an IEnumerable runs it in its place until it ends. Disposes of the game after.
         /// </summary>
-        public static void Run(Func<SdlInputGame, IEnumerable> script)
+        public static void Run(Game game, Func<SdlInput, IEnumerable> script)
         {
-            using (SdlInputGame game = new SdlInputGame(script))
+            using (game)
             {
+                SdlInput input = new SdlInput();
+                game.Exiting += (sender, e) => input.m_bExited = true;
                 object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
                 MethodInfo pump = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
                 game.RunOneFrame();
-                while (!game.m_bExited)
+                input.m_script.Push(script(input).GetEnumerator());
+                while (input.Step())
+                {
+                    pump.Invoke(platform, null);
+                    game.IsFixedTimeStep = false;   // one Update a frame, without waiting for the next 60th of a second
+                    game.Tick();
+                }
+                // the window closes; MonoGame drops the unplugged pads on the next frames (one it still held would outlive SDL)
+                while (input.m_pads.Count > 0)
+                    input.Unplug(input.m_pads.Count - 1);
+                game.Exit();
+                for (int i = 0; i < 3; i++)
                 {
                     pump.Invoke(platform, null);
                     game.Tick();
                 }
-                if (game.m_error != null)
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(game.m_error).Throw();
-                Assert.True(game.m_frames < MaxFrames, "the script did not end");
+                if (input.m_error != null)
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(input.m_error).Throw();
+                Assert.True(input.m_frames < MaxFrames, "the script did not end");
             }
         }
 
-        protected override void Update(GameTime gameTime)
+        /// <summary>Runs the script on a game of its own (a plain MonoGame game with a device).</summary>
+        public static void Run(Func<SdlInput, Game, IEnumerable> script)
         {
-            if (m_framesToExit > 0)
-            {
-                // MonoGame drops an unplugged pad on the next frames; one it still held would outlive SDL
-                m_bExited = --m_framesToExit == 0;
-                return;
-            }
+            TestDeviceGame game = new TestDeviceGame();
+            Run(game, input => script(input, game));
+        }
+
+        /// <summary>The script's next step; false once it has ended (or failed, or run too long) or the game has exited.</summary>
+        private bool Step()
+        {
+            if (m_bExited || ++m_frames >= MaxFrames)
+                return false;
             try
             {
-                if (++m_frames < MaxFrames)
+                while (m_script.Count > 0)
                 {
-                    while (m_script.Count > 0)
-                    {
-                        IEnumerator step = m_script.Peek();
-                        if (!step.MoveNext())
-                            m_script.Pop();
-                        else if (step.Current is IEnumerable inner)
-                            m_script.Push(inner.GetEnumerator());
-                        else
-                            return;
-                    }
+                    IEnumerator step = m_script.Peek();
+                    if (!step.MoveNext())
+                        m_script.Pop();
+                    else if (step.Current is IEnumerable inner)
+                        m_script.Push(inner.GetEnumerator());
+                    else
+                        return true;
                 }
             }
             catch (Exception e)
             {
                 m_error = e;
             }
-            while (m_pads.Count > 0)
-                Unplug(m_pads.Count - 1);
-            m_framesToExit = 3;
+            return false;
         }
 
         /// <summary>Plugs in a game controller; returns its number for <see cref="Press"/>.</summary>
@@ -150,8 +158,23 @@ namespace PictureCollection.Tests
 
         public void Key(int keycode, bool bDown)
         {
-            KeyboardEvent ev = new KeyboardEvent { type = bDown ? 0x300u : 0x301u, state = (byte)(bDown ? 1 : 0), sym = keycode };
+            SdlEvent ev = new SdlEvent { type = bDown ? 0x300u : 0x301u, state = (byte)(bDown ? 1 : 0), sym = keycode };
             SDL_PushEvent(ref ev);
+        }
+
+        /// <summary>Turns the mouse wheel the given steps (up when positive).</summary>
+        public void Wheel(int steps)
+        {
+            SdlEvent ev = new SdlEvent { type = 0x403u, sym = steps };
+            SDL_PushEvent(ref ev);
+        }
+
+        /// <summary>Presses or releases a button of the X server's pointer (3: the right button).</summary>
+        public void Mouse(uint button, bool bDown)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            XTestFakeButtonEvent(display, button, bDown, 0);
+            XCloseDisplay(display);
         }
     }
 
@@ -172,9 +195,9 @@ namespace PictureCollection.Tests
         {
             List<int> pressedAtScan = new List<int>();
             int releases = 0;
-            SdlInputGame.Run(Script);
+            SdlInput.Run(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInput input, Game game)
             {
                 InputEventManager mgr = new InputEventManager();
                 VirtualGamepad gamepad = new VirtualGamepad(mgr);
@@ -188,14 +211,41 @@ namespace PictureCollection.Tests
                     else
                         releases++;
                 };
-                game.Key(SdlInputGame.KeyDown, true);
+                input.Key(SdlInput.KeyDown, true);
                 yield return Frames(50, () => { mgr.Scan(); scan++; });
-                game.Key(SdlInputGame.KeyDown, false);
+                input.Key(SdlInput.KeyDown, false);
                 yield return Frames(3, () => { mgr.Scan(); scan++; });
             }
 
             Assert.Equal(new[] { 1, 26, 36, 46 }, pressedAtScan);
             Assert.Equal(1, releases);
+        }
+
+        // two wheel steps in one frame are two presses, each released in the next scan
+        [Fact]
+        public void EachMouseWheelStepIsAPressAndARelease()
+        {
+            List<(VirtualButtons, bool)> events = new List<(VirtualButtons, bool)>();
+            SdlInput.Run(Script);
+
+            IEnumerable Script(SdlInput input, Game game)
+            {
+                InputEventManager mgr = new InputEventManager();
+                VirtualGamepad gamepad = new VirtualGamepad(mgr);
+                gamepad.AddMouseMapping();
+                gamepad.OnButtonStatusChanged += (btn, bPressed) => events.Add((btn, bPressed));
+                input.Wheel(-2);
+                yield return Frames(5, mgr.Scan);
+                input.Wheel(1);
+                yield return Frames(3, mgr.Scan);
+            }
+
+            Assert.Equal(new[]
+            {
+                (VirtualButtons.MouseWheelDown, true), (VirtualButtons.MouseWheelDown, false),
+                (VirtualButtons.MouseWheelDown, true), (VirtualButtons.MouseWheelDown, false),
+                (VirtualButtons.MouseWheelUp, true), (VirtualButtons.MouseWheelUp, false),
+            }, events);
         }
 
         [Fact]
@@ -204,9 +254,9 @@ namespace PictureCollection.Tests
             List<(VirtualButtons, bool)> events = new List<(VirtualButtons, bool)>();
             PlayerIndex locked = PlayerIndex.One;
             bool bConnectedBefore = false, bConnectedAfter = true;
-            SdlInputGame.Run(Script);
+            SdlInput.Run(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInput input, Game game)
             {
                 InputEventManager mgr = new InputEventManager();
                 VirtualGamepad gamepad = new VirtualGamepad(mgr);
@@ -220,18 +270,18 @@ namespace PictureCollection.Tests
                 gamepad.AddMapping(PlayerIndex.Two);
                 gamepad.AddMapping(PlayerIndex.Three);
                 gamepad.AddMapping(PlayerIndex.Four);
-                int first = game.Plug();
-                int second = game.Plug();
+                int first = input.Plug();
+                int second = input.Plug();
                 yield return Frames(2, mgr.Scan);
-                foreach (var (pad, button) in new[] { (second, SdlInputGame.PadButton.A), (first, SdlInputGame.PadButton.B), (second, SdlInputGame.PadButton.X) })
+                foreach (var (pad, button) in new[] { (second, SdlInput.PadButton.A), (first, SdlInput.PadButton.B), (second, SdlInput.PadButton.X) })
                 {
-                    game.Press(pad, button, true);
+                    input.Press(pad, button, true);
                     yield return Frames(2, mgr.Scan);
-                    game.Press(pad, button, false);
+                    input.Press(pad, button, false);
                     yield return Frames(2, mgr.Scan);
                 }
                 bConnectedBefore = gamepad.IsConnected;
-                game.Unplug(second);
+                input.Unplug(second);
                 yield return Frames(2, mgr.Scan);
                 bConnectedAfter = gamepad.IsConnected;
             }

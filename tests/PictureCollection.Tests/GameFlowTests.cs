@@ -5,82 +5,61 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using Libs.Core;
-using Libs.Services.Framework;
 using Libs.Services.Storage;
 using Libs.Services.Storage.Async;
+using Libs.Services.Storage.Profile;
 using Libs.UI.Stack;
 using Libs.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using PictureCollection.Client.Profile.DB;
+using PictureCollection.Client.View.Game;
 using PictureCollection.EngineBridge;
 using Xunit;
-using PadButton = PictureCollection.Tests.SdlInputGame.PadButton;
+using PadButton = PictureCollection.Tests.SdlInput.PadButton;
 
 namespace PictureCollection.Tests
 {
     /// <summary>
-    /// The program as Game1 runs it, on SdlInputGame's device and virtual pads: EngineLoader with the game's
-    /// factory and content, one EngineLoader Update and Draw a frame (60 a second of game time), until its
-    /// Update says the game is over (where Game1 exits). Notes each view that comes on top of the game's
-    /// view stack.
+    /// The program as Program.Main starts it: a Game1 over a save folder of the test's, its frames run by SdlInput
+    /// with the test's script between them. Reads the running game: the views that come on top of its view stack,
+    /// the view on top and whether it has the focus.
     /// </summary>
-    internal sealed class GameRun : IExternalEngine, IDisposable
+    internal sealed class GameRun
     {
-        private const long FrameTicks = TimeSpan.TicksPerSecond / 60;
-
-        private readonly SdlInputGame m_game;
-        private readonly EngineLoader m_loader;
-        private readonly ViewMgr m_viewMgr;
-        private readonly StorageMgr m_storageMgr;
-        private bool m_bFixedTimeStep;
-        private int m_frames;
+        private readonly Game1 m_game = new Game1();
+        private SdlInput m_input;
 
         public readonly List<string> Views = new List<string>();
         public bool IsRunning = true;
-
-        public GameRun(SdlInputGame game, string saveDir)
-        {
-            Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", saveDir);
-            m_game = game;
-            m_loader = new EngineLoader(this, (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager)), new EngineGameFactory());
-            game.Content.RootDirectory = "Content";
-            m_loader.LoadContent(game.Services, game.GraphicsDevice, game.Content);
-        }
-
-        /// <summary>Views pushed on a ViewMgr of the test's: a frame is the storage's Update, then the ViewMgr's Update and Draw.</summary>
-        public GameRun(SdlInputGame game, ViewMgr viewMgr, StorageMgr storageMgr)
-        {
-            m_game = game;
-            m_viewMgr = viewMgr;
-            m_storageMgr = storageMgr;
-        }
 
         public static string NewSaveDir()
         {
             return Path.Combine(Path.GetTempPath(), "pc-game-" + Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Runs the script on the program over a new save folder with one pad plugged in, and disposes of it after.</summary>
-        public static GameRun Play(Func<SdlInputGame, GameRun, int, IEnumerable> script)
+        /// <summary>Runs the script on a new Game1 over the save folder (a new one if none) with one pad plugged in.</summary>
+        public static GameRun Play(Func<SdlInput, GameRun, int, IEnumerable> script, string saveDir = null)
         {
-            GameRun run = null;
+            Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", saveDir ?? NewSaveDir());
+            GameRun run = new GameRun();
+            run.m_game.Exiting += (sender, e) => run.IsRunning = false;
             try
             {
-                SdlInputGame.Run(Script);
+                SdlInput.Run(run.m_game, input =>
+                {
+                    run.m_input = input;
+                    return script(input, run, input.Plug());
+                });
             }
             finally
             {
-                run?.Dispose();
+                // what a new process starts with
+                AsyncIO.StorageDevice = null;
+                InputConfig.SYS_SetControllingPlayer(PlayerIndex.One);
+                InputConfig.SYS_ClearControllingPlayer();
             }
             return run;
-
-            IEnumerable Script(SdlInputGame game)
-            {
-                run = new GameRun(game, NewSaveDir());
-                int pad = game.Plug();
-                yield return script(game, run, pad);
-            }
         }
 
         private static object Field(object obj, string name)
@@ -88,26 +67,37 @@ namespace PictureCollection.Tests
             return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
         }
 
+        /// <summary>The game Game1's EngineLoader runs (null once Game1 has exited)</summary>
+        public EngineGame Game
+        {
+            get
+            {
+                object loader = Field(m_game, "m_engineLoader");
+                return (loader == null) ? null : (EngineGame)Field(loader, "m_game");
+            }
+        }
+
         public GameBaseServices Services
         {
-            get { return (GameBaseServices)((EngineGame)Field(m_loader, "m_game")).BaseServices; }
+            get { return (GameBaseServices)Game.BaseServices; }
         }
 
-        private object ViewStack
+        public ViewMgr ViewMgr
         {
-            get { return m_viewMgr ?? Field(Field(m_loader, "m_game"), "m_viewMgr"); }
+            get { return (ViewMgr)Field(Game, "m_viewMgr"); }
         }
 
-        /// <summary>The view on top of the game's view stack (the one the buttons reach), null when it is empty.</summary>
+        /// <summary>The view on top of the game's view stack (the one the buttons reach), null when there is none.</summary>
         public IView ActiveView
         {
             get
             {
-                object viewMgr = ViewStack;
-                int hView = (int)Field(viewMgr, "m_hActiveView");
+                if (Game == null)
+                    return null;
+                int hView = (int)Field(ViewMgr, "m_hActiveView");
                 if (hView == int.MaxValue)
                     return null;
-                object views = Field(viewMgr, "m_views");
+                object views = Field(ViewMgr, "m_views");
                 object rec = views.GetType().GetMethod("Get").Invoke(views, new object[] { hView });
                 return (IView)rec.GetType().GetField("View").GetValue(rec);
             }
@@ -116,7 +106,7 @@ namespace PictureCollection.Tests
         /// <summary>The view on top has faded in and has the focus: the buttons reach it.</summary>
         public bool Focused
         {
-            get { return Field(ViewStack, "m_state").ToString() == "Normal"; }
+            get { return Field(ViewMgr, "m_state").ToString() == "Normal"; }
         }
 
         public string Top
@@ -124,47 +114,24 @@ namespace PictureCollection.Tests
             get { return Views.Count > 0 ? Views[Views.Count - 1] : null; }
         }
 
-        private void Frame()
+        /// <summary>Frames until the condition holds (SdlInput ends a script that runs too long); notes the view on top after each.</summary>
+        public IEnumerable Until(Func<bool> condition)
         {
-            if (!IsRunning)
-                return;
-            m_frames++;
-            GameTime time = new GameTime(TimeSpan.FromTicks(m_frames * FrameTicks), TimeSpan.FromTicks(FrameTicks));
-            if (m_viewMgr != null)
+            while (true)
             {
-                m_storageMgr.Update();
-                m_viewMgr.Update();
-                m_viewMgr.Draw();
+                IView view = ActiveView;
+                string name = (view == null) ? null : view.GetType().Name;
+                if (name != Top)
+                    Views.Add(name);
+                if (condition())
+                    yield break;
+                yield return null;
             }
-            else
-            {
-                IsRunning = m_loader.Update(time);
-                if (IsRunning)
-                    m_loader.Draw(time);
-            }
-            IView view = ActiveView;
-            string name = (view == null) ? null : view.GetType().Name;
-            if (name != Top)
-                Views.Add(name);
         }
 
         public IEnumerable Frames(int count)
         {
-            for (int i = 0; i < count; i++)
-            {
-                Frame();
-                yield return null;
-            }
-        }
-
-        /// <summary>Frames until the condition holds (SdlInputGame ends a script that runs too long).</summary>
-        public IEnumerable Until(Func<bool> condition)
-        {
-            while (!condition())
-            {
-                Frame();
-                yield return null;
-            }
+            return Until(() => count-- == 0);
         }
 
         /// <summary>
@@ -172,35 +139,28 @@ namespace PictureCollection.Tests
         /// </summary>
         public IEnumerable UntilStored(Func<bool> condition)
         {
-            while (!condition())
+            return Until(() =>
             {
-                Frame();
                 Thread.Sleep(20);
-                yield return null;
-            }
+                return condition();
+            });
         }
 
         public IEnumerable Press(int pad, PadButton button)
         {
-            m_game.Press(pad, button, true);
-            foreach (object step in Frames(2))
-                yield return step;
-            m_game.Press(pad, button, false);
-            foreach (object step in Frames(2))
-                yield return step;
+            m_input.Press(pad, button, true);
+            yield return Frames(2);
+            m_input.Press(pad, button, false);
+            yield return Frames(2);
         }
 
         /// <summary>From the title, Start: frames until the slideshow is idle on its first picture.</summary>
         public IEnumerable StartSlideshow(int pad)
         {
-            foreach (object step in Until(() => Top == "PressStartView" && Focused))
-                yield return step;
-            foreach (object step in Press(pad, PadButton.Start))
-                yield return step;
-            foreach (object step in Until(() => Top == "ImageShow"))
-                yield return step;
-            foreach (object step in Frames(60))
-                yield return step;
+            yield return Until(() => Top == "PressStartView" && Focused);
+            yield return Press(pad, PadButton.Start);
+            yield return Until(() => Top == "ImageShow");
+            yield return Frames(60);
         }
 
         /// <summary>From the title to the slideshow, then A: the level menu on 15, right the given times, down confirms the puzzle.</summary>
@@ -212,40 +172,18 @@ namespace PictureCollection.Tests
                 yield return Press(pad, PadButton.DPadRight);
             yield return Press(pad, PadButton.DPadDown);
         }
-
-        public void Dispose()
-        {
-            if (m_loader != null)
-                m_loader.Dispose();
-            else
-                m_storageMgr.Dispose();
-            AsyncIO.StorageDevice = null;
-            InputConfig.SYS_SetControllingPlayer(PlayerIndex.One);
-            InputConfig.SYS_ClearControllingPlayer();
-        }
-
-        #region IExternalEngine (Game1 hands on its Game's; the fixed time step is kept here, so frames don't wait)
-        public TimeSpan InactiveSleepTime { get { return m_game.InactiveSleepTime; } set { m_game.InactiveSleepTime = value; } }
-        public bool IsActive { get { return m_game.IsActive; } }
-        public bool IsFixedTimeStep { get { return m_bFixedTimeStep; } set { m_bFixedTimeStep = value; } }
-        public bool IsMouseVisible { get { return m_game.IsMouseVisible; } set { m_game.IsMouseVisible = value; } }
-        GameServiceContainer IExternalEngine.Services { get { return m_game.Services; } }
-        public TimeSpan TargetElapsedTime { get { return m_game.TargetElapsedTime; } set { m_game.TargetElapsedTime = value; } }
-        public void ResetElapsedTime() { m_game.ResetElapsedTime(); }
-        public void SuppressDraw() { m_game.SuppressDraw(); }
-        #endregion
     }
 
     public class GameFlowTests
     {
         // J10: Back in the slideshow, Yes: MainMenuEmpty closes, the menu background saves all (nothing in the
-        // trial), shows the trial promo (A closes it), the stack empties and the game is over.
+        // trial), shows the trial promo (A closes it), the stack empties and Game1 exits.
         [Fact]
         public void ExitGoesThroughSaveAllAndTheTrialPromoToTheEndOfTheGame()
         {
             GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 yield return run.Press(pad, PadButton.Back);
@@ -299,7 +237,7 @@ namespace PictureCollection.Tests
         {
             GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 yield return run.Press(pad, PadButton.B);
@@ -320,71 +258,78 @@ namespace PictureCollection.Tests
             string topWhileUnplugged = null;
             GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
-                game.Unplug(pad);
+                input.Unplug(pad);
                 yield return run.Until(() => run.Top == "DlgReconnectController" && run.Focused);
                 yield return run.Frames(60);
                 topWhileUnplugged = run.Top;
-                game.Plug();
+                input.Plug();
                 yield return run.Until(() => run.Top == "ImageShow");
             }
 
             Assert.Equal("DlgReconnectController", topWhileUnplugged);
         }
 
-        // J13: the options are saved when the picture chooser closes (full version only), and a fresh start
-        // over the same save folder loads them
+        // J13, J4: in a bought game the player turns the music off with Start, and in the picture chooser the wheel
+        // moves down to picture 1, which the mouse's right button switches off: the slideshow passes over it. The
+        // options are saved when the chooser closes, and the next start over the same save folder loads them.
         [Fact]
-        public void OptionsSavedAtTheChoosersCloseAreLoadedAtTheNextStart()
+        public void OptionsChangedWithStartAndTheMouseAreSavedAndLoadedAtTheNextStart()
         {
             string saveDir = GameRun.NewSaveDir();
             string savFile = Path.Combine(saveDir, "15Puzzle", "default.sav");
-            GameRun run = null;
             bool bSavedBeforeClose = true;
-            int loadedMusicVolume = -1;
+            int next = -1;
+            IGameOptions loaded = null;
             Guide.SYS_SetTrialMode(false);
             try
             {
-                SdlInputGame.Run(Script);
+                GameRun.Play(Change, saveDir);
+                GameRun.Play(Load, saveDir);
             }
             finally
             {
-                run?.Dispose();
                 Guide.SYS_SetTrialMode(true);
                 if (Directory.Exists(saveDir))
                     Directory.Delete(saveDir, true);
             }
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Change(SdlInput input, GameRun run, int pad)
             {
-                run = new GameRun(game, saveDir);
-                int pad = game.Plug();
                 yield return run.StartSlideshow(pad);
+                ImageWin imageWin = GameTests.ImageWinOf(run);
                 yield return run.Press(pad, PadButton.Start);      // music off
                 yield return run.Press(pad, PadButton.Y);          // the picture chooser
                 yield return run.Frames(90);
+                input.Wheel(-1);
+                yield return run.Frames(2);
+                input.Mouse(3, true);
+                yield return run.Frames(2);
+                input.Mouse(3, false);
+                yield return run.Frames(2);
                 bSavedBeforeClose = File.Exists(savFile);
                 yield return run.Press(pad, PadButton.Back);
-                yield return run.UntilStored(() => File.Exists(savFile));
+                yield return run.UntilStored(() => File.Exists(savFile) && imageWin.IsIdle && !imageWin.IsInExternalControl);
+                yield return run.Press(pad, PadButton.DPadRight);
+                yield return run.Until(() => imageWin.CurrentImageId != 0 && imageWin.IsIdle);
+                next = imageWin.CurrentImageId;
+            }
 
-                // the next start: its storage device, its profiles loaded from the folder
-                StorageMgr fresh = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-                fresh.TEMP_SetDevice(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null)));
-                while (fresh.IsPending(StorageState.None))
-                {
-                    fresh.Update();
-                    Thread.Sleep(20);
-                    yield return null;
-                }
-                fresh.Update();
-                loadedMusicVolume = fresh.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>().MusicVolume;
-                fresh.Dispose();
+            IEnumerable Load(SdlInput input, GameRun run, int pad)
+            {
+                // the title, once the profiles' loads (queued when WinStorage hands on the device) are through
+                yield return run.UntilStored(() => run.Top == "PressStartView" &&
+                                                   !GameTests.Field<ProfileMgr>(run.Services.StorageMgr, "m_profileMgr").CmdPending);
+                loaded = run.Services.StorageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
             }
 
             Assert.False(bSavedBeforeClose);
-            Assert.Equal(0, loadedMusicVolume);
+            Assert.Equal(2, next);
+            Assert.Equal(0, loaded.MusicVolume);
+            Assert.False(loaded.IsPicEnabled(1));
+            Assert.True(loaded.IsPicEnabled(2));
         }
 
         // J14: Start in the slideshow turns the music off and on (for the AudioMgr, which has no XACT banks to
@@ -395,9 +340,9 @@ namespace PictureCollection.Tests
             List<int> volumes = new List<int>();
             GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int first)
+            IEnumerable Script(SdlInput input, GameRun run, int first)
             {
-                int second = game.Plug();
+                int second = input.Plug();
                 yield return run.StartSlideshow(second);
                 IStorageMgr storageMgr = run.Services.StorageMgr;
                 IGameOptions one = storageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
@@ -415,40 +360,24 @@ namespace PictureCollection.Tests
             Assert.Equal(new[] { 200, 0, 0, 200, 200 }, volumes);
         }
 
-        // J15: the list menus nothing opens in this version, each pushed on a ViewMgr and driven with the pad
+        // J15: the list menus nothing opens in this version, each pushed on the running game's ViewMgr over the
+        // title and driven with the pad
         [Fact]
         public void ListMenusReactToTheirButtons()
         {
-            GameRun run = null;
             IGameOptions options = null;
             int musicAfterToggle = -1;
-            BackgroundServiceRegistry registry = new BackgroundServiceRegistry();
-            registry.Add(new GenericBackgroundServiceFactory<AsyncIOBackgroundService>(ServiceId.AsyncIO));
-            BackgroundServiceThread.ThreadInit(registry, 3);
-            try
-            {
-                SdlInputGame.Run(Script);
-            }
-            finally
-            {
-                run?.Dispose();
-                BackgroundServiceThread.ThreadShutdown();
-            }
+            int shown = -1;
+            GameRun run = GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
-                // the game's storage with its device (EngineLoader, WinStorage), its services as EngineGameFactory makes them
-                Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", GameRun.NewSaveDir());
-                StorageMgr storageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-                storageMgr.TEMP_SetDevice(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null)));
-                GameBaseServices services = GameServicesFixture.NewServices(game, storageMgr);
-                options = storageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
-                ViewMgr viewMgr = new ViewMgr(services);
-                run = new GameRun(game, viewMgr, storageMgr);
-                int pad = game.Plug();
+                yield return run.Until(() => run.Top == "PressStartView" && run.Focused);
+                shown = run.Views.Count;
+                options = run.Services.StorageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
 
                 // MainMenu: Options (with its LoadDialog) -> OptionsMenu: Pictures -> OptionsPicMenu
-                viewMgr.SecurePush(new PictureCollection.Client.View.Menu.MainMenu(services));
+                run.ViewMgr.SecurePush(new PictureCollection.Client.View.Menu.MainMenu(run.Services));
                 yield return run.Until(() => run.Top == "MainMenu" && run.Focused);
                 yield return run.Press(pad, PadButton.DPadDown);
                 yield return run.Press(pad, PadButton.A);
@@ -464,7 +393,7 @@ namespace PictureCollection.Tests
                 yield return run.Press(pad, PadButton.B);
                 yield return run.Until(() => run.Top == "OptionsMenu" && run.Focused);
 
-                // OptionsMenu: Music off, Back (its SaveDialog) -> MainMenu: B, "Exit game?" Yes: the stack empties
+                // OptionsMenu: Music off, Back (its SaveDialog) -> MainMenu: B, "Exit game?" Yes: the title again
                 for (int i = 0; i < 3; i++)
                     yield return run.Press(pad, PadButton.DPadDown);
                 yield return run.Press(pad, PadButton.A);
@@ -475,19 +404,20 @@ namespace PictureCollection.Tests
                 yield return run.Press(pad, PadButton.B);
                 yield return run.Until(() => run.Top == "MenuAreYouSure" && run.Focused);
                 yield return run.Press(pad, PadButton.A);
-                yield return run.Until(() => viewMgr.Count == 0);
+                yield return run.Until(() => run.Top == "PressStartView" && run.Focused);
 
                 // OptionsEffectMenu: Back closes it
-                viewMgr.SecurePush(new PictureCollection.Client.OptionsEffectMenu(services));
+                run.ViewMgr.SecurePush(new PictureCollection.Client.OptionsEffectMenu(run.Services));
                 yield return run.Until(() => run.Top == "OptionsEffectMenu" && run.Focused);
                 yield return run.Press(pad, PadButton.DPadDown);
                 yield return run.Press(pad, PadButton.DPadDown);
                 yield return run.Press(pad, PadButton.A);
-                yield return run.Until(() => viewMgr.Count == 0);
+                yield return run.Until(() => run.Top == "PressStartView" && run.Focused);
             }
 
             Assert.Equal(new[] { "MainMenu", "LoadDialog", "OptionsMenu", "OptionsPicMenu", "OptionsMenu", "SaveDialog", "MainMenu",
-                                 "MenuAreYouSure", "MainMenu", null, "OptionsEffectMenu", null }, run.Views);
+                                 "MenuAreYouSure", "MainMenu", "PressStartView", "OptionsEffectMenu", "PressStartView" },
+                         run.Views.GetRange(shown, run.Views.Count - shown));
             Assert.Equal(0, musicAfterToggle);
             Assert.False(options.IsPicEnabled(1));
             Assert.False(options.IsPicEnabled(2));

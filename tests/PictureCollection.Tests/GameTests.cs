@@ -12,39 +12,40 @@ using PictureCollection.Client.Profile.DB;
 using PictureCollection.Client.View.Game;
 using PictureCollection.EngineBridge;
 using Xunit;
-using PadButton = PictureCollection.Tests.SdlInputGame.PadButton;
+using PadButton = PictureCollection.Tests.SdlInput.PadButton;
 
 namespace PictureCollection.Tests
 {
     /// <summary>
-    /// The game's services as EngineGameFactory makes them, on a real GraphicsDevice (under Xvfb)
+    /// The game's services as EngineLoader and EngineGameFactory make them, on a real GraphicsDevice (under Xvfb),
+    /// over a storage of their own on a save folder of their own
     /// </summary>
     public sealed class GameServicesFixture : IDisposable
     {
         private readonly TestDeviceGame m_game = new TestDeviceGame();
-        private readonly StorageMgr m_storageMgr;
 
         public GameServicesFixture()
         {
             m_game.RunOneFrame();
-            m_storageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-            Services = NewServices(m_game, m_storageMgr);
-        }
+            SaveDir = GameRun.NewSaveDir();
+            Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", SaveDir);
 
-        /// <summary>The same services on a game's device, over a storage of its own</summary>
-        internal static GameBaseServices NewServices(Microsoft.Xna.Framework.Game game, StorageMgr storageMgr)
-        {
             EngineGameFactory factory = new EngineGameFactory();
-            EngineBaseServices coreServices = new EngineBaseServices(game.Services, game.GraphicsDevice, factory.Config.VirtualScreenType, false);
-            return (GameBaseServices)((EngineGame)factory.Alloc(coreServices, storageMgr)).BaseServices;
+            EngineBaseServices coreServices = new EngineBaseServices(m_game.Services, m_game.GraphicsDevice, factory.Config.VirtualScreenType, false);
+            StorageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
+            Services = (GameBaseServices)((EngineGame)factory.Alloc(coreServices, StorageMgr)).BaseServices;
         }
 
+        public string SaveDir { get; private set; }
+        public StorageMgr StorageMgr { get; private set; }
         public GameBaseServices Services { get; private set; }
 
         public void Dispose()
         {
-            m_storageMgr.Dispose();
+            StorageMgr.Dispose();
             m_game.Dispose();
+            if (Directory.Exists(SaveDir))
+                Directory.Delete(SaveDir, true);
         }
     }
 
@@ -136,7 +137,7 @@ namespace PictureCollection.Tests
     }
 
     /// <summary>
-    /// J1-J9: the program from its start (GameRun: EngineLoader and the game's factory, one frame at a time)
+    /// J1-J9: the program from its start (GameRun: Game1, one frame at a time)
     /// played with the virtual pad: which screen each button opens and closes.
     /// </summary>
     public class GameTests
@@ -151,7 +152,7 @@ namespace PictureCollection.Tests
             return Field<MainWin>((ImageShow)run.ActiveView, "m_mainWin");
         }
 
-        private static ImageWin ImageWinOf(GameRun run)
+        internal static ImageWin ImageWinOf(GameRun run)
         {
             return Field<ImageWin>(MainWinOf(run), "m_winImage");
         }
@@ -164,14 +165,13 @@ namespace PictureCollection.Tests
             bool bBackgroundVisible = false;
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.Until(() => run.Top == "PressStartView");
                 yield return run.Frames(30);
-                EngineGame engineGame = Field<EngineGame>(Field<EngineLoader>(run, "m_loader"), "m_game");
                 views = run.Views.ToArray();
-                stacked = Field<ViewMgr>(engineGame, "m_viewMgr").Count;
-                bBackgroundVisible = Field<MenuBackgroundImage>(engineGame, "m_menuBackgroundImage").IsVisible;
+                stacked = run.ViewMgr.Count;
+                bBackgroundVisible = Field<MenuBackgroundImage>(run.Game, "m_menuBackgroundImage").IsVisible;
             }
 
             // on MainMenuEmpty, on MenuBackgroundImage
@@ -186,7 +186,7 @@ namespace PictureCollection.Tests
             IView title = null, back = null;
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.Until(() => run.Top == "PressStartView");
                 yield return run.Frames(30);
@@ -208,7 +208,7 @@ namespace PictureCollection.Tests
         {
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 ImageWin imageWin = ImageWinOf(run);
@@ -236,7 +236,7 @@ namespace PictureCollection.Tests
         {
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 ImageWin imageWin = ImageWinOf(run);
@@ -260,7 +260,7 @@ namespace PictureCollection.Tests
             GameWindow puzzle = null;
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 ImageWin imageWin = ImageWinOf(run);
@@ -283,7 +283,7 @@ namespace PictureCollection.Tests
         {
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartPuzzle(pad, 0);
                 ImageWin imageWin = ImageWinOf(run);
@@ -311,7 +311,7 @@ namespace PictureCollection.Tests
         {
             GameRun.Play(Script);
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartPuzzle(pad, 3);
                 ImageWin imageWin = ImageWinOf(run);
@@ -355,7 +355,7 @@ namespace PictureCollection.Tests
                 Guide.SYS_SetTrialMode(true);
             }
 
-            IEnumerable Script(SdlInputGame game, GameRun run, int pad)
+            IEnumerable Script(SdlInput input, GameRun run, int pad)
             {
                 yield return run.StartSlideshow(pad);
                 yield return run.Press(pad, PadButton.B);

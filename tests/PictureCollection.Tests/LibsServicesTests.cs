@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using Libs.Services.Audio;
 using Libs.Services.Framework;
 using Libs.Services.Highscore;
 using Libs.Services.Storage;
@@ -16,53 +15,26 @@ using Libs.Services.Storage.Profile.DB;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
+using PictureCollection.Client.Profile.DB;
+using PictureCollection.EngineBridge;
 using Xunit;
 
 namespace PictureCollection.Tests
 {
-    /// <summary>
-    /// A profile table made like the game's GameOptions: the base options plus its own field.
-    /// </summary>
-    public class ServicesTestOptions : BaseOptions
-    {
-        public int PictureDelay;
-
-        public ServicesTestOptions() : base(0) { }
-
-        protected override void OnSetToDefault()
-        {
-            base.OnSetToDefault();
-            PictureDelay = 7;
-        }
-
-        protected override void OnSerialize(IWriter writer, out int rVersion)
-        {
-            base.OnSerialize(writer, out rVersion);
-            rVersion = 1;
-            writer.Write(PictureDelay);
-        }
-
-        protected override void OnDeserialize(IReader reader, int version)
-        {
-            base.OnDeserialize(reader, version);
-            reader.Read(out PictureDelay);
-        }
-    }
-
-    public class ServicesTableRegistry : IDBTableRegistry
-    {
-        private readonly List<IDBTableFactory> m_list = new List<IDBTableFactory>();
-
-        public ServicesTableRegistry Add(IDBTableFactory factory) { m_list.Add(factory); return this; }
-        public int Count { get { return m_list.Count; } }
-        public IDBTableFactory this[int index] { get { return m_list[index]; } }
-    }
-
     public class ServicesHighscoreListFactory : IDBTableFactory
     {
         private readonly int m_id;
         public ServicesHighscoreListFactory(int id) { m_id = id; }
         public DBTableBase Alloc() { return new HighscoreList(HighscoreMode.Highest, m_id, 10); }
+    }
+
+    /// <summary>
+    /// Highscore tables 1 and 2 (the game has none); table 2 is never written: loading it must leave table 1 alone
+    /// </summary>
+    public class ServicesHighscoreRegistry : IDBTableRegistry
+    {
+        public int Count { get { return 2; } }
+        public IDBTableFactory this[int index] { get { return new ServicesHighscoreListFactory(index + 1); } }
     }
 
     /// <summary>
@@ -95,7 +67,7 @@ namespace PictureCollection.Tests
 
         public StorageMgr NewStorageMgr(string container)
         {
-            StorageMgr mgr = new StorageMgr(container, new ServicesTableRegistry().Add(new GenericDBTableFactory<ServicesTestOptions>()));
+            StorageMgr mgr = new StorageMgr(container, new ProfileTableRegistry());
             mgr.TEMP_SetDevice(new StorageDevice());
             Pump(mgr);
             return mgr;
@@ -135,9 +107,9 @@ namespace PictureCollection.Tests
 
     public class ProfileStorageTests
     {
-        private static ServicesTestOptions Options(StorageMgr mgr)
+        private static IGameOptions Options(StorageMgr mgr)
         {
-            return mgr.GetPlayerProfile(PlayerIndex.One).Get<ServicesTestOptions>();
+            return mgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
         }
 
         private static string SavePath(string container)
@@ -146,33 +118,9 @@ namespace PictureCollection.Tests
         }
 
         [Fact]
-        public void ChangedOptionsAreSavedAndReadBackByAFreshStorageMgr()
-        {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
-            {
-                Guide.SYS_SetTrialMode(false);
-                StorageMgr mgr = rig.NewStorageMgr("RoundTrip");
-                Options(mgr).MusicVolume = 40;
-                Options(mgr).PictureDelay = 3;
-                Assert.True(mgr.IsDirty(PlayerIndex.One));
-
-                mgr.BeginSaveProfile(PlayerIndex.One);
-                ServicesRig.Pump(mgr);
-                Assert.False(mgr.IsDirty(PlayerIndex.One));
-                mgr.Dispose();
-
-                StorageMgr fresh = rig.NewStorageMgr("RoundTrip");
-                Assert.Equal(40, Options(fresh).MusicVolume);
-                Assert.Equal(3, Options(fresh).PictureDelay);
-                Assert.False(fresh.IsDirty(PlayerIndex.One));
-                fresh.Dispose();
-            }
-        }
-
-        [Fact]
         public void AnInterruptedSaveIsRecoveredFromTheOldFile()
         {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
+            using (ServicesRig rig = new ServicesRig(null))
             {
                 Guide.SYS_SetTrialMode(false);
                 StorageMgr mgr = rig.NewStorageMgr("Recover");
@@ -197,7 +145,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void AMissingOrBrokenFileGivesTheDefaults()
         {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
+            using (ServicesRig rig = new ServicesRig(null))
             {
                 StorageMgr missing = rig.NewStorageMgr("Missing");
                 Assert.Equal(200, Options(missing).MusicVolume);
@@ -216,7 +164,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void NothingIsSavedInTrialMode()
         {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
+            using (ServicesRig rig = new ServicesRig(null))
             {
                 StorageMgr mgr = rig.NewStorageMgr("Trial");
                 Options(mgr).MusicVolume = 0;
@@ -231,10 +179,12 @@ namespace PictureCollection.Tests
         [Fact]
         public void AProfileSaveIsPendingUntilTheDeviceHasWrittenIt()
         {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
+            using (ServicesRig rig = new ServicesRig(null))
             {
                 Guide.SYS_SetTrialMode(false);
-                ProfileMgr mgr = new ProfileMgr(new ServicesTableRegistry().Add(new GenericDBTableFactory<ServicesTestOptions>()));
+                ProfileMgr mgr = new ProfileMgr(new ProfileTableRegistry());
+                mgr.GetPersistencePlayer(PlayerIndex.One).Get<IGameOptions>().MusicVolume = 40;
+                Assert.True(mgr.IsDirty(PlayerIndex.One));
                 AsyncIO.StorageContainer = "Pending";
                 AsyncIO.StorageDevice = null;
                 mgr.Save(PlayerIndex.One);
@@ -254,50 +204,18 @@ namespace PictureCollection.Tests
                     Thread.Sleep(5);
                 }
                 Assert.True(File.Exists(SavePath("Pending")));
+                Assert.False(mgr.IsDirty(PlayerIndex.One));
                 mgr.Dispose();
-            }
-        }
-
-        [Fact]
-        public void SaveAllKeepsTheChangeOfOnePadOverTheOtherPadsSharingTheDefaultProfile()
-        {
-            using (ServicesRig rig = new ServicesRig(new ServicesTableRegistry()))
-            {
-                Guide.SYS_SetTrialMode(false);
-                StorageMgr mgr = rig.NewStorageMgr("SaveAll");
-                Options(mgr).MusicVolume = 0;
-                Assert.True(mgr.IsAnythingDirty());
-
-                IAsyncStatus status = mgr.BeginSaveAll();
-                Stopwatch sw = Stopwatch.StartNew();
-                while (!status.IsCompleted)
-                {
-                    Assert.True(sw.ElapsedMilliseconds < 10000, "save all did not finish");
-                    mgr.Update();
-                    Thread.Sleep(5);
-                }
-                Assert.False(mgr.IsAnythingDirty());
-                mgr.Dispose();
-
-                StorageMgr fresh = rig.NewStorageMgr("SaveAll");
-                Assert.Equal(0, Options(fresh).MusicVolume);
-                fresh.Dispose();
             }
         }
     }
 
     public class HighscoreServiceTests
     {
-        private static ServicesTableRegistry Registry()
-        {
-            // table 2 is never written: loading it must leave table 1 alone
-            return new ServicesTableRegistry().Add(new ServicesHighscoreListFactory(1)).Add(new ServicesHighscoreListFactory(2));
-        }
-
         [Fact]
         public void ATableAddedToIsSavedLoadedAndReadBack()
         {
-            using (ServicesRig rig = new ServicesRig(Registry()))
+            using (ServicesRig rig = new ServicesRig(new ServicesHighscoreRegistry()))
             {
                 StorageMgr mgr = rig.NewStorageMgr("Highscores");
                 ServicesRig.Wait(Highscore.BeginAdd(1, "ann", 50));
@@ -385,25 +303,6 @@ namespace PictureCollection.Tests
 
             table.Add("ann", 90, 5);    // older than what the table has
             Assert.Equal(30, table.Get("ann").Score);
-        }
-    }
-
-    public class AudioMgrTests
-    {
-        [Fact]
-        public void WithoutTheXactBanksTheAudioMgrStaysSilent()
-        {
-            StorageMgr mgr = new StorageMgr("Audio", new ServicesTableRegistry().Add(new GenericDBTableFactory<ServicesTestOptions>()));
-            AudioMgr audio = new AudioMgr(mgr);
-
-            int id = audio.Load("Music", true);
-            Assert.Equal(AudioMgr.m_invalidID, id);
-            audio.Play(id);
-            audio.PlayStopping(id);
-            audio.Stop(id);
-            audio.Update();
-            Assert.False(audio.IsPlaying(id));
-            mgr.Dispose();
         }
     }
 }

@@ -19,39 +19,6 @@ using Xunit;
 namespace PictureCollection.Tests
 {
     /// <summary>
-    /// The view stack's services as EngineLoader and EngineGameFactory make them, on a real GraphicsDevice (under Xvfb)
-    /// </summary>
-    public sealed class ViewStackFixture : IDisposable
-    {
-        private readonly TestDeviceGame m_game = new TestDeviceGame();
-
-        public ViewStackFixture()
-        {
-            m_game.RunOneFrame();
-
-            SaveDir = Path.Combine(Path.GetTempPath(), "pc-libsui-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("PICTURECOLLECTION_SAVE_DIR", SaveDir);
-
-            EngineBaseServices coreServices = new EngineBaseServices(m_game.Services, m_game.GraphicsDevice, VirtualScreenType.Normal, false);
-            StorageMgr = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-            Services = new ViewBaseServices(coreServices, null, StorageMgr, coreServices.UITexMgr,
-                                            new GameSoundMgr(StorageMgr), new GameMenuConfig());
-        }
-
-        public string SaveDir { get; private set; }
-        public StorageMgr StorageMgr { get; private set; }
-        public ViewBaseServices Services { get; private set; }
-
-        public void Dispose()
-        {
-            StorageMgr.Dispose();
-            m_game.Dispose();
-            if (Directory.Exists(SaveDir))
-                Directory.Delete(SaveDir, true);
-        }
-    }
-
-    /// <summary>
     /// A view that notes what the ViewMgr does to it, and pushes or closes when told to (from its own Update, as views do)
     /// </summary>
     internal class ProbeView : ViewBaseEx
@@ -114,11 +81,11 @@ namespace PictureCollection.Tests
         }
     }
 
-    public class ViewStackTests : IClassFixture<ViewStackFixture>
+    public class ViewStackTests : IClassFixture<GameServicesFixture>
     {
-        private readonly ViewStackFixture m_fixture;
+        private readonly GameServicesFixture m_fixture;
 
-        public ViewStackTests(ViewStackFixture fixture)
+        public ViewStackTests(GameServicesFixture fixture)
         {
             m_fixture = fixture;
         }
@@ -202,11 +169,11 @@ namespace PictureCollection.Tests
         }
     }
 
-    public class SaveAllDialogTests : IClassFixture<ViewStackFixture>
+    public class SaveAllDialogTests : IClassFixture<GameServicesFixture>
     {
-        private readonly ViewStackFixture m_fixture;
+        private readonly GameServicesFixture m_fixture;
 
-        public SaveAllDialogTests(ViewStackFixture fixture)
+        public SaveAllDialogTests(GameServicesFixture fixture)
         {
             m_fixture = fixture;
         }
@@ -220,6 +187,17 @@ namespace PictureCollection.Tests
                 viewMgr.Update();
                 Thread.Sleep(5);
             }
+        }
+
+        private static void Load(StorageMgr storageMgr, StorageDevice device)
+        {
+            storageMgr.TEMP_SetDevice(device);
+            for (int i = 0; i < 400 && storageMgr.IsPending(StorageState.None); i++)
+            {
+                storageMgr.Update();
+                Thread.Sleep(5);
+            }
+            storageMgr.Update();
         }
 
         private static IBaseOptions MakeProfileDirty(StorageMgr storageMgr)
@@ -243,14 +221,8 @@ namespace PictureCollection.Tests
             {
                 // the device WinStorage hands on; its profiles load first
                 StorageDevice device = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
-                storageMgr.TEMP_SetDevice(device);
-                for (int i = 0; i < 400 && storageMgr.IsPending(StorageState.None); i++)
-                {
-                    storageMgr.Update();
-                    Thread.Sleep(5);
-                }
-                storageMgr.Update();
-                MakeProfileDirty(storageMgr);
+                Load(storageMgr, device);
+                IBaseOptions options = MakeProfileDirty(storageMgr);
 
                 ViewMgr viewMgr = new ViewMgr(m_fixture.Services);
                 ProbeView menuBackground = new ProbeView(m_fixture.Services, ViewRenderMode.Solid);
@@ -276,6 +248,12 @@ namespace PictureCollection.Tests
                 Assert.Equal(new[] { "focus" }, menuBackground.Events);
                 Assert.False(storageMgr.IsPending(StorageState.None));
                 Assert.True(File.Exists(Path.Combine(m_fixture.SaveDir, "15Puzzle", "default.sav")));
+
+                // all four pads share default.sav while nobody is signed in: pad One's change is what the next start reads
+                StorageMgr fresh = new StorageMgr("15Puzzle", new ProfileTableRegistry());
+                Load(fresh, device);
+                Assert.Equal(options.MusicVolume, fresh.GetPlayerProfile(PlayerIndex.One).Get<IBaseOptions>().MusicVolume);
+                fresh.Dispose();
             }
             finally
             {

@@ -21,13 +21,13 @@ namespace PictureCollection.Tests
         protected override void DeserializeEx(IShadowReader reader) { }
     }
 
-    public class NetHudTests : IClassFixture<ViewStackFixture>
+    public class NetHudTests : IClassFixture<GameServicesFixture>
     {
         private static readonly Vector4 ReadyFrame = new Vector4(.9f, .9f, 0, 1);
 
-        private readonly ViewStackFixture m_fixture;
+        private readonly GameServicesFixture m_fixture;
 
-        public NetHudTests(ViewStackFixture fixture)
+        public NetHudTests(GameServicesFixture fixture)
         {
             m_fixture = fixture;
         }

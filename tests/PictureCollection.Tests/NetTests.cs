@@ -196,7 +196,7 @@ namespace PictureCollection.Tests
         private readonly SignedInGamer m_guest = SignedInGamer.SYS_Create(PlayerIndex.Two, "Guest");
         private readonly List<Action> m_disposes = new List<Action>();
 
-        public NetRig(ViewStackFixture fixture)
+        public NetRig(GameServicesFixture fixture)
         {
             Services = fixture.Services;
             ViewMgr = new ViewMgr(Services);
@@ -258,6 +258,8 @@ namespace PictureCollection.Tests
             NetTestConnection guest = new NetTestConnection();
             AvailableNetworkSessionCollection found = (AvailableNetworkSessionCollection)RunDialog(r => new DlgNetworkSessionFind(Services, "Find", "Wait",
                 new NetSessionConfig(4, PlayerIndex.Two, NetworkSessionType.SystemLink, false), new NetworkSessionProperties(), r.OnResult));
+            Assert.Single(found);
+            Assert.Equal(3, found[0].OpenPublicGamerSlots);
             NetworkSession session = (NetworkSession)RunDialog(r => new DlgNetworkSessionJoin(Services, "Join", "Wait", found[0], r.OnResult));
 
             VirtualNetClient net = new VirtualNetClient();
@@ -294,11 +296,11 @@ namespace PictureCollection.Tests
         }
     }
 
-    public class NetTests : IClassFixture<ViewStackFixture>
+    public class NetTests : IClassFixture<GameServicesFixture>
     {
-        private readonly ViewStackFixture m_fixture;
+        private readonly GameServicesFixture m_fixture;
 
-        public NetTests(ViewStackFixture fixture)
+        public NetTests(GameServicesFixture fixture)
         {
             m_fixture = fixture;
         }
@@ -312,42 +314,20 @@ namespace PictureCollection.Tests
             return count;
         }
 
-        // A host creates a SystemLink session through DlgNetworkSessionCreate; a second gamer of this machine
-        // finds it (DlgNetworkSessionFind) and joins it (DlgNetworkSessionJoin); both machines see both gamers
-        [Fact]
-        public void HostCreatesASessionAndASecondGamerFindsAndJoinsIt()
-        {
-            using (NetRig rig = new NetRig(m_fixture))
-            {
-                NetworkSession host = (NetworkSession)rig.RunDialog(r => new DlgNetworkSessionCreate(rig.Services, "Create", "Wait",
-                    new NetSessionConfig(4, PlayerIndex.One, NetworkSessionType.SystemLink, true), new NetworkSessionProperties(), r.OnResult));
-                Assert.NotNull(host);
-                rig.Keep(host.Dispose);
-                Assert.True(host.IsHost);
-
-                AvailableNetworkSessionCollection found = (AvailableNetworkSessionCollection)rig.RunDialog(r => new DlgNetworkSessionFind(rig.Services, "Find", "Wait",
-                    new NetSessionConfig(4, PlayerIndex.Two, NetworkSessionType.SystemLink, false), new NetworkSessionProperties(), r.OnResult));
-                Assert.Single(found);
-                Assert.Equal(3, found[0].OpenPublicGamerSlots);
-
-                NetworkSession guest = (NetworkSession)rig.RunDialog(r => new DlgNetworkSessionJoin(rig.Services, "Join", "Wait", found[0], r.OnResult));
-                Assert.NotNull(guest);
-                rig.Keep(guest.Dispose);
-                Assert.False(guest.IsHost);
-                Assert.Equal("Guest", guest.LocalGamers[0].Gamertag);
-                Assert.Equal("Host", guest.Host.Gamertag);
-                Assert.Equal("Guest", host.FindGamerById(guest.LocalGamers[0].Id).Gamertag);
-            }
-        }
-
-        // The lobby the host's server runs reaches the guest as the shadow its connection hands over, and
-        // follows the server's changes: the guest's connection record, then the game state
+        // Both machines see both gamers of the session the guest joined; the lobby the host's server runs reaches the
+        // guest as the shadow its connection hands over, and follows the server's changes: the guest's connection
+        // record, then the game state
         [Fact]
         public void ShadowedLobbyAppearsOnTheClientAndFollowsTheServer()
         {
             using (NetRig rig = new NetRig(m_fixture))
             {
                 var (host, guest, guestNet) = rig.StartHostAndJoinGuest();
+                NetworkSession session = guestNet.Session;
+                Assert.False(session.IsHost);
+                Assert.Equal("Guest", session.LocalGamers[0].Gamertag);
+                Assert.Equal("Host", session.Host.Gamertag);
+                Assert.Equal("Guest", host.Net.Session.FindGamerById(session.LocalGamers[0].Id).Gamertag);
 
                 Assert.IsType<GenericLobbyShadow<GenericGame>>(guest.Lobby);
                 Assert.Equal(GameState.Lobby, guest.Lobby.State);

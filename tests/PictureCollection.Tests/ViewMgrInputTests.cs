@@ -38,12 +38,12 @@ namespace PictureCollection.Tests
         }
 
         [Fact]
-        public void PadButtonAndKeyReachTheTopViewAsTheNamesTheGameReactsTo()
+        public void KeyReachesTheTopViewAsTheNamesTheGameReactsTo()
         {
             RecordingView view = new RecordingView();
-            SdlInputGame.Run(Script);
+            SdlInput.Run(Script);
 
-            IEnumerable Script(SdlInputGame game)
+            IEnumerable Script(SdlInput input, Game game)
             {
                 // as EngineGame makes it, with the game's menu config
                 ViewBaseServices services = new ViewBaseServices(
@@ -51,26 +51,20 @@ namespace PictureCollection.Tests
                     null, null, null, null, new GameMenuConfig());
                 ViewMgr viewMgr = new ViewMgr(services);
                 viewMgr.SecurePush(view);
-                int pad = game.Plug();
                 while (!view.Focused)
                 {
                     viewMgr.Update();
                     yield return null;
                 }
-                game.Press(pad, SdlInputGame.PadButton.B, true);
+                input.Key(SdlInput.KeyDown, true);
                 yield return VirtualGamepadTests.Frames(2, () => viewMgr.Update());
-                game.Press(pad, SdlInputGame.PadButton.B, false);
-                yield return VirtualGamepadTests.Frames(2, () => viewMgr.Update());
-                game.Key(SdlInputGame.KeyDown, true);
-                yield return VirtualGamepadTests.Frames(2, () => viewMgr.Update());
-                game.Key(SdlInputGame.KeyDown, false);
+                input.Key(SdlInput.KeyDown, false);
                 yield return VirtualGamepadTests.Frames(2, () => viewMgr.Update());
             }
 
-            // B: Cancel, the cursor key: Down in the slideshow, MenuDown in the menus
+            // the cursor key: Down in the slideshow, MenuDown in the menus
             Assert.Equal(new[]
             {
-                (VirtualButtons.Cancel, true), (VirtualButtons.Cancel, false),
                 (VirtualButtons.MenuDown, true), (VirtualButtons.Down, true),
                 (VirtualButtons.MenuDown, false), (VirtualButtons.Down, false),
             }, view.Buttons);
