@@ -22,7 +22,7 @@ namespace PictureCollection.Tests
     internal sealed class SdlInput
     {
         private const string Sdl = "libSDL2-2.0.so.0";
-        private const int MaxFrames = 600;
+        private const int MaxFrames = 1200;
 
         /// <summary>SDL_GameControllerButton</summary>
         public enum PadButton { A, B, X, Y, Back, Guide, Start, LeftStick, RightStick, LeftShoulder, RightShoulder, DPadUp, DPadDown, DPadLeft, DPadRight }

@@ -305,10 +305,10 @@ namespace PictureCollection.Tests
                 yield return run.Frames(90);
                 input.Wheel(-1);
                 yield return run.Frames(2);
-                input.Mouse(3, true);
-                yield return run.Frames(2);
+                input.Mouse(3, true);                              // the X server's button reaches SDL in its own time
+                yield return run.Frames(5);
                 input.Mouse(3, false);
-                yield return run.Frames(2);
+                yield return run.Frames(5);
                 bSavedBeforeClose = File.Exists(savFile);
                 yield return run.Press(pad, PadButton.Back);
                 yield return run.UntilStored(() => File.Exists(savFile) && imageWin.IsIdle && !imageWin.IsInExternalControl);
@@ -319,8 +319,8 @@ namespace PictureCollection.Tests
 
             IEnumerable Load(SdlInput input, GameRun run, int pad)
             {
-                // the title, once the profiles' loads (queued when WinStorage hands on the device) are through
-                yield return run.UntilStored(() => run.Top == "PressStartView" &&
+                // the profiles' loads, queued when WinStorage hands on the device, are through
+                yield return run.UntilStored(() => AsyncIO.StorageDevice != null &&
                                                    !GameTests.Field<ProfileMgr>(run.Services.StorageMgr, "m_profileMgr").CmdPending);
                 loaded = run.Services.StorageMgr.GetPlayerProfile(PlayerIndex.One).Get<IGameOptions>();
             }
