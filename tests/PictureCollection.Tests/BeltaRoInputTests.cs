@@ -78,23 +78,23 @@ namespace PictureCollection.Tests
                 game.RunOneFrame();
                 input.m_script.Push(script(input).GetEnumerator());
                 while (input.Step())
-                {
-                    pump.Invoke(platform, null);
-                    game.IsFixedTimeStep = false;   // one Update a frame, without waiting for the next 60th of a second
-                    game.Tick();
-                }
+                    Frame();
                 // the window closes; MonoGame drops the unplugged pads on the next frames (one it still held would outlive SDL)
                 while (input.m_pads.Count > 0)
                     input.Unplug(input.m_pads.Count - 1);
                 game.Exit();
                 for (int i = 0; i < 3; i++)
-                {
-                    pump.Invoke(platform, null);
-                    game.Tick();
-                }
+                    Frame();
                 if (input.m_error != null)
                     System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(input.m_error).Throw();
                 Assert.True(input.m_frames < MaxFrames, "the script did not end");
+
+                void Frame()
+                {
+                    pump.Invoke(platform, null);
+                    game.IsFixedTimeStep = false;   // one Update a frame, without waiting for the next 60th of a second
+                    game.Tick();
+                }
             }
         }
 

@@ -189,17 +189,6 @@ namespace PictureCollection.Tests
             }
         }
 
-        private static void Load(StorageMgr storageMgr, StorageDevice device)
-        {
-            storageMgr.TEMP_SetDevice(device);
-            for (int i = 0; i < 400 && storageMgr.IsPending(StorageState.None); i++)
-            {
-                storageMgr.Update();
-                Thread.Sleep(5);
-            }
-            storageMgr.Update();
-        }
-
         private static IBaseOptions MakeProfileDirty(StorageMgr storageMgr)
         {
             IBaseOptions options = storageMgr.GetPlayerProfile(PlayerIndex.One).Get<IBaseOptions>();
@@ -221,7 +210,8 @@ namespace PictureCollection.Tests
             {
                 // the device WinStorage hands on; its profiles load first
                 StorageDevice device = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
-                Load(storageMgr, device);
+                storageMgr.TEMP_SetDevice(device);
+                ServicesRig.Pump(storageMgr);
                 IBaseOptions options = MakeProfileDirty(storageMgr);
 
                 ViewMgr viewMgr = new ViewMgr(m_fixture.Services);
@@ -251,7 +241,8 @@ namespace PictureCollection.Tests
 
                 // all four pads share default.sav while nobody is signed in: pad One's change is what the next start reads
                 StorageMgr fresh = new StorageMgr("15Puzzle", new ProfileTableRegistry());
-                Load(fresh, device);
+                fresh.TEMP_SetDevice(device);
+                ServicesRig.Pump(fresh);
                 Assert.Equal(options.MusicVolume, fresh.GetPlayerProfile(PlayerIndex.One).Get<IBaseOptions>().MusicVolume);
                 fresh.Dispose();
             }
