@@ -7,6 +7,7 @@ using Libs.Services.Storage;
 using Libs.UI.Stack;
 using Libs.UI.Stack.View;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using PictureCollection.Client;
 using PictureCollection.Client.Profile.DB;
 using PictureCollection.Client.View.Game;
@@ -224,6 +225,15 @@ namespace PictureCollection.Tests
                 Assert.False(bar.Active);
                 yield return run.Press(pad, PadButton.DPadUp);
                 Assert.True(bar.Active);
+
+                // an unlimited delay (OptionsMenu's last) stops the timed advance; right and left still browse
+                Field<IGameOptions>(imageWin, "m_options").PictureDelay = -1;
+                foreach ((PadButton button, int picture) in new[] { (PadButton.DPadRight, 0), (PadButton.DPadLeft, 26) })
+                {
+                    yield return run.Press(pad, button);
+                    yield return run.Until(() => imageWin.CurrentImageId == picture);
+                    Assert.Same(run.Services.TexMgr.Image(picture), Field<Texture2D>(imageWin, "m_texture"));
+                }
 
                 Field<IGameOptions>(imageWin, "m_options").PictureDelay = 1;
                 yield return run.Until(() => imageWin.CurrentImageId == 0 && imageWin.IsIdle);

@@ -277,7 +277,7 @@ namespace PictureCollection.Client.View.Game
                                     {
                                         m_barWindow.Active = true;
                                         PreviousImage();
-                                        PreviousImage();
+                                        if (m_options.PictureDelay > 0) PreviousImage(); else SetImage();
                                         m_updateCounter = Int32.MaxValue - 1;
                                         m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)1));
                                     }
@@ -289,6 +289,7 @@ namespace PictureCollection.Client.View.Game
                                     {
                                         m_barWindow.Active = true;
                                         m_updateCounter = Int32.MaxValue - 1;
+                                        if (m_options.PictureDelay <= 0) { NextImage(); SetImage(); }
                                         m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)1));
                                     }
                                     break;
