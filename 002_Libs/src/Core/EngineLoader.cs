@@ -246,7 +246,7 @@ namespace Libs.Core
 
             GraphicsAdapter adapter = GraphicsAdapter.DefaultAdapter;
 
-            if ((Config.DebugForcedResolution != ConfigData.Resolution.Auto && adapter.IsWideScreen == true) ||
+            if ((Config.DebugForcedResolution == ConfigData.Resolution.Auto && adapter.IsWideScreen == true) ||
                 ((Config.DebugForcedResolution == ConfigData.Resolution.HD720 || Config.DebugForcedResolution == ConfigData.Resolution.HD1080) &&
                 adapter.CurrentDisplayMode.AspectRatio >= 1.3f))
             {
