@@ -152,6 +152,18 @@ namespace PictureCollection.Tests
             Assert.False(parent.IsDisposed);
             Assert.Equal(1, mgr.Count);
 
+            // a window closed with a child of its own takes the child out of the manager too
+            RecordingWindow grandchild = Window(0, 0, 10, 10);
+            child = Window(10, 20, 50, 50);
+            child.InitChildren.Add(grandchild);
+            mgr.SecureAddChild(parent, child);
+            mgr.Update();
+            Assert.Equal(3, mgr.Count);
+            parent.CloseOnUpdate = child;
+            mgr.Update();
+            Assert.True(grandchild.IsDisposed);
+            Assert.Equal(1, mgr.Count);
+
             mgr.Dispose();
             Assert.True(parent.IsDisposed);
         }

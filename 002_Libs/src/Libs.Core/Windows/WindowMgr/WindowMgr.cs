@@ -442,7 +442,7 @@ namespace Libs.Core.WindowManager
 			BuildEffectTextures(windowList, length, effectWinIdxList);
 
 			for (int i = 0; i < length; ++i) {
-				if (windowList[i].Window.Effect == null) {
+				if (windowList[i].Window.Effect == null || windowList[i].Window.Effect.Status != WindowStatus.Running) {
 					if (windowList[i].DrawCount == 0) {
 						Point offset = windowList[i].ScreenSpaceWinOffset;
 
@@ -604,6 +604,7 @@ namespace Libs.Core.WindowManager
 					hasCrashed = true;
 				}
 			}
+			m_winDict.Remove(parent.Handle);
 			return !hasCrashed;
 		}
 
