@@ -138,9 +138,10 @@ namespace Libs.Render.Particles.Basic
 			for (int p = 0; p < m_particleCount; p++)
 			{
 				Vector4 clip = Vector4.Transform(m_positions[p].Position, match);
-				Vector3 center = new Vector3(clip.X, clip.Y, clip.Z) / clip.W;
-				float halfX = m_positions[p].Size * pixelX;
-				float halfY = m_positions[p].Size * pixelY;
+				bool behind = clip.W <= 0f;
+				Vector3 center = behind ? Vector3.Zero : new Vector3(clip.X, clip.Y, clip.Z) / clip.W;
+				float halfX = behind ? 0f : m_positions[p].Size * pixelX;
+				float halfY = behind ? 0f : m_positions[p].Size * pixelY;
 				Color color = new Color(m_positions[p].Color);
 
 				int v = p * 6;
