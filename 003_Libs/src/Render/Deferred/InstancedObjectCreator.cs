@@ -19,16 +19,17 @@ namespace Libs.Render.Deferred
             // Create the index buffer
             int iMaxIndices = indices.Length;
             int ibfsize = iMaxIndices * sizeof(ushort) * maxInstances;
-            instancedModel.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, ibfsize / sizeof(ushort), BufferUsage.WriteOnly);
+            instancedModel.IndexBuffer = new IndexBuffer(device, IndexElementSize.ThirtyTwoBits, ibfsize / sizeof(ushort), BufferUsage.WriteOnly);
+            int[] indices32 = Array.ConvertAll(indices, x => (int)x);
 
             for (int i = 0; i < maxInstances; ++i)
             {
-                instancedModel.IndexBuffer.SetData(i * indices.Length * sizeof(ushort), indices, 0, indices.Length);
+                instancedModel.IndexBuffer.SetData(i * indices32.Length * sizeof(int), indices32, 0, indices32.Length);
 
                 // correct the indices for the next data set
                 for (int j = 0; j < indices.Length; ++j)
                 {
-                    indices[j] += (ushort)vertices.Length;
+                    indices32[j] += vertices.Length;
                 }
             }
 
