@@ -127,10 +127,11 @@ namespace Libs.Render.Particles
                             m_active.Add(ps);
 
                             ps.Projection = m_projectionMatrix;
+                            Matrix view = m_viewMatrix;
                             if (m_bIsWidescreen) {
-                                m_viewMatrix = Matrix.CreateScale(0.75f, 1.0f, 1.0f); 
+                                view = m_viewMatrix * Matrix.CreateScale(0.75f, 1.0f, 1.0f); 
                             }
-                            ps.View = m_viewMatrix;
+                            ps.View = view;
                             ps.World = m_worldMatrix;
                             ps.Color = Vector4.One;
                             return ps;
@@ -153,10 +154,11 @@ namespace Libs.Render.Particles
                             m_active.Add(ps);
 
                             ps.Projection = m_projectionMatrix;
+                            Matrix view = m_viewMatrix;
                             if (m_bIsWidescreen) {
-                                m_viewMatrix = Matrix.CreateScale(0.75f, 1.0f, 1.0f); 
+                                view = m_viewMatrix * Matrix.CreateScale(0.75f, 1.0f, 1.0f); 
                             }
-                            ps.View = m_viewMatrix;
+                            ps.View = view;
                             ps.World = m_worldMatrix;
                             ps.Color = Vector4.One;
                             return ps;
