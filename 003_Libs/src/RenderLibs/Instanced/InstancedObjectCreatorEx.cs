@@ -47,15 +47,28 @@ namespace Libs.Render.Instanced
             // store number of indices for all instances that will be stored in index buffer
             var batchModelIndices = numIndices * 2 * maxInstances;
 
-            model.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits,
+            var use32BitIndices = vertices.Length * maxInstances > ushort.MaxValue + 1;
+            var wideIndices = new int[numIndices];
+            for (var j = 0; j < numIndices; j++)
+                wideIndices[j] = indices[j];
+
+            model.IndexBuffer = new IndexBuffer(device,
+                use32BitIndices ? IndexElementSize.ThirtyTwoBits : IndexElementSize.SixteenBits,
                 batchModelIndices / 2,
                 BufferUsage.WriteOnly);
             for (var i = 0; i < maxInstances; i++)
             {
-                model.IndexBuffer.SetData(i * indices.Length * 2, indices,
-                   0, indices.Length);
+                if (use32BitIndices)
+                    model.IndexBuffer.SetData(i * indices.Length * 4, wideIndices,
+                       0, wideIndices.Length);
+                else
+                    model.IndexBuffer.SetData(i * indices.Length * 2, indices,
+                       0, indices.Length);
                 for (var j = 0; j < indices.Length; j++)
+                {
                     indices[j] += (ushort)vertices.Length;
+                    wideIndices[j] += vertices.Length;
+                }
             }
 
             // store all instances from model into a vertex buffer.
@@ -126,15 +139,28 @@ namespace Libs.Render.Instanced
             // store number of indices for all instances that will be stored in index buffer
             var batchModelIndices = numIndices * 2 * maxInstances;
 
-            model.IndexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits,
+            var use32BitIndices = vertices.Length * maxInstances > ushort.MaxValue + 1;
+            var wideIndices = new int[numIndices];
+            for (var j = 0; j < numIndices; j++)
+                wideIndices[j] = indices[j];
+
+            model.IndexBuffer = new IndexBuffer(device,
+                use32BitIndices ? IndexElementSize.ThirtyTwoBits : IndexElementSize.SixteenBits,
                 batchModelIndices / 2,
                 BufferUsage.WriteOnly);
             for (var i = 0; i < maxInstances; i++)
             {
-                model.IndexBuffer.SetData(i * indices.Length * 2, indices,
-                   0, indices.Length);
+                if (use32BitIndices)
+                    model.IndexBuffer.SetData(i * indices.Length * 4, wideIndices,
+                       0, wideIndices.Length);
+                else
+                    model.IndexBuffer.SetData(i * indices.Length * 2, indices,
+                       0, indices.Length);
                 for (var j = 0; j < indices.Length; j++)
+                {
                     indices[j] += (ushort)vertices.Length;
+                    wideIndices[j] += vertices.Length;
+                }
             }
 
             // store all instances from model into a vertex buffer.
