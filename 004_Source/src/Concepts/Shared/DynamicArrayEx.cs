@@ -42,7 +42,7 @@ namespace Libs.Services.Net.Concepts.Shared
 
 			if (!bIsClassFieldScan)
 			{
-				for (int i = 0; i < m_array.Length; ++i)
+				for (int i = 0; i < this.Count; ++i)
 				{
 					writer.Write(m_array[i] as IShadowable);
 				}
