@@ -69,7 +69,7 @@ namespace Libs.Services.Net.Concepts.Shared
         {
             writer.Write(m_array.Length);
             writer.Write(Count);
-            for (int i = 0; i < m_array.Length; i++)
+            for (int i = 0; i < Count; i++)
             {
                 writer.Write(m_array[i]);
             }
