@@ -446,7 +446,11 @@ namespace Libs.Services.Storage.DB
                 using (GZipStream gzFile = new GZipStream(stream, CompressionMode.Decompress))
                 {
                     decompressed = new byte[cbDecompressed];
-                    cbNew = gzFile.Read(decompressed, 0, cbDecompressed);                    
+                    int cbRead;
+                    while (cbNew < cbDecompressed && (cbRead = gzFile.Read(decompressed, cbNew, cbDecompressed - cbNew)) > 0)
+                    {
+                        cbNew += cbRead;
+                    }
                 }
             }
 
