@@ -412,7 +412,7 @@ namespace Libs.Services.Audio
 			
 			if (m_bIsReady)
 			{
-				if (ID < m_maxID && ID > m_invalidID)
+				if (ID < m_maxID && ID > m_invalidID && m_soundArray[ID].bInUse)
 				{
 					if (m_soundArray[ID].cue.IsPlaying)
 					{
