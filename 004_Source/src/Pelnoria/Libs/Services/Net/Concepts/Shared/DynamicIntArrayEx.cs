@@ -90,7 +90,7 @@ namespace Libs.Services.Net.Concepts.Shared
 			if (rlength != Capacity || rcount < 0 || rcount > rlength)
 				throw new ShadowException();
 
-			for (int i = 0; i < rcount; ++i)
+			for (int i = 0; i < rlength; ++i)
 			{
 				reader.Read(out m_array[i]);
 			}
