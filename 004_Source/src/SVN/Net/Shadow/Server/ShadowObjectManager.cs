@@ -336,6 +336,10 @@ namespace Libs.Services.Net.Shadow.Server
         private void AddToScanQueue(ShadowTag tag)
         {
             tag.LastTouch = LastTouch;
+            if (m_scanQueueIdx == m_scanQueue.Length)
+            {
+                Array.Resize(ref m_scanQueue, m_scanQueue.Length * 2);
+            }
             m_scanQueue[m_scanQueueIdx] = tag;
             ++m_scanQueueIdx;
         }
