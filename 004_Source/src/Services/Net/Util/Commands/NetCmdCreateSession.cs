@@ -63,11 +63,15 @@ namespace Libs.Services.Net.Util.Commands
 				m_session = null;
 			}
 
-			if (m_createResult != null)
+			if (m_createResult != null && m_state == State.CreateInProgress)
 			{
 				try
 				{
-					NetworkSession.EndCreate(m_createResult);
+					NetworkSession pendingSession = NetworkSession.EndCreate(m_createResult);
+					if (pendingSession != null)
+					{
+						pendingSession.Dispose();
+					}
 				}
 				catch (System.Exception e)
 				{
@@ -111,7 +115,7 @@ namespace Libs.Services.Net.Util.Commands
 				catch (GamerPrivilegeException e)
 				{
 					ExceptionLog.Add(LogEntryType.UnhandledWarning, e, "Profile issue, showing signin.");
-					this.m_state = State.WaitForProfile;
+					this.m_state = this.m_chooseProfile != null ? State.WaitForProfile : State.BeginFail;
 				}
 				catch (System.Exception ex)
 				{
@@ -176,7 +180,7 @@ namespace Libs.Services.Net.Util.Commands
 			catch (GamerPrivilegeException ex)
 			{
 				ExceptionLog.Add(LogEntryType.UnhandledWarning, ex, "Profile issue, showing signin");
-				this.m_state = State.WaitForProfile;
+				this.m_state = this.m_chooseProfile != null ? State.WaitForProfile : State.BeginFail;
 			}
 			catch (System.Exception ex)
 			{
