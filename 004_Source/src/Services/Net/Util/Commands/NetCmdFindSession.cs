@@ -189,8 +189,8 @@ namespace Libs.Services.Net.Util.Commands
             {
                 ExceptionLog.Add(LogEntryType.Exception, e, "Profile issue, showing signin");
 
-                // Show the profile sign-in dialog and try again
-                m_state = State.WaitForProfileIn;
+                // Show the profile sign-in dialog and try again, or fail when there is no chooser
+                m_state = (m_chooseProfile != null) ? State.WaitForProfileIn : State.BeginFail;
             }
             catch (System.Exception e)
             {
@@ -260,8 +260,8 @@ namespace Libs.Services.Net.Util.Commands
             {
                 ExceptionLog.Add(LogEntryType.Exception, e);
 
-                // Show the profile sign-in dialog and try again
-                m_state = State.WaitForProfileIn;
+                // Show the profile sign-in dialog and try again, or fail when there is no chooser
+                m_state = (m_chooseProfile != null) ? State.WaitForProfileIn : State.BeginFail;
             }
             catch (System.Exception e)
             {
