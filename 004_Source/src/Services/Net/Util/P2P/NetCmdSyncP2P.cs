@@ -206,7 +206,7 @@ namespace Libs.Services.Net.Util.P2P
 
 		public void OnForceDisconnect(NetDisconnectReason reason)
 		{
-			if (m_state == State.SyncWithServer)
+			if (m_state == State.ConnectServerWait || m_state == State.SyncWithServer || m_state == State.SyncWithServerWait)
 			{
 				m_state = State.Fail;
 			}
