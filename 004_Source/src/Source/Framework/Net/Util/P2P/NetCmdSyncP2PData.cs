@@ -67,6 +67,11 @@ namespace Libs.Services.Net.Util.P2P
                         DoSendData();
                     } break;
 
+                case State.SendDataWait:
+                    {
+                        m_state = State.GetLocalData;
+                    } break;
+
                 case State.ReceiveData:
                     {
                         DoReceiveData();
