@@ -42,11 +42,13 @@ namespace Libs.Services.Net.Util.Commands
 				m_session = null;
 			}
 
-			if (m_joinResult != null)
+			if (m_joinResult != null && m_state == State.JoinInProgress)
 			{
 				try
 				{
-					EndJoin(m_joinResult);
+					NetworkSession session = EndJoin(m_joinResult);
+					if (session != null)
+						session.Dispose();
 				}
 				catch (System.Exception e)
 				{
