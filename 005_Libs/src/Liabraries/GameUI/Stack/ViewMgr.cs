@@ -400,8 +400,8 @@ namespace Libs.UI.Stack
             }
             m_views.Clear();
             m_viewCacheEntries          = 0;
-            m_hActiveView               = 0;
-            m_hTargetView               = 0;
+            m_hActiveView               = int.MaxValue;
+            m_hTargetView               = int.MaxValue;
             m_previousViewRenderMode    = ViewRenderMode.Solid;
             m_bChangeWasPush            = true;
         }
