@@ -173,7 +173,7 @@ namespace Libs.UI.Stack.Render
                 Rectangle curFrameRect;
                 if (m_origin == Origin.UpperLeft)
                 {
-                    curFrameRect = m_frameRectArray[m_currentFrame];
+                    curFrameRect = (m_playOrder == null) ? m_frameRectArray[m_currentFrame] : m_frameRectArray[m_playOrder[m_currentFrame]];
                     drawRect.X = drawRect.X + System.Math.Max(0, (m_frameSize.X - curFrameRect.Width) / 2);
                     drawRect.Y = drawRect.Y + System.Math.Max(0, (m_frameSize.Y - curFrameRect.Height) / 2);
                 }
@@ -200,7 +200,7 @@ namespace Libs.UI.Stack.Render
                 Rectangle curFrameRect;
                 if (m_origin == Origin.UpperLeft)
                 {
-                    curFrameRect = m_frameRectArray[m_currentFrame];
+                    curFrameRect = (m_playOrder == null) ? m_frameRectArray[m_currentFrame] : m_frameRectArray[m_playOrder[m_currentFrame]];
                     drawRect.X = drawRect.X + System.Math.Max(0, (m_frameSize.X - curFrameRect.Width) / 2);
                     drawRect.Y = drawRect.Y + System.Math.Max(0, (m_frameSize.Y - curFrameRect.Height) / 2);
                 }
@@ -248,6 +248,7 @@ namespace Libs.UI.Stack.Render
             // Start animation from first frame
             m_currentFrame = 0;
             m_timeSinceLastUpdate = 0;
+            m_fullAnimationsPlayed = 0;
 
             m_bFinished = false;
         }
