@@ -464,21 +464,21 @@ namespace Libs.UI.Stack.Render
                         m_tempPos.X = m_actualPos.X;
                         m_tempPos.Y = m_actualPos.Y;
 
-                        if (m_outputStrings[i].Length > 0)
+                        if (str[i].Length > 0)
                         {
                             try
                             {
                                 if (m_alignment == TextAlignment.Right)
                                 {
                                     // Get width
-                                    m_tempPos = m_font.MeasureString(m_outputStrings[i]);
+                                    m_tempPos = m_font.MeasureString(str[i]);
                                     m_tempPos.X = m_actualPos.X - m_tempPos.X;
                                     m_tempPos.Y = m_actualPos.Y;
                                 }
                                 else if (m_alignment == TextAlignment.Center)
                                 {
                                     // Get width
-                                    m_tempPos = m_font.MeasureString(m_outputStrings[i]);
+                                    m_tempPos = m_font.MeasureString(str[i]);
                                     m_tempPos.X = m_actualPos.X - m_tempPos.X / 2;
                                     m_tempPos.Y = m_actualPos.Y;
                                 }
