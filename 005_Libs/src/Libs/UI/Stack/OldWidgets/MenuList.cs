@@ -49,7 +49,12 @@ namespace Libs.UI.Stack.OldWidgets
 
         public bool RemoveMenuItem(MenuItem menuItem)
         {
-            return m_menuItems.Remove(menuItem);
+            bool removed = m_menuItems.Remove(menuItem);
+            if (m_currentItem >= m_menuItems.Count)
+            {
+                m_currentItem = System.Math.Max(0, m_menuItems.Count - 1);
+            }
+            return removed;
         }
 
         public int Count()
