@@ -317,7 +317,7 @@ namespace Libs.UI.Stack.Game
 		{
 			GraphicsDevice device = m_baseServices.Device;
 
-			#region Safety to constantly create rendertargets when it looks like they needed..
+			#region Safety to create rendertargets when it looks like they needed..
 			if ((m_games.Count > 1) && (m_renderTarget != null))
 			{
 				// Need to regenerate multi-view rendertargets
@@ -332,7 +332,15 @@ namespace Libs.UI.Stack.Game
 
 				for (int i = 0; i < m_games.Count; ++i)
 				{
-					m_renderTarget[i] = new RenderTarget2D(device, width, height, 
+					RenderTarget2D rt = m_renderTarget[i];
+					if (rt != null && (rt.IsDisposed || rt.Width != width || rt.Height != height || rt.Format != format))
+					{
+						rt.Dispose();
+						rt = null;
+					}
+
+					if (rt == null)
+						m_renderTarget[i] = new RenderTarget2D(device, width, height, 
 										false, format, device.PresentationParameters.DepthStencilFormat, multisample, RenderTargetUsage.DiscardContents);
 				}
 			}
