@@ -40,7 +40,7 @@ namespace Libs.UI.Stack.Render.Tile
         public void DrawTile(Point gridIndex, Rectangle dstRect)
         {
             int texIndex = m_gridArray[gridIndex.Y, gridIndex.X];
-            if (texIndex > 0 && m_texture != null)
+            if (texIndex >= 0 && m_texture != null)
             {
                 Rectangle srcRect = GetSrcRect(texIndex);
 
