@@ -296,6 +296,7 @@ namespace Libs.Util.Threading.ActiveObjects
                 for (; idxObj < m_objectStack.Count; idxObj++)
                 {
                     m_objectStack[idxObj].Status = AOStatus.Closed;
+                    m_objectStack[idxObj].SetResult(bCompleted, result);
                 }
             }
         }
