@@ -100,7 +100,7 @@ namespace Libs.Util.Threading.ActiveObjects {
                     return m_object.IsDisposed;
                 }
             } else {
-                return m_status != AOStatus.Disposed;
+                return m_status == AOStatus.Disposed || m_status == AOStatus.CrashClosed;
             }
             return bIsDisposed;
         }
