@@ -197,10 +197,10 @@ namespace BeltaRo.UI.Widgets
             int drawSpaceWidth = Math.Max(Width - 2 * m_border, 0);
             int drawSpaceHeight = Math.Max(Height - 2 * m_border, 0);
 
-            int textSpaceWidth = drawSpaceWidth;
+            int textSpaceWidth = Math.Max(drawSpaceWidth, m_simpleBackground.Rect.Width - 2 * m_border);
             int textSpaceHeight = drawSpaceHeight;
 
-            int textXCenter = left + (textSpaceWidth / 2);
+            int textXCenter = left + (drawSpaceWidth / 2);
 
             SpriteBatch spriteBatch = BaseServices.SpriteBatch;
 
