@@ -174,7 +174,7 @@ namespace BeltaRo.components
                 {
                     str = m_strs[i];
 
-                    if (str != string.Empty)
+                    if (!string.IsNullOrEmpty(str))
                     {
                         Vector2 sz = m_spriteFont.MeasureString(str);
                         Vector2 pos = m_coord[i];
