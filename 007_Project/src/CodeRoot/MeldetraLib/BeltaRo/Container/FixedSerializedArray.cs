@@ -70,7 +70,7 @@ namespace BeltaRo.Container
         /// <returns>The amount of different bytes</returns>
         public int Copy(FixedSerializedArray obj)
         {
-            int dst_len = obj.m_content.Length;
+            int dst_len = Math.Min(obj.m_content.Length, m_content.Length);
             int diffCount = 0;
             if (true)
             {
@@ -80,7 +80,7 @@ namespace BeltaRo.Container
                     m_content[i] = obj.m_content[i];
                 }
             }
-            m_length = obj.m_length;
+            SetLength(obj.m_length);
             return diffCount;
         }
 
