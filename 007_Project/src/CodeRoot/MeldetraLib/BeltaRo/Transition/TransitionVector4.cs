@@ -81,6 +81,7 @@ namespace BeltaRo.Transition
             {
                 m_maxSteps = (steps >= 0) ? steps : 0;
                 m_transition = TransitionHelper.GetLookupTable(steps, TransitionType.Smooth);
+                m_from = m_val;
                 CalcTransition();
             }
         }
@@ -91,6 +92,7 @@ namespace BeltaRo.Transition
             {
                 m_maxSteps = (steps >= 0) ? steps : 0;
                 m_transition = TransitionHelper.GetLookupTable(steps, type);
+                m_from = m_val;
                 CalcTransition();
             }
         }
