@@ -45,7 +45,7 @@ namespace BeltaRo.Math2
 		/// </summary>
 		public void Seed(uint seed)
 		{
-			m_mt[0]= seed & 0xFFFFFFFF;
+			m_mt[0]= ((seed != 0u) ? seed : 0x1105u) & 0xFFFFFFFF;
 			for (m_mti=1; m_mti<N; m_mti++) 
 			{
 				m_mt[m_mti] = (69069 * m_mt[m_mti-1]) & 0xFFFFFFFF;
