@@ -116,6 +116,12 @@ namespace BeltaRo.Render
                 }
                 
             }
+            else
+            {
+                // The model has 32 bits per index
+                res = new int[ mesh.MeshParts[ 0 ].IndexBuffer.IndexCount ];
+                mesh.MeshParts[ 0 ].IndexBuffer.GetData( res );
+            }
 
             return res;
         }
