@@ -88,12 +88,12 @@ namespace BeltaRo.Container
             // move values in the virtual index array to the left to match the removed idx    
             for (int i = idx; i < m_count; ++i)
             {
-                int value = m_pVirtualIdxToHandle[i + 1] & 0x00FFffFF;
+                int value = m_pVirtualIdxToHandle[i + 1];
                 m_pVirtualIdxToHandle[i] = value;
-                m_pHandleToVirtualIdx[value] = i;
+                m_pHandleToVirtualIdx[value & 0x00FFffFF] = i;
             }
 
-            m_pVirtualIdxToHandle[m_count] = hIdx;
+            m_pVirtualIdxToHandle[m_count] = hIdx | (generation << 24);
             m_pHandleToVirtualIdx[hIdx] = m_count;
         }
 
