@@ -153,6 +153,7 @@ namespace BeltaRo.Transition
             // this is the maximum distance the transition can take us.
             // since the transition itself is a percentage, we can use it to draw
             // back the actual transition distance.
+            m_from = m_val;
             Vector3.Subtract(ref m_target, ref m_val, out m_dist);
             // reset the transition step
             m_step = 0;
