@@ -190,6 +190,7 @@ namespace BeltaRo.Transition
 		/// </summary>
 		void CalcTransition()
 		{
+			m_from = m_val;
 			Vector2.Subtract(ref m_target, ref m_val, out m_dist);
 			m_step = 0;
 		}
