@@ -30,7 +30,7 @@ namespace BeltaRo.Render
       if (bLeftAlign == true)
         pos = new Vector2(constraintsRect.X, constraintsRect.Y);
       else
-        pos = new Vector2(constraintsRect.Right - strMeasures.X, constraintsRect.Y);
+        pos = new Vector2(constraintsRect.Right - strMeasures.X * textScale.X, constraintsRect.Y);
 
 
       // Draw the shadow
@@ -68,7 +68,7 @@ namespace BeltaRo.Render
       if (bLeftAlign == true)
         pos = new Vector2(constraintsRect.X, constraintsRect.Y);
       else
-        pos = new Vector2(constraintsRect.Right - strMeasures.X, constraintsRect.Y);
+        pos = new Vector2(constraintsRect.Right - strMeasures.X * textScale.X, constraintsRect.Y);
 
 
       // Draw the shadow
@@ -100,8 +100,8 @@ namespace BeltaRo.Render
         textScale.Y = maxHeight / strMeasures.Y;
 
       Vector2 pos = new Vector2(
-        constraintsRect.X + (constraintsRect.Width - strMeasures.X) / 2.0f,
-        constraintsRect.Y + (constraintsRect.Height - strMeasures.Y) / 2.0f);
+        constraintsRect.X + (constraintsRect.Width - strMeasures.X * textScale.X) / 2.0f,
+        constraintsRect.Y + (constraintsRect.Height - strMeasures.Y * textScale.Y) / 2.0f);
 
 
       // Draw the shadow
