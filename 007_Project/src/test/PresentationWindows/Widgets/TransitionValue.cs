@@ -167,6 +167,7 @@ namespace BeltaRo.Transition
         /// </summary>
         private void CalcTransition()
         {
+            m_from = m_val;
             m_dist = m_target - m_val;
             m_step = 0;
         }
