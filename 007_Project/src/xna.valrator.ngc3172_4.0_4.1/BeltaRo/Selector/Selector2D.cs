@@ -236,11 +236,8 @@ namespace BeltaRo.Selector
         {
             // 正方形 N^2 を作る
             int wh = 1;
-            int n = 1;
-            while (n < length)
+            while (wh * wh < length)
             {
-                n <<= 1;
-                n += 1;
                 wh += 1;
             }
 
@@ -258,10 +255,11 @@ namespace BeltaRo.Selector
 
         private void LayoutFixedY(int length, out int rWidth, out int rHeight)
         {
-            int w1 = length / m_height;
-            int w2 = (length % m_height == 0) ? 0 : 1;
+            int height = Math.Max(m_height, 1);
+            int w1 = length / height;
+            int w2 = (length % height == 0) ? 0 : 1;
             rWidth = w1 + w2;
-            rHeight = m_height;
+            rHeight = height;
         }
     }
 }
