@@ -70,7 +70,7 @@ namespace BeltaRo.UI
 
             m_bIsSecure = true;
             m_root.IsVisible = true;
-            m_root.Children[0].IsVisible = true;
+            if (m_root.Children.Count > 0) m_root.Children[0].IsVisible = true;
             m_bIsSecure = false;
         }
 
@@ -299,6 +299,7 @@ namespace BeltaRo.UI
                 vp.Height = rect.Height;
                 vp.X = rect.X;
                 vp.Y = rect.Y;
+                m_device.Viewport = vp;
 
                 rec.Window.Draw();
                 // ビューポートをもとに戻す
