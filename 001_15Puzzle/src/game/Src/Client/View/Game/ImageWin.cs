@@ -250,7 +250,7 @@ namespace PictureCollection.Client.View.Game
                                         // Stop
                                         case VirtualButtons.Cancel:
                                             {
-                                                m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)0));
+                                                m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound(MenuSound.Select));
                                                 m_state = State.BeginClose;
                                             }
                                             break;
@@ -279,7 +279,7 @@ namespace PictureCollection.Client.View.Game
                                         PreviousImage();
                                         if (m_options.PictureDelay > 0) PreviousImage(); else SetImage();
                                         m_updateCounter = Int32.MaxValue - 1;
-                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)1));
+                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound(MenuSound.Move));
                                     }
                                     break;
 
@@ -290,7 +290,7 @@ namespace PictureCollection.Client.View.Game
                                         m_barWindow.Active = true;
                                         m_updateCounter = Int32.MaxValue - 1;
                                         if (m_options.PictureDelay <= 0) { NextImage(); SetImage(); }
-                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)1));
+                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound(MenuSound.Move));
                                     }
                                     break;
 
@@ -328,7 +328,7 @@ namespace PictureCollection.Client.View.Game
 
                                 case VirtualButtons.Menu:  // Enable sound
                                     {
-                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)0));
+                                        m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound(MenuSound.Select));
 
                                         if (m_baseServices.Options.MusicVolume < 128)
                                         {
@@ -918,7 +918,7 @@ namespace PictureCollection.Client.View.Game
 
             m_state = State.GameClosing;
 
-            m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound((MenuSound)2));
+            m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.GetMenuSound(MenuSound.Out));
             m_baseServices.AudioMgr.Play(m_baseServices.SoundEffects.MusicMenuId);
 
             m_trialWinXPos.ActualValue = 0.5f;
