@@ -176,7 +176,7 @@ namespace PictureCollection.Tests
 
     public class GameFlowTests
     {
-        // J10: Back in the slideshow, Yes: MainMenuEmpty closes, the menu background saves all (nothing in the
+        // Back in the slideshow, Yes: MainMenuEmpty closes, the menu background saves all (nothing in the
         // trial), shows the trial promo (A closes it), the stack empties and Game1 exits.
         [Fact]
         public void ExitGoesThroughSaveAllAndTheTrialPromoToTheEndOfTheGame()
@@ -200,7 +200,7 @@ namespace PictureCollection.Tests
                          run.Views.GetRange(shown, run.Views.Count - shown));
         }
 
-        // J11: the game's picture options lock the odd pictures in the trial and unlock them when it is bought
+        // The game's picture options lock the odd pictures in the trial and unlock them when it is bought
         [Fact]
         public void TrialLocksTheOddPicturesAndTheBuyUnlocksThem()
         {
@@ -231,7 +231,7 @@ namespace PictureCollection.Tests
             }
         }
 
-        // J11: B on the trial banner: Buy Now signs nobody in, so the profile may not buy; A closes that message
+        // B on the trial banner: Buy Now signs nobody in, so the profile may not buy; A closes that message
         [Fact]
         public void BuyNowInTheSlideshowEndsOnNotAllowedToPurchase()
         {
@@ -251,7 +251,7 @@ namespace PictureCollection.Tests
                          run.Views.GetRange(shown, run.Views.Count - shown));
         }
 
-        // J12: the pad that pressed Start pulled out: the reconnect dialog stays until it is plugged again
+        // The pad that pressed Start pulled out: the reconnect dialog stays until it is plugged again
         [Fact]
         public void UnpluggedControllerStopsTheGameUntilItIsPluggedAgain()
         {
@@ -272,7 +272,7 @@ namespace PictureCollection.Tests
             Assert.Equal("DlgReconnectController", topWhileUnplugged);
         }
 
-        // J13, J4: in a bought game the player turns the music off with Start, and in the picture chooser the wheel
+        // In a bought game the player turns the music off with Start, and in the picture chooser the wheel
         // moves down to picture 1, which the mouse's right button switches off: the slideshow passes over it. The
         // options are saved when the chooser closes, and the next start over the same save folder loads them.
         [Fact]
@@ -332,7 +332,7 @@ namespace PictureCollection.Tests
             Assert.True(loaded.IsPicEnabled(2));
         }
 
-        // J14: Start in the slideshow turns the music off and on (for the AudioMgr, which has no XACT banks to
+        // Start in the slideshow turns the music off and on (for the AudioMgr, which has no XACT banks to
         // play) in the options of the player who pressed Start on the title; the other pad's Start does nothing
         [Fact]
         public void MusicToggleChangesTheControllingPlayersOptions()
@@ -360,7 +360,7 @@ namespace PictureCollection.Tests
             Assert.Equal(new[] { 200, 0, 0, 200, 200 }, volumes);
         }
 
-        // J15: the list menus nothing opens in this version, each pushed on the running game's ViewMgr over the
+        // The list menus nothing opens in this version, each pushed on the running game's ViewMgr over the
         // title and driven with the pad
         [Fact]
         public void ListMenusReactToTheirButtons()

@@ -50,7 +50,7 @@ namespace PictureCollection.Tests
         }
     }
 
-    /// <summary>J6: the board of the puzzle, as GameWindow drives it</summary>
+    /// <summary>The board of the puzzle, as GameWindow drives it</summary>
     public class TileMgrTests : IClassFixture<GameServicesFixture>
     {
         private readonly GameBaseServices m_services;
@@ -138,7 +138,7 @@ namespace PictureCollection.Tests
     }
 
     /// <summary>
-    /// J1-J9: the program from its start (GameRun: Game1, one frame at a time)
+    /// The program from its start (GameRun: Game1, one frame at a time)
     /// played with the virtual pad: which screen each button opens and closes.
     /// </summary>
     public class GameTests
