@@ -145,6 +145,35 @@ namespace BeltaRo.Render
                                            meshPart.VertexBuffer.VertexDeclaration.VertexStride );
 
             }
+            else
+            {
+                // Otherwise read our elements from where the model's format holds them
+                int stride = meshPart.VertexBuffer.VertexDeclaration.VertexStride;
+                Vector3[] v3 = new Vector3[ vc ];
+                Vector2[] v2 = new Vector2[ vc ];
+                foreach( var element in modelVertexElements )
+                {
+                    if( element.UsageIndex != 0 )
+                        continue;
+                    if( element.VertexElementUsage == VertexElementUsage.Position || element.VertexElementUsage == VertexElementUsage.Normal )
+                    {
+                        meshPart.VertexBuffer.GetData( element.Offset, v3, 0, vc, stride );
+                        for( int i = 0; i < vc; i++ )
+                        {
+                            if( element.VertexElementUsage == VertexElementUsage.Position )
+                                res[ i ].Position = v3[ i ];
+                            else
+                                res[ i ].Normal = v3[ i ];
+                        }
+                    }
+                    else if( element.VertexElementUsage == VertexElementUsage.TextureCoordinate )
+                    {
+                        meshPart.VertexBuffer.GetData( element.Offset, v2, 0, vc, stride );
+                        for( int i = 0; i < vc; i++ )
+                            res[ i ].TextureCoordinate = v2[ i ];
+                    }
+                }
+            }
 
             // Return the final array of vertices
             return res;

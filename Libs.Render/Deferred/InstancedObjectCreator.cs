@@ -13,8 +13,12 @@ namespace Libs.Render.Deferred
 
             // Extract mesh data
             VertexPositionNormal[] vertices = ExtractMesh(model);
+            if (vertices == null)
+            {
+                return null;    // only a single part mesh can be instanced
+            }
             int primitiveCount = model.Meshes[0].MeshParts[0].PrimitiveCount;
-            ushort[] indices = ExtractIndices(model.Meshes[0]);
+            int[] indices = ExtractIndices(model.Meshes[0]);
 
             // Create the index buffer
             int iMaxIndices = indices.Length;
@@ -95,9 +99,9 @@ namespace Libs.Render.Deferred
             return vertices;
         }
 
-        private static ushort[] ExtractIndices(ModelMesh mesh)
+        private static int[] ExtractIndices(ModelMesh mesh)
         {
-            ushort[] indices = null;
+            int[] indices = null;
             if (mesh.MeshParts[0].IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
             {
                 int ibfSize = mesh.MeshParts[0].IndexBuffer.IndexCount;
@@ -106,12 +110,17 @@ namespace Libs.Render.Deferred
 
                 mesh.MeshParts[0].IndexBuffer.GetData<ushort>(dataFullSize);
 
-                indices = new ushort[ibfSize];
+                indices = new int[ibfSize];
 
                 for (int i = 0; i < dataFullSize.Length; ++i)
                 {
                     indices[i] = dataFullSize[i];
                 }
+            }
+            else
+            {
+                indices = new int[mesh.MeshParts[0].IndexBuffer.IndexCount];
+                mesh.MeshParts[0].IndexBuffer.GetData<int>(indices);
             }
             return indices;
         }

@@ -11,14 +11,14 @@ namespace Libs.Render.Instanced
             int maxInstances)
         {
             var simpleModel = ModelProcessor.ExtractMesh(model, meshId); // Extract mesh from model
-            return Create(device, simpleModel, maxInstances);
+            return (simpleModel != null) ? Create(device, simpleModel, maxInstances) : null;
         }
 
         public static InstancedModel Create(GraphicsDevice device, Model model, int meshId,
     int maxInstances, Vector3 modelDimensions)
         {
             var simpleModel = ModelProcessor.ExtractMesh(model, meshId, modelDimensions); // Extract mesh from model
-            return Create(device, simpleModel, maxInstances, modelDimensions);
+            return (simpleModel != null) ? Create(device, simpleModel, maxInstances, modelDimensions) : null;
         }
 
         /// <summary>

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using BeltaRo.Render;
+using Libs.Render.Deferred;
+using Libs.Render.Instanced;
 using Libs.Render.Particles;
 using Libs.Render.Particles.Basic;
 using Microsoft.Xna.Framework;
@@ -99,6 +104,74 @@ namespace PictureCollection.Tests
             Assert.Equal(center, m_fixture.Pixel(160, 120 - 12));
             Assert.Equal(Color.Black, m_fixture.Pixel(160 + 18, 120));
             Assert.Equal(Color.Black, m_fixture.Pixel(160, 120 + 18));
+        }
+    }
+
+    public class InstancingTests : IClassFixture<CoreDeviceFixture>
+    {
+        private readonly CoreDeviceFixture m_fixture;
+
+        public InstancingTests(CoreDeviceFixture fixture)
+        {
+            m_fixture = fixture;
+        }
+
+        private struct ColouredVertex
+        {
+            public Vector3 Position;
+            public Color Color;
+            public Vector3 Normal;
+            public Vector2 TextureCoordinate;
+        }
+
+        // a 2 x 2 quad from the origin, with a colour between position and normal, in one mesh of numParts parts
+        private Model Quad(int numParts)
+        {
+            GraphicsDevice device = m_fixture.Device;
+            VertexDeclaration declaration = new VertexDeclaration(
+                new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+                new VertexElement(12, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+                new VertexElement(16, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+                new VertexElement(28, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0));
+            ColouredVertex[] vertices = new ColouredVertex[4];
+            for (int i = 0; i < 4; i++)
+            {
+                vertices[i].TextureCoordinate = new Vector2((i == 1 || i == 2) ? 1 : 0, (i >= 2) ? 1 : 0);
+                vertices[i].Position = new Vector3(vertices[i].TextureCoordinate * 2, 0);
+                vertices[i].Color = Color.Red;
+                vertices[i].Normal = Vector3.UnitZ;
+            }
+            VertexBuffer vertexBuffer = new VertexBuffer(device, declaration, 4, BufferUsage.None);
+            vertexBuffer.SetData(vertices);
+            IndexBuffer indexBuffer = new IndexBuffer(device, IndexElementSize.ThirtyTwoBits, 6, BufferUsage.None);
+            indexBuffer.SetData(new[] { 0, 1, 2, 0, 2, 3 });
+
+            List<ModelMeshPart> parts = new List<ModelMeshPart>();
+            for (int i = 0; i < numParts; i++)
+                parts.Add(new ModelMeshPart { VertexBuffer = vertexBuffer, IndexBuffer = indexBuffer, NumVertices = 4, PrimitiveCount = 2 });
+            ModelBone bone = new ModelBone { Index = 0, Transform = Matrix.Identity };
+            ModelMesh mesh = new ModelMesh(device, parts) { ParentBone = bone };
+            return new Model(device, new List<ModelBone> { bone }, new List<ModelMesh> { mesh });
+        }
+
+        // a single part mesh is read whatever its vertex format and index size; one of more parts is not instanced
+        [Fact]
+        public void ASinglePartMeshIsReadAndInstancedWhateverItsFormatAndIndexSize()
+        {
+            SimpleModel simple = ModelProcessor.ExtractMesh(Quad(1), 0);
+            Assert.Equal(new Vector3(-1, -1, 0), simple.Vertices[0].Position);      // centred
+            Assert.Equal(new Vector3(1, 1, 0), simple.Vertices[2].Position);
+            Assert.Equal(Vector3.UnitZ, simple.Vertices[3].Normal);
+            Assert.Equal(new Vector2(1, 0), simple.Vertices[1].TextureCoordinate);
+            Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, simple.Indices);
+
+            InstancedModel instanced = InstancedObjectCreator.Create(m_fixture.Device, Quad(1), 3);
+            Assert.Equal(6, instanced.ModelIndices);
+            Assert.Equal(18, instanced.BatchModelIndices);
+            Assert.Equal(12, instanced.BatchModelVertices);
+
+            Assert.Null(InstancedObjectCreator.Create(m_fixture.Device, Quad(2), 3));
+            Assert.Null(InstancedObjectCreatorEx.Create(m_fixture.Device, Quad(2), 0, 3));
         }
     }
 }
