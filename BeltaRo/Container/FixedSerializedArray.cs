@@ -217,10 +217,12 @@ namespace BeltaRo.Container
 
         public void Write(Single value)
         {
+            Write(BitConverter.SingleToInt32Bits(value));
         }
 
         public void Write(double value)
         {
+            Write(BitConverter.DoubleToInt64Bits(value));
         }
 
         public void Write(string value)
@@ -502,22 +504,22 @@ namespace BeltaRo.Container
 
         public Single ReadSingle()
         {
-            return (0.0f);
+            return BitConverter.Int32BitsToSingle(ReadInt32());
         }
 
         public Single ReadSingle(int idx)
         {
-            return (0.0f);
+            return BitConverter.Int32BitsToSingle(ReadInt32(idx));
         }
 
         public double ReadDouble()
         {
-            return (0.0);
+            return BitConverter.Int64BitsToDouble(ReadInt64());
         }
 
         public double ReadDouble(int idx)
         {
-            return (0.0);
+            return BitConverter.Int64BitsToDouble(ReadInt64(idx));
         }
 
         public string ReadString()
@@ -535,14 +537,10 @@ namespace BeltaRo.Container
         public string ReadString(int idx)
         {
             string retStr = null;
-            byte stringValid = ReadByte(idx);
-            if (stringValid == 0x1)
+            Int32 stringLen = ReadInt32(idx);
+            if (stringLen >= 0)
             {
-                Int32 stringLen = ReadInt32(idx + 1);
-                if (stringLen >= 0)
-                {
-                    retStr = Encoding.UTF8.GetString(m_content, (idx + 5), stringLen);
-                }
+                retStr = Encoding.UTF8.GetString(m_content, (idx + 4), stringLen);
             }
             return retStr;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BeltaRo.Container;
 using BeltaRo.Math2;
 using BeltaRo.Transition;
 using BeltaRo.UI;
@@ -228,7 +229,7 @@ namespace PictureCollection.Tests
         [Fact]
         public void GridMovesTheSelectionAcrossRowsAndColumns()
         {
-            Grid grid = new Grid(m_services, false, 10);
+            Grid grid = new Grid(m_services, true, 10);     // as ViewMenu2 makes its grid
             grid.ActualScreenSpaceRect = new Rectangle(0, 0, 300, 300);
             for (int i = 0; i < 6; i++)
             {
@@ -318,6 +319,37 @@ namespace PictureCollection.Tests
             MersenneTwister randomizer = new MersenneTwister();
 
             Assert.Equal(expected, Array.ConvertAll(expected, _ => randomizer.Random()));
+        }
+    }
+
+    public class FixedSerializedArrayTests
+    {
+        // what is written is read back in turn and at its offset: strings (and null), floats and doubles
+        [Fact]
+        public void ValuesAreReadBackInTurnAndAtTheirOffset()
+        {
+            FixedSerializedArray array = new FixedSerializedArray(64);
+            array.Write("Ünïcode");
+            int idxNull = array.Position;
+            array.Write((string)null);
+            int idxSingle = array.Position;
+            array.Write(-2.5f);
+            int idxDouble = array.Position;
+            array.Write(Math.PI);
+            array.Write(7);
+
+            Assert.Equal("Ünïcode", array.ReadString(0));
+            Assert.Null(array.ReadString(idxNull));
+            Assert.Equal(-2.5f, array.ReadSingle(idxSingle));
+            Assert.Equal(Math.PI, array.ReadDouble(idxDouble));
+
+            array.Position = 0;
+            Assert.Equal("Ünïcode", array.ReadString());
+            Assert.Null(array.ReadString());
+            Assert.Equal(-2.5f, array.ReadSingle());
+            Assert.Equal(Math.PI, array.ReadDouble());
+            Assert.Equal(7, array.ReadInt32());
+            Assert.Equal(array.Length, array.Position);
         }
     }
 }
