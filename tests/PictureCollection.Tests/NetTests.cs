@@ -337,6 +337,13 @@ namespace PictureCollection.Tests
                 host.Server.StartGame();
                 rig.Frames(() => guest.Lobby.State == GameState.Playing, 10, host, guestNet);
                 Assert.Equal(host.Server.StateChangeId, guest.Lobby.StateChangeId);
+
+                // 40 s after its gamer came a seat counts as fully connected; a seat without a gamer never does
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(41));
+                rig.Frames(() => guest.Record.IsFullyConnected, 10, host, guestNet);
+                IConstArray<IConnectionRecord> connections = host.Server.Connections;
+                for (int i = 0; i < connections.Count; i++)
+                    Assert.Equal(!connections[i].IsAIControlled, connections[i].IsFullyConnected);
             }
         }
 

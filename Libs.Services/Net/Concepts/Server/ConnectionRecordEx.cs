@@ -174,7 +174,7 @@ namespace Libs.Services.Net.Concepts.Server
                 {
                     DateTime now = DateTime.UtcNow;
                     TimeSpan elapsed = now - m_timestamp;
-                    IsFullyConnectedEx = elapsed.TotalSeconds >= DEV_FULLY_CONNECTED_DELAY;
+                    IsFullyConnectedEx = (m_gamer != null) && (elapsed.TotalSeconds >= DEV_FULLY_CONNECTED_DELAY);
                 }
             }
         }
