@@ -14,10 +14,10 @@ namespace Libs.Render.PostProcess
             m_renderEffectWave = content.Load<Effect>(@"Effects\Render\PostProcess\Wave");
         }
 
-        public void Process(RenderTarget2D src, int amount, float radius)
+        public void Process(RenderTarget2D src, RenderTarget2D dest, int amount, float radius)
         {
             var tex = src.GetTexture();
-            m_device.SetRenderTarget(0, src);     // activate the dest render target
+            m_device.SetRenderTarget(0, dest);    // activate the dest render target
 
             WaveQuad(tex, amount, radius);        // use the source texture to draw a wave in the deste render target
             
