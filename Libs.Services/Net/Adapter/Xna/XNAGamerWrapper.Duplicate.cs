@@ -31,7 +31,7 @@ namespace Libs.Services.Net.Adapter.Xna
 
 			if (hostGamer == null)
 			{
-				m_connId = m_net.IsHost ? (byte)1 : (byte)0;
+				m_connId = m_net.Id;
 			}
 			else
 			{
