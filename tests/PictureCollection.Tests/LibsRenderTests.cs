@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using BeltaRo.Render;
 using Libs.Render.Deferred;
@@ -154,7 +153,7 @@ namespace PictureCollection.Tests
             return new Model(device, new List<ModelBone> { bone }, new List<ModelMesh> { mesh });
         }
 
-        // a single part mesh is read whatever its vertex format and index size; one of more parts is not instanced
+        // a single part mesh is read whatever its vertex format and index size; a mesh of more parts is not instanced
         [Fact]
         public void ASinglePartMeshIsReadAndInstancedWhateverItsFormatAndIndexSize()
         {
